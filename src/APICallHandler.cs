@@ -654,7 +654,7 @@ public class APICallHandler : Singleton<APICallHandler>
             wheresDict.Add("additional_info", additionalInfo);
         }
 
-        string sql = DBCommonManager.ConstructSimpleUpdateStatement(AssetChecksumTableName, updatesDict, wheresDict);
+        string sql = DBCommonManager.ConstructSimpleUpdateStatement(AssetChecksumTableName, updatesDict, stringWhereClauseDict: wheresDict);
         sqlDB.ExecuteNonQuery(sql);
     }
 

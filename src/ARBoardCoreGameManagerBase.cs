@@ -3,6 +3,9 @@
  * corner and gap marker transforms, and leaves grid size, borders, text, game flow and tile lookup
  * to subclasses. GetChildRefTransform is what the player controller uses to turn a grid Position
  * into a spawn point.
+ * Defines the default behaviour for a board-game mode manager. Grid size comes from the shared
+ * board position constants, there are no gaps or borders, no child transform is found, and the
+ * lifecycle hooks do nothing. A derived manager overrides only what its mode needs.
  */
 using System;
 using System.Collections;
@@ -38,18 +41,74 @@ public abstract class ARBoardCoreGameManagerBase : MonoBehaviour
         this.boardTracker.enabled = isEnable;
     }
 
-    public abstract int GetNoOfGridInWidth();
-    public abstract int GetNoOfGridInHeight();
-    public abstract bool GetHaveWidthGap();
-    public abstract float GetDetermineHalfWidthBorder();
-    public abstract bool GetHaveHeightGap();
-    public abstract float GetDetermineHalfHeightBorder();
-    public abstract void InitAllText();
-    public abstract void InitGameFlow();
-    public abstract void StartOverGame();
-    public abstract void ResetGame();
+    public virtual void InitAllText()
+    {
 
-    public abstract Transform GetChildRefTransform(Position position);
+    }
+
+    public virtual void InitGameFlow()
+    {
+
+    }
+
+    public virtual int GetNoOfGridInWidth()
+    {
+        return AR_Block_BoardPositionManager.AR_Block_BoardPositionVariable.AR_BLOCK_BOARD_WIDTH_NUM;       
+    }
+
+    public virtual int GetNoOfGridInHeight()
+    {
+        return AR_Block_BoardPositionManager.AR_Block_BoardPositionVariable.AR_BLOCK_BOARD_HEIGHT_NUM;        
+    }
+
+    public virtual bool GetHaveWidthGap()
+    {
+        return false;
+    }
+
+    public virtual float GetDetermineHalfWidthBorder()
+    {
+        return 0;
+    }
+
+    public virtual bool GetHaveHeightGap()
+    {
+        return false;
+    }
+
+    public virtual float GetDetermineHalfHeightBorder()
+    {
+        return 0;
+    }
+
+    public virtual void StartOverGame()
+    {
+
+    }
+
+    public virtual void ResetGame()
+    {
+
+    }
+
+    public virtual void ClearStoredInfo()
+    {
+
+    }
+
+    /// <summary>
+    /// Empty by default, so a manager that does not override this drops every tracker reported to
+    /// it.
+    /// </summary>
+    public virtual void AddTrackerComponent(ARBoardVariable.TrackerType trackerType, GameMapGeneralInfo.PlayerPositionAndDirection posDir, int trackerId = -1)
+    {
+
+    }
+
+    public virtual Transform GetChildRefTransform(Position position)
+    {
+        return null;
+    }
 
     /// <summary>
     /// Serializable so Unity can save it and show it in the inspector; it pairs a tracker type with
@@ -67,9 +126,4 @@ public abstract class ARBoardCoreGameManagerBase : MonoBehaviour
 			this.position = position;
 		}
 	}
-
-	/// <summary>
-	/// trackerId is -1 when the caller gives none.
-	/// </summary>
-	public abstract void AddTrackerComponent(ARBoardVariable.TrackerType trackerType, GameMapGeneralInfo.PlayerPositionAndDirection position, int trackerId = -1);
 }

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using System;
-using Dallatix.ARBoard;
 using Dallatix.Core;
 
 public class ARBoardGameModeObjectManager : MonoBehaviour

@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Dallatix.Core;
-using Dallatix.ARBoard;
 
 public class ARBoardGameModeObjectView : MonoBehaviour
 {

@@ -10,8 +10,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Dallatix.ARBoard;
-using Dallatix.SmartScan;
 using UnityEngine.UI;
 
 public class ARBoardGameResultPanelManager : MonoBehaviour

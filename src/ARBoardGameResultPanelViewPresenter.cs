@@ -6,7 +6,6 @@
  * notice animation. When this component is disabled, any typing in progress is cut short by
  * writing the recorded full strings directly and clearing the record.
  */
-using Dallatix.SmartScan;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -14,7 +14,7 @@ public class ARBoardVariable {
 
 	#region Demo Use Only
 
-	public enum BoardMode { NotSelected, SpeedMatch, SpaceWalk, ThunderGo }
+	public enum BoardMode { NotSelected, SpeedMatch, SpaceWalk, ThunderGo, Scan }
 
 	public enum TrackerType { SpaceWalk_Footstep, SpaceWalk_Starting, SpaceWalk_Goal, SpeedMatchVuMark, ThunderGo_Obstacle, ThunderGo_Starting, ThunderGo_Goal }
 

@@ -8,6 +8,7 @@
  * saved in Start so that SliderChangeValue can always scale from the original values.
  */
 using Dallatix.UI;
+using AlertPopup = Dallatix.UI.AlertPopup;
 using System;
 using System.Collections.Generic;
 using Dallatix.Core;

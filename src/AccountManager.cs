@@ -17,8 +17,7 @@ using Dallatix.Core;
 using Dallatix.UI;
 using Dallatix.UI.AlertPopup;
 
-using StandardUIEnum;
-using MERSEnum;
+using static StandardUIEnum;
 
 using SimpleJSON;
 
@@ -28,7 +27,7 @@ using UnityEngine.SceneManagement;
 
 using Google;
 
-using TextbookDownloadManager;
+using static TextbookDownloadManager;
 
 
 /// <summary>
@@ -63,6 +62,10 @@ public class AccountManager : Singleton <AccountManager> {
 			}
 			return downloadAssetManagerInstance;
 		}
+	}
+
+	public enum GuestType {
+		Normal = 0, Guest = 1
 	}
 
 	/// <summary>

@@ -8,7 +8,6 @@
  * destroys it and gives its use back to the command limit.
  */
 using UnityEngine;
-using TMPro;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;

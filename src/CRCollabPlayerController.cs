@@ -574,7 +574,7 @@ public class CRCollabPlayerController : PlayerCtrlBase
         PlayAnimation(AnimationType.Take);
         yield return new WaitForSeconds(0.25f);
         // The bad crystal is not destroyed; it stays on the map after its reset animation.
-        collectableItem.CollectCrystal(isGoodCrystal: false);
+        collectableItem.CollectCrystal(isShowEffect: false);
 
         // Play reset animation of the badCrystal.
         float timeToReset = 0.6f;

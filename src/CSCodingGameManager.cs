@@ -210,7 +210,7 @@ public class CSCodingGameManager : CodingGameManagerBase
         commandsAvailableList = mapDataInfo.GetCommandsAvailableList();
         presetCommandJSONArray = mapDataInfo.GetPresetCommands();
 
-        StartCoroutine(ResetCommandManagerAvailableAndPresetCommands(mainPanelCommandLimit, commandsAvailableList, presetCommandJSONArray, isAbleToDragCommands: true));
+        StartCoroutine(ResetCommandManagerAvailableAndPresetCommands(mainPanelCommandLimit, commandsAvailableList, presetCommandJSONArray, isShowMainPanel: true));
     }
 
     public void ResetCommandsAndPlayers(System.Action onFinished = null)
@@ -218,7 +218,7 @@ public class CSCodingGameManager : CodingGameManagerBase
         // Stops any run with positions reset before the panel is rebuilt, and onFinished is passed
         // on to the rebuild coroutine.
         StopRunningCommands(resetPosition: true, isSaveTrial: true);
-        StartCoroutine(ResetCommandManagerAvailableAndPresetCommands(mainPanelCommandLimit, commandsAvailableList, presetCommandJSONArray, isAbleToDragCommands: true, onFinished: onFinished));
+        StartCoroutine(ResetCommandManagerAvailableAndPresetCommands(mainPanelCommandLimit, commandsAvailableList, presetCommandJSONArray, isShowMainPanel: true, onFinished: onFinished));
     }
 
     public void ForceHideCommandPanelStartButton()
@@ -613,7 +613,7 @@ public class CSCodingGameManager : CodingGameManagerBase
 
         foreach (CommandDetails.CommandActions command in commandActions)
         {
-            currentInUseCommandManager.CreateUserCommandActionAnswerBlock(command, isAbleToDrag: false, cmdPanelStructure, (int)cmdPanelStructure.GetAllLevelChildCount());
+            currentInUseCommandManager.CreateUserCommandActionAnswerBlock(command, isLocked: true, cmdPanelStructure, (int)cmdPanelStructure.GetAllLevelChildCount());
         }
     }
     #endregion

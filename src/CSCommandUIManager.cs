@@ -297,7 +297,7 @@ public class CSCommandUIManager : CommandUIManagerBase
     {
         switch (panelToHide)
         {
-            case CommandManagerDetails.PanelType.Main:
+            case CommandManagerDetails.PanelType.MainPanel:
                 // Layer -1 with normalized time 0 restarts the fade from its first frame, even if
                 // it is already playing. Other panel types are ignored.
                 commandsReaderAnimator.Play("CommandsReaderMain_FadeOut", -1, 0.0f);
@@ -308,7 +308,7 @@ public class CSCommandUIManager : CommandUIManagerBase
     {
         switch (panelToHide)
         {
-            case CommandManagerDetails.PanelType.Main:
+            case CommandManagerDetails.PanelType.MainPanel:
                 commandsReaderAnimator.Play("CommandsReaderMain_FadeIn", -1, 0.0f);
                 break;
         }
@@ -316,7 +316,7 @@ public class CSCommandUIManager : CommandUIManagerBase
 
     public override GameObject GetFirstBarLine(CommandManagerDetails.PanelType panel)
     {
-        if (panel == CommandManagerDetails.PanelType.Main)
+        if (panel == CommandManagerDetails.PanelType.MainPanel)
         {
             return firstBarLine;
         }
@@ -328,7 +328,7 @@ public class CSCommandUIManager : CommandUIManagerBase
     /// </summary>
     public override void SetMainPanelCurrentStepCount(CommandManagerDetails.PanelType type, int currentCount, int limitCount)
     {
-        if (type == CommandManagerDetails.PanelType.Main)
+        if (type == CommandManagerDetails.PanelType.MainPanel)
         {
             commandsCountTxt.text = currentCount.ToString();
         }
@@ -380,7 +380,7 @@ public class CSCommandUIManager : CommandUIManagerBase
 
     public override void SetPanelRunningCommandDisplay(CommandOperationModel.OperationStepDetails operationStepDetails)
     {
-        if (operationStepDetails.panel == CommandManagerDetails.PanelType.Main)
+        if (operationStepDetails.panel == CommandManagerDetails.PanelType.MainPanel)
         {
             // Only main-panel steps scroll, but every step moves the highlight.
             StartCoroutine(ShowMainPanelRunningCommandDisplayAnim(operationStepDetails.actionBlocksAnswer));

@@ -9,7 +9,7 @@
  */
 using Dallatix.Core;
 using Dallatix.UI.AlertPopup;
-using StandardUIEnum;
+using static StandardUIEnum;
 using System;
 using System.Collections;
 using System.Collections.Generic;

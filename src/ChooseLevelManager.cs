@@ -107,13 +107,13 @@ public class ChooseLevelManager : MonoBehaviour {
             // the level id.
             int count = i + 1;
             obj.GetComponent<LevelObject>().SetLevelObjectValues(
-                levelSN: count,
-                id: resultObject["id"].AsInt,
-                levelName: (string)resultObject["levelName"],
-                levelNickname: (string)resultObject["levelNickname"],
-                collectedStars: (string)resultObject["collectedStars"] + "/" + (string)resultObject["totalStars"],
-                imagePath: (string)resultObject["imagePath"],
-                image: actualImage
+                _levelKey: count,
+                _levelId: resultObject["id"].AsInt,
+                _levelNumber: (string)resultObject["levelName"],
+                _levelName: (string)resultObject["levelNickname"],
+                _numberOfStars: (string)resultObject["collectedStars"] + "/" + (string)resultObject["totalStars"],
+                _imagePath: (string)resultObject["imagePath"],
+                _levelImage: actualImage
             );
         }
 
@@ -139,8 +139,8 @@ public class ChooseLevelManager : MonoBehaviour {
             JSONNode resultObject = resultArray[i];
             GameObject obj = levelsParent.GetChild(i).gameObject;
             obj.GetComponent<LevelObject>().UpdateTextValues(
-                levelName: (string)resultObject["levelName"],
-                levelNickname: (string)resultObject["levelNickname"]
+                _levelNumber: (string)resultObject["levelName"],
+                _levelName: (string)resultObject["levelNickname"]
             );
         }
     }

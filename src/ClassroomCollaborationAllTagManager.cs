@@ -55,7 +55,7 @@ public class ClassroomCollaborationAllTagManager : MonoBehaviour {
     {
         // playerNum is zero-based here but shown one-based, so team 0 reads as 1; the raw value
         // still picks the sprite.
-        var str = Singleton<LanguageManager>.Instance.GetWord("CR_EVENT_IS_READY", playerNum + 1 + string.Empty);
+        var str = Singleton<LanguageManager>.Instance.GetWord("CR_EVENT_IS_READY", new string[] { playerNum + 1 + string.Empty });
         PopUpTag(false, playerNum, str);
     }
 

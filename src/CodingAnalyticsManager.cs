@@ -96,7 +96,7 @@ public class CodingAnalyticsManager : PLLogAnalyticsBase<CodingAnalyticsManager>
 	void AddLog(LogType logType, params object[] additionalInfo)
 	{
 		// Nothing is built or queued when analytics are disabled in the game config.
-		if(GameConfig.AnalyticsType == GameConfig.GameAnalyticsType.NoAnalytics)
+		if(GameConfig.AnalyticsType == GameConfigEnum.AnalyticsType.None)
 		{
 			return;
 		}

@@ -245,7 +245,7 @@ public abstract class CodingGameManagerBase : MonoBehaviour
                 {
                     itemPlayerCtrlBase = Instantiate(playerCtrlTemplate);
                     playerCtrlPool.Add(itemPlayerCtrlBase);
-                    playerCtrlContainer.InsertChildrenListToParentTransform(new List<PlayerCtrlBase> { itemPlayerCtrlBase }, false, -1);
+                    GameUtil.InsertChildrenListToParentTransform(playerCtrlContainer, new List<PlayerCtrlBase> { itemPlayerCtrlBase }, false, -1);
                 }
                 
                 // The last argument is the entry's index in the spawn list.

@@ -98,7 +98,7 @@ public class CollaborationCodingGameManager : CodingGameManagerBase
 		};
 
 		StartCoroutine(
-			ResetCommandManagerAvailableAndPresetCommands(commandsSizeLimit, commandsAvailableList, presetCommands, true, callbackReadyAction, isCollaboration: false)
+			ResetCommandManagerAvailableAndPresetCommands(commandsSizeLimit, commandsAvailableList, presetCommands, true, callbackReadyAction, isControllStartBtn: false)
 		);
 	}
 		
@@ -141,8 +141,8 @@ public class CollaborationCodingGameManager : CodingGameManagerBase
 				}
 
 				// Only the local user is SELF, and only SELF shows a name.
-				PlayerCtrlEnum.ControlType controlType = usersInRoom.amsID == Singleton<AccountManager>.instance.AmsId ? PlayerCtrlEnum.ControlType.SELF : PlayerCtrlEnum.ControlType.OTHERS;
-				bool showName = controlType == PlayerCtrlEnum.ControlType.SELF;
+				PlayerCtrlEnum.ControlType controlType = usersInRoom.amsID == Singleton<AccountManager>.instance.AmsId ? PlayerCtrlEnum.ControlType.InControl : PlayerCtrlEnum.ControlType.Robot;
+				bool showName = controlType == PlayerCtrlEnum.ControlType.InControl;
 				SpawnPlayerDetails spawnPlayerDetails = new SpawnPlayerDetails (playerPosList [i], usersInRoom.amsID, controlType, showName);
 				spawnPlayerDetailsList.Add (spawnPlayerDetails);
 			}

@@ -155,11 +155,11 @@ public class CollaborationGameSceneManager : CodingGameSceneManagerBase
                 break;
             case LCGameSocket.ReconnectionStatus.IN_GAME_WAITING:
                 stageResult.HideUICanvas();
-                stageResult.ShowResultPanel(isSuccess: true);
+                stageResult.ShowResultPanel(isSendSimulationSuccess: true);
                 break;
             case LCGameSocket.ReconnectionStatus.IN_GAME_READY:
                 stageResult.HideUICanvas();
-                stageResult.ShowResultPanel(isSuccess: false);
+                stageResult.ShowResultPanel(isSendSimulationSuccess: false);
                 break;
         }
     }

@@ -2,7 +2,6 @@
  * Enumerations for block commands, command categories, loop repeat counts and if conditions.
  */
 using UnityEngine;
-using TMPro;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 

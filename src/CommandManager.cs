@@ -1586,7 +1586,7 @@ public class CommandManager : MonoBehaviour
     /// run, the drop is logged and the panel is re-laid out. With no target the block goes to the
     /// current panel, at lastIndex when didComeFromContainer is set.
     /// </summary>
-    public void stickToContainer(GameObject draggingObject, bool didComeFromContainer, int lastIndex)
+    public void stickToContainer(GameObject draggingObject, bool didComeFromContainer = false, int lastIndex = -1)
     {
         ActionBlocksAnswer actionBlock = draggingObject.GetComponent<ActionBlocksAnswer> ();
 

@@ -7,6 +7,7 @@
  * scene is loaded. A failed fetch shows the network error popup and unlocks the panel.
  */
 using Dallatix.UI;
+using AlertPopup = Dallatix.UI.AlertPopup;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;

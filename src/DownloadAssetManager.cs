@@ -152,7 +152,7 @@ public class DownloadAssetManager : Dallatix.Networking.DownloadAssetManagerBase
                 // The level manager is refreshed only after a program type has been chosen; with
                 // DEFAULT_VALUE that step is skipped, but the rename still runs.
                 if (Singleton<AccountManager>.Instance.LCSelectedProgramType !=
-                    AccountEnum.RegisterProgram.DEFAULT_VALUE)
+                    LCEnum.ProgramType.Undefined)
                 {
                     Singleton<AccountManager>.Instance.GetLevelManager_LC()
                         .InitOrRefreshDetails(Singleton<AccountManager>.Instance.LCSelectedProgramType);

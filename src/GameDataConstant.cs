@@ -111,7 +111,9 @@ public class GameDataConstant
 		
 		Unknown = -1,
 
-		AccountManager = 0
+		AccountManager = 0,
+
+		Log
 	}
 
 	// For multiplayer

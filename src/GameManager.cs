@@ -19,7 +19,6 @@ using ZXing.Common;
 using Dallatix.Core;
 using Dallatix.UI.AlertPopup;
 using System;
-using Dallatix.UI.ContentWithImage;
 
 /// <summary>
 ///   <para>This is a manager which as a bridge between scene-persistence data and global objects</para>
@@ -101,7 +100,7 @@ public class GameManager : Singleton<GameManager>
     /// Convenience overload: it passes an empty content key, which selects the default message, and
     /// no close callback.
     /// </summary>
-    public static void PopupGeneralNetworkErrorPanel(bool canClose, bool canRetry, System.Action retryAction = null)
+    public static void PopupGeneralNetworkErrorPanel(bool canClose = true, bool canRetry = true, System.Action retryAction = null)
     {
         PopupGeneralNetworkErrorPanel(canClose, canRetry, string.Empty, null, retryAction);
     }
@@ -473,7 +472,7 @@ public class GameManager : Singleton<GameManager>
     /// days under 7; after that it shows the date itself.
     /// </summary>
     public static string GetTimeFormatedStringFromTimeStamp(long timeStamp, string langKeyTimeAgo,
-        string langKeyOnADate, bool isSinglarlUnitOnly)
+        string langKeyOnADate, bool isSinglarlUnitOnly = false)
     {
         DateTime dateTime = GameUtil.ConvertTimestampLongToDateTime(timeStamp);
         TimeSpan timeDiff = DateTime.Now - dateTime;

@@ -58,7 +58,7 @@ public class IARManager : MonoBehaviour
 
         foreach (JSONNode jSONNode in jSONArray)
         {
-            InAppReportJson.LevelTab levelTab = jSONNode.ToString().GetClassFromJSONString<InAppReportJson.LevelTab>();
+            InAppReportJson.LevelTab levelTab = GameUtil.GetClassFromJSONString<InAppReportJson.LevelTab>(jSONNode.ToString());
             debugInAppReportJson.AddLevelTab(levelTab);
         }
 

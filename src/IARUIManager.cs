@@ -411,7 +411,7 @@ public class IARUIManager : MonoBehaviour
                     StopCoroutine(fadeInPageCoroutineHandle);
                 }
                 float target = !isShowAnim ? 1f : fadeInStep;
-                fadeInPageCoroutineHandle = StartCoroutine(GameManager.FadeInOutCoroutine(0, 1, target, pageObjsDrawer[i], fadeInExceptionObjs: fadeInExceptionObjs));
+                fadeInPageCoroutineHandle = StartCoroutine(GameManager.FadeInOutCoroutine(0, 1, target, pageObjsDrawer[i], exceptionalObjs: fadeInExceptionObjs));
             }
 
             UpdatePageControllerUI(pageNum);

@@ -282,7 +282,7 @@ public class ImageTargetManager : MonoBehaviour
         Scan(!IsScanning);
     }
 
-    public void Scan(bool isScan)
+    public void Scan(bool isScan = true)
     {
         IsScanning = isScan;
         if (IsScanning)

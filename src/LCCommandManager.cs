@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;
 using UnityEngine.SceneManagement;
-using Jalnovex.VirtualDemonstrator;
 
 public class LCCommandManager : CommandManagerBase
 {

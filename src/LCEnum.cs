@@ -9,6 +9,10 @@ public class LCEnum {
         Undefined, FullVersion, Explorer, HourOfCode
     }
 
+	public enum ChapterType {
+		Level1 = 1, Level2 = 2
+	}
+
 	public enum UserRole {
 		Undefined, Teacher, Student
 	}

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using BestHTTP.SocketIO;
 using BestHTTP.SocketIO.Events;
 using UnityEngine;
-using BellaRen.Modules;
 using System;
 using System.IO;
 using UnityEngine.SceneManagement;

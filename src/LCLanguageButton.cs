@@ -2,7 +2,6 @@
  * Shows the selected state by turning the indicator object on or off.
  */
 using Dallatix;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -9,7 +9,7 @@
  * editions can be held while details of only one are loaded.
  */
 using System.Collections.Generic;
-using LCEnum;
+using static LCEnum;
 using SimpleJSON;
 using UnityEngine;
 using Dallatix.Core;
@@ -132,7 +132,7 @@ public class LCLevelManager
                 // When details of another edition were loaded before, the status of the edition
                 // now being loaded is emptied, in memory and in the AccountManager strings, before
                 // it becomes current.
-                if (loadedProgramType != ProgramType.None && programType != loadedProgramType)
+                if (loadedProgramType != ProgramType.Undefined && programType != loadedProgramType)
                 {
                     // Clear data if necessary.
                     ClearAllStatus(true, programType);

@@ -8,7 +8,6 @@
 using System.Collections.Generic;
 using System;
 using Dallatix;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Dallatix.Core;

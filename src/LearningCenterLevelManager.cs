@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using GameDataConstant = GameManager.GameDataConstant;
 
 /// <summary>
 /// Scene component for the selection screen. Start begins the loading chain, and OnDestroy removes

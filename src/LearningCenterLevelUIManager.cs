@@ -304,7 +304,7 @@ public class LearningCenterLevelUIManager : MonoBehaviour
             timeString = Mathf.FloorToInt(remainingDay).ToString();
 
             timeTypeString = Singleton<LanguageManager>.Instance.GetWord("DAY");
-            if (Singleton<LanguageManager>.Instance.Lang == LanguageManager.Language.English)
+            if (Singleton<LanguageManager>.Instance.Lang == LanguageManager.LangType.English)
             {
                 if (Mathf.FloorToInt(remainingDay) > 1)
                     timeTypeString += "s";
@@ -319,7 +319,7 @@ public class LearningCenterLevelUIManager : MonoBehaviour
 
             timeTypeString = Singleton<LanguageManager>.Instance.GetWord("HOUR");
 
-            if (Singleton<LanguageManager>.Instance.Lang == LanguageManager.Language.English)
+            if (Singleton<LanguageManager>.Instance.Lang == LanguageManager.LangType.English)
             {
                 if (Mathf.FloorToInt(remainingDay * 24) > 1)
                     timeTypeString += "s";

@@ -8,7 +8,6 @@
  * GameDataCtx.stagePageScrollValue, which GoToGame writes through SaveScrollValue and
  * InitStageContainer reads back.
  */
-using PortableSpace;
 using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;

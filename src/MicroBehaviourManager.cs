@@ -355,7 +355,7 @@ public class MicroBehaviourManager : PLLogAnalyticsBase<MicroBehaviourManager>
     /// additionalInfo[0]. There it decides whether AccountManager's chosen ids are copied into the
     /// content node.
     /// </summary>
-    public void AddTutorialLog(MicroBehaviourEnum.Tutorial tutorialType, bool isNeedInGameDetailsLog)
+    public void AddTutorialLog(MicroBehaviourEnum.Tutorial tutorialType, bool isNeedInGameDetailsLog = true)
     {
         AddLog(MicroBehaviourManager.LogType.Tutorial, true, false, isNeedInGameDetailsLog, tutorialType);
     }
@@ -1423,7 +1423,7 @@ public class MicroBehaviourManager : PLLogAnalyticsBase<MicroBehaviourManager>
     private void AddLog(LogType logType, bool isLogToAnalytics, bool isNeedInGameDetailsLog, params object[] additionalInfo)
     {
         // Checked first, so when analytics is disabled no node is built and no arguments are cast.
-        if (GameConfig.AnalyticsType == GameConfigAnalyticsType.DISABLE)
+        if (GameConfig.AnalyticsType == GameConfigEnum.AnalyticsType.None)
         {
             return;
         }

@@ -30,6 +30,11 @@ public class PLLog : Singleton<PLLog>
         "TouchEventTypeDragEnd",
         "TouchEventTypeUnknown" };
 
+    public enum GameEventType
+    {
+        Button
+    }
+
     public enum TouchEventType
     {
         TouchEventTypeTouchUp = 0, // Touch up

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using Dallatix;
 using Dallatix.Core;
-using DG.Tweening;
 using SimpleJSON;
 using UnityEngine;
 

@@ -11,7 +11,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using BranoNorAugmentedReality;
 using System;
 using UnityEngine.SceneManagement;
 
@@ -160,7 +159,7 @@ public class PlayerController : MonoBehaviour {
     /// </summary>
     public void SetGenderAnimators() {
 
-        if (Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Boy || Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Undefined) {
+        if (Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Male || Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Undefined) {
            
             genderSpaceman [0].SetActive (true);
             genderSpaceman [1].SetActive (false);
@@ -401,7 +400,7 @@ public class PlayerController : MonoBehaviour {
         Coroutine moveForwardRoutine = null;
 
         // Only ground tiles are entered; tileZ stays as it is because a walk keeps to one level.
-        if (tileAttribute == StageMapManager.TilePositionAttribute.Ground)
+        if (tileAttribute == StageMapManager.TilePositionAttribute.Walkable)
         {
             // Tile fields change before the tween starts, so checks made during the walk already
             // see the target tile.
@@ -476,7 +475,7 @@ public class PlayerController : MonoBehaviour {
         Coroutine jumpMotionRoutine = null;
         GetTemporaryCoorData();
         StageMapManager.TilePositionAttribute tileAttribute = StageMapManager.instance.CheckTile(tempCoordinateX, tempCoordinateY, tempCoordinateZ, CommandManager.Action.Jumping);
-        if (tileAttribute == StageMapManager.TilePositionAttribute.Ground)
+        if (tileAttribute == StageMapManager.TilePositionAttribute.Walkable)
         {
             // On ground, the map's isItJumpUp decides whether the target is one level up or one
             // level down.
@@ -830,7 +829,7 @@ public class PlayerController : MonoBehaviour {
         spaceSuitAnimator.speed = CommandManager.instance.GetAnimationSpeed();
         // The gender is read again here, so the animator always matches the account's current look
         // even if SetGenderAnimators has not run.
-        if (Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Boy || Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Undefined)
+        if (Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Male || Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Undefined)
         {
             animator = genderAnimator[0];
             animator.speed = CommandManager.instance.GetAnimationSpeed();

@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using BranoNorAugmentedReality;
 
 public class PlayerInfo : MonoBehaviour {
 	public int playerId;
@@ -22,7 +21,7 @@ public class PlayerInfo : MonoBehaviour {
 		playerName.text = name;
 		this.isHost = isHost;
 		// Boy and Undefined use the boy avatar; the avatar not chosen is left as it was.
-		if (Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Boy || Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Undefined) {
+		if (Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Male || Singleton<AccountManager>.instance.UserGender == AccountManager.Gender.Undefined) {
 			playerAvatarBoy.SetActive (showAvatar);
 		} else {
 			playerAvatarGirl.SetActive (showAvatar);

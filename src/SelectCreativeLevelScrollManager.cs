@@ -139,7 +139,7 @@ public class SelectCreativeLevelScrollManager : MonoBehaviour
         System.Action<AccountManager.ErrorType> errorCallBack = (errorType) =>
         {
             GameUtil.Instance.HideLoadingCanvas();
-            GameManager.PopupGeneralNetworkErrorPanel(false, true, "SERVER_CONNECTION_FAILED", onPopUpRetryBtnClick: () => onPopUpRetryBtnClick.Invoke());
+            GameManager.PopupGeneralNetworkErrorPanel(false, true, "SERVER_CONNECTION_FAILED", retryAction: () => onPopUpRetryBtnClick.Invoke());
         };
 
         isDownloading = true;
@@ -176,7 +176,7 @@ public class SelectCreativeLevelScrollManager : MonoBehaviour
         System.Action<AccountManager.ErrorType> errorCallBack = (errortype) =>
         {
             GameUtil.Instance.HideLoadingCanvas();
-            GameManager.PopupGeneralNetworkErrorPanel(false, true, "SERVER_CONNECTION_FAILED", onPopUpRetryBtnClick: () => onPopUpRetryBtnClick.Invoke());
+            GameManager.PopupGeneralNetworkErrorPanel(false, true, "SERVER_CONNECTION_FAILED", retryAction: () => onPopUpRetryBtnClick.Invoke());
         };
 
         isDownloading = true;

@@ -507,13 +507,13 @@ public class SingleModeGameSceneManager : CodingGameSceneManagerBase
             new AlertPopupButtonDetails("QUIT", StandardUIEnum.StandardButtonStyle.GeneralYellow_LC, true, true, OnConfirmLeaveGameBtnClick)
         };
 
-        var alertDetails = new AlertPopupDetails(titleLocalizationKey: "SURE_TO_QUIT",
-                                                 titleRichWords: null,
-                                                 localizationKey: "IL_PLAY_PROGRESS_WILL_NOT_SAVE", 
-                                                 richWords: null, 
-                                                 buttonDetails: buttonDetails, 
-                                                 onShowFinishAction: null, 
-                                                 onHideFinishAction: null);
+        var alertDetails = new AlertPopupDetails(titleStrKey: "SURE_TO_QUIT",
+                                                 titleStrParams: null,
+                                                 contentStrKey: "IL_PLAY_PROGRESS_WILL_NOT_SAVE", 
+                                                 contentStrParams: null, 
+                                                 buttonDetailsList: buttonDetails, 
+                                                 panelAdditionalInfo: null, 
+                                                 otherAdditionalInfo: null);
 
         AlertPopupViewControllerBase generalPopup = Dallatix.Core.GameUtil.CreateAlertPopupInstance(alertDetails, "Prefabs/LCGeneralPopupCanvas_Type2");
         generalPopup.Show();

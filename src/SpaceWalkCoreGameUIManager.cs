@@ -5,13 +5,8 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
-using VuforiaExtend;
 using UnityEngine.UI;
-using DG.Tweening;
-using Net.Systema;
-using Net.Component;
 using UnityEngine.Events;
-using UnityEngine.Extend;
 
 public class SpaceWalkCoreGameUIManager : MonoBehaviour {
     public static SpaceWalkCoreGameUIManager instance;

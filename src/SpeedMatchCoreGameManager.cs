@@ -11,7 +11,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PlayerCtrlEnum;
+using static PlayerCtrlEnum;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -1156,7 +1156,7 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
 
         ShowErrorMessage(errorType);
 
-        if (errorType == ARBoardVariable.SpeedMatchError.NONE)
+        if (errorType == ARBoardVariable.SpeedMatchError.None)
         {
             ImageTargetManager.instance.Scan(false);
             ARBoardGameManager.instance.SetCurrentGameState(ARBoardGameManager.ARBoardGameState.Playing);
@@ -1703,7 +1703,7 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
     {
         print("ERROR TYPE ::: " + errorType);
 
-        if(errorType == ARBoardVariable.SpeedMatchError.NONE)
+        if(errorType == ARBoardVariable.SpeedMatchError.None)
         {
             return;
         }

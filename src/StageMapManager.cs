@@ -517,7 +517,7 @@ public class StageMapManager : MonoBehaviour
         {
             // A walk needs the tile at the same height. For example, at posZ 1, a tile at z 1 is
             // Walkable, at z 2 is Wall and at z 0 is Fall.
-            case CommandManager.Action.WALK:
+            case CommandManager.Action.Walking:
                 foreach (MapTileInfo mapTileInfo in mapTilesData)
                 {
                     if (mapTileInfo.position.x == posX && mapTileInfo.position.y == posY)

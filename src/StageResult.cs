@@ -10,8 +10,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Dallatix.Core;
-using Dallatix.Core.SocketIOWrapper.Framework;
-using LearningCenter;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

@@ -13,6 +13,8 @@ public class StandardUIEnum
         GeneralBlack_SOD,
         GeneralRed_SOD,
         GeneralGreen_SOD,
-        GeneralBrown_SOD
+        GeneralBrown_SOD,
+        GeneralBlueWhite_LC,
+        GeneralGrey_LC_S
     }
 }

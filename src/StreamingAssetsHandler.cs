@@ -12,7 +12,6 @@ using System.Collections.Generic;
 
 
 using Dallatix.Core;
-using Dallatix.Account;
 
 public class StreamingAssetsHandler : StreamingAssetsHandlerBase {
     public StreamingAssetsHandler() : base() { }

@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using SimpleJSON;
-using LC.NetworkManagement;
 
 public class TeacherInvitation : MonoBehaviour 
 {

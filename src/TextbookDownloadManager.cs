@@ -16,9 +16,8 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.Networking;
 using SimpleJSON;
-using DownloadEnum;
+using static DownloadEnum;
 using Dallatix.Core;
-using Config;
 
 public class TextbookDownloadManager : MonoBehaviour {
     /// <summary>

@@ -9,7 +9,6 @@
  * reopening after a game restores the same place.
  */
 using Dallatix.Core;
-using GameDataStructure;
 using SimpleJSON;
 using System;
 using System.Collections;
@@ -416,7 +415,7 @@ public class TextbookEditModeController : MonoBehaviour
         // callback runs.
         Action<DownloadEnum.DownloadResultType> onDownloadBookDetailSuccess = new Action<DownloadEnum.DownloadResultType>((result) =>
        {
-           Texture2D texture = GameUtil.Instance.GetTexture2DByPath(texturePath, isReadSync: false);
+           Texture2D texture = GameUtil.Instance.GetTexture2DByPath(texturePath);
            bookPage.GetComponent<ScrollPageInfo>().SetImage(texture);
        });
         TextbookDownloadManager.Instance.TryDownLoadAndGetPathBookDetail(bookUuid, orderNum,
@@ -801,7 +800,7 @@ public class TextbookEditModeController : MonoBehaviour
         string texturePath = string.Empty;
         Action<DownloadEnum.DownloadResultType> onDownloadBookDetailSuccess = new Action<DownloadEnum.DownloadResultType>((result) =>
         {
-            Texture2D texture = GameUtil.Instance.GetTexture2DByPath(texturePath, isReadSync: false);
+            Texture2D texture = GameUtil.Instance.GetTexture2DByPath(texturePath);
             thumbnail.GetComponent<TextbookThumbnail>().SetImage(texture);
             if (onFinished != null) onFinished();
         });
@@ -1180,8 +1179,8 @@ public class TextbookEditModeController : MonoBehaviour
         {
             TextbookCanvasController.Instance.loadingScreen.gameObject.SetActive(false);
             // Retry reruns this handler for the same remembered question.
-            GameManager.PopupGeneralNetworkErrorPanel(isCallApi: false, isShowDetails: true, descriptionStringCode: "SERVER_CONNECTION_FAILED",
-                closePopupCallback: null, retryCallback: new Action(() =>
+            GameManager.PopupGeneralNetworkErrorPanel(canClose: false, canRetry: true, contentStrKey: "SERVER_CONNECTION_FAILED",
+                closeAction: null, retryAction: new Action(() =>
                 {
                     OnStageDescPanelStartBtnClick();
                 }));

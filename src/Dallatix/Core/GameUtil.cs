@@ -922,7 +922,7 @@ namespace Dallatix.Core
         #endregion
 
         #region Animation Method
-        public void StartSingleAnim(Animator animator, string stateName, Action onAnimationFinished)
+        public void StartSingleAnim(Animator animator, string stateName, Action onAnimationFinished = null)
         {
             StartCoroutine(StartAnimCoroutine(animator, stateName, onAnimationFinished));
         }

@@ -38,9 +38,9 @@ namespace Dallatix.GameConfiguration
 
         public void SetRuntimeGameConfig(GameConfigSet gameConfigSet)
         {
-            Dallatix.GameConfiguration.GameConfig.SetRuntimeCPGameConfig(gameConfigSet);
+            GameConfig.SetRuntimeCPGameConfig(gameConfigSet);
 
-            Dallatix.GameConfiguration.GameConfig.SetRuntimeGameConfig(gameConfigSet);
+            GameConfig.SetRuntimeGameConfig(gameConfigSet);
         }
 
     }//EOF Class

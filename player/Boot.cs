@@ -1,0 +1,35 @@
+// What Unity and the missing boot code do before the first scene: the scene table is installed,
+// a configuration set is applied (the production set unless one is named) with its server
+// addresses pointed at this machine, the API converter for its game mode is attached, and the
+// first scene is loaded.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+    public static class Boot
+    {
+        public static void Start(string serverUrl, string configSetName = null)
+        {
+            SceneTable.Install();
+
+            GameConfigSetManager manager = new GameConfigSetManager();
+            GameConfigSet set = configSetName == null
+                ? manager.GetProductionConfigSet()
+                : manager.GetAllConfigSets().FirstOrDefault(s => s.gameConfigSetName == configSetName)
+                  ?? throw new ArgumentException("No configuration set named '" + configSetName + "'");
+            set.baseURL = serverUrl;
+            set.plLogURL = serverUrl;
+            set.codingGalaxyWebBaseURL = serverUrl + "/web";
+            set.socketURL = serverUrl + "/socket.io/";
+            manager.SetRuntimeGameConfig(set);
+            Singleton<APICallHandler>.instance.Init(GameConfig.GameMode);
+
+            string firstScene = GameManager.GetFirstSceneName();
+            Debug.Log("[start] configuration set '" + set.gameConfigSetName + "', first scene " + firstScene);
+            SceneManager.LoadNow(firstScene);
+        }
+    }
+}

@@ -1,0 +1,180 @@
+// The typed commands that stand in for the touch screen. Each one delivers to a named object what
+// Unity would deliver, then the engine runs frames until the work it started is done.
+//   click <Component>.<Method> [arg]   the handler the Inspector would wire to a button
+//   click <object>                      a click on the object's Button or Toggle
+//   down|drag|up <object> [x y]         pointer events on the object's handlers
+//   enter|exit <object> <other>         trigger enter/exit with the other object's collider
+//   type <object> <text>                text typed into the object's InputField
+//   marker <object> found|lost          a Vuforia marker seen or lost
+//   vbutton <object> press|release      a Vuforia virtual button
+//   web <url>                           a tap on a link in the open web view
+//   wait <frames> | sec <seconds>       let time pass
+//   show                                the active scene's name and the visible texts
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Commands
+    {
+        public static string Run(string line)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return null;
+            string verb = parts[0].ToLowerInvariant();
+            string target = parts.Length > 1 ? parts[1] : "";
+            string rest = parts.Length > 2 ? parts[2] : "";
+            switch (verb)
+            {
+                case "show":
+                    return Show();
+                case "wait":
+                    Engine.RunFrames(parts.Length > 1 ? int.Parse(target) : 1);
+                    Settle();
+                    return null;
+                case "sec":
+                    Engine.RunSeconds(float.Parse(target, CultureInfo.InvariantCulture));
+                    Settle();
+                    return null;
+                case "click":
+                    Click(target, rest);
+                    break;
+                case "down":
+                case "drag":
+                case "up":
+                    Pointer(verb, Find(target), rest);
+                    break;
+                case "enter":
+                case "exit":
+                    Trigger(verb, Find(target), Find(rest));
+                    break;
+                case "type":
+                    Component(Find(target), typeof(InputField), "type").GetType().GetMethod("TypeText").Invoke(Find(target).GetComponent<InputField>(), new object[] { rest });
+                    break;
+                case "marker":
+                    Find(target).GetComponent<Vuforia.TrackableBehaviour>().SetStatus(rest == "lost" ? Vuforia.TrackableBehaviour.Status.NO_POSE : Vuforia.TrackableBehaviour.Status.TRACKED);
+                    break;
+                case "vbutton":
+                    Find(target).GetComponent<Vuforia.VirtualButtonBehaviour>().SetPressed(rest != "release");
+                    break;
+                case "web":
+                    UniWebView view = UnityEngine.Object.FindObjectOfType<UniWebView>() ?? throw new ArgumentException("No web view is open");
+                    if (!view.Navigate(target)) view.Load(target);
+                    break;
+                default:
+                    throw new ArgumentException("Unknown command: " + verb);
+            }
+            Settle();
+            return null;
+        }
+
+        /// <summary>Runs frames until no request is pending and the frame's work is done.</summary>
+        public static void Settle()
+        {
+            Engine.RunUntilIdle();
+            Engine.RunFrames(2);
+            Engine.RunUntilIdle();
+            Input.EndFrame();
+        }
+
+        static void Click(string target, string arg)
+        {
+            int dot = target.LastIndexOf('.');
+            if (dot > 0 && !target.Contains("/"))
+            {
+                string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+                MonoBehaviour mb = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == typeName)
+                    ?? throw new ArgumentException("No active " + typeName + " in scene " + SceneManager.GetActiveScene().name);
+                MethodInfo method = mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(m => m.Name == methodName && m.GetParameters().Length <= (arg.Length > 0 ? 1 : 0))
+                    .OrderByDescending(m => m.GetParameters().Length).FirstOrDefault()
+                    ?? throw new ArgumentException(typeName + " has no handler " + methodName);
+                object[] args = method.GetParameters().Select(p => Convert(arg, p.ParameterType)).ToArray();
+                object result = method.Invoke(mb, args);
+                if (result is System.Collections.IEnumerator routine) mb.StartCoroutine(routine);
+                return;
+            }
+            GameObject go = Find(target);
+            PointerEventData e = new PointerEventData(EventSystem.current) { pointerPress = go };
+            if (!ExecuteEvents.Execute(go, e, ExecuteEvents.pointerClickHandler))
+                throw new ArgumentException(target + " has nothing to click");
+        }
+
+        static object Convert(string text, Type type)
+        {
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text);
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        static void Pointer(string verb, GameObject go, string at)
+        {
+            string[] xy = at.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            Vector2 pos = xy.Length == 2 ? new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) : (Vector2)go.transform.position;
+            PointerEventData e = new PointerEventData(EventSystem.current) { position = pos, pointerPress = go, pointerDrag = go };
+            Input.mousePosition = pos;
+            switch (verb)
+            {
+                case "down":
+                    Input.SetKey(KeyCode.Mouse0, true);
+                    ExecuteEvents.Execute(go, e, ExecuteEvents.pointerDownHandler);
+                    break;
+                case "drag":
+                    e.dragging = true;
+                    ExecuteEvents.Execute(go, e, ExecuteEvents.beginDragHandler);
+                    ExecuteEvents.Execute(go, e, ExecuteEvents.dragHandler);
+                    break;
+                default:
+                    Input.SetKey(KeyCode.Mouse0, false);
+                    ExecuteEvents.Execute(go, e, ExecuteEvents.endDragHandler);
+                    ExecuteEvents.Execute(go, e, ExecuteEvents.pointerUpHandler);
+                    break;
+            }
+        }
+
+        static void Trigger(string verb, GameObject go, GameObject other)
+        {
+            Collider c = other.GetComponent<Collider>() ?? other.AddComponent<BoxCollider>();
+            go.SendMessage(verb == "enter" ? "OnTriggerEnter" : "OnTriggerExit", c);
+        }
+
+        static Component Component(GameObject go, Type type, string verb) =>
+            go.GetComponent(type) ?? throw new ArgumentException(go.name + " has no " + type.Name + " to " + verb);
+
+        /// <summary>An active object by name or by path (Root/Child/...).</summary>
+        public static GameObject Find(string name)
+        {
+            GameObject go = GameObject.Find(name)
+                ?? Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && Path(g.transform).EndsWith("/" + name));
+            return go ?? throw new ArgumentException("No active object named " + name + " in scene " + SceneManager.GetActiveScene().name);
+        }
+
+        static string Path(Transform t) => t.parent == null ? "/" + t.name : Path(t.parent) + "/" + t.name;
+
+        /// <summary>The active scene's name, then each visible text and input, in hierarchy order.</summary>
+        public static string Show()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("== scene: " + SceneManager.GetActiveScene().name);
+            foreach (GameObject root in Engine.Roots())
+                foreach (Component c in root.GetComponentsInChildren<Component>(false))
+                {
+                    if (c is Text t && t.isActiveAndEnabled && t.text.Trim().Length > 0 && t.GetComponentInParent<InputField>() == null)
+                        sb.AppendLine(Path(t.transform).TrimStart('/') + ": " + t.text);
+                    else if (c is InputField f && f.isActiveAndEnabled)
+                        sb.AppendLine(Path(f.transform).TrimStart('/') + " [input]: " + f.text);
+                }
+            foreach (string url in Application.OpenedURLs) sb.AppendLine("[opened] " + url);
+            Application.OpenedURLs.Clear();
+            return sb.ToString().TrimEnd();
+        }
+    }
+}

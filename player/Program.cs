@@ -1,0 +1,57 @@
+// The start: `dotnet run --project player [-- --script FILE] [--set "NAME"]`. It starts the server
+// stand-in (unless GAME_SERVER_URL names a running one), boots the game, then reads typed commands
+// from standard input or the script file.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string script = null, setName = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--script" && i + 1 < args.Length) script = args[++i];
+                else if (args[i] == "--set" && i + 1 < args.Length) setName = args[++i];
+            }
+
+            string serverUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            GameServerProcess server = null;
+            if (string.IsNullOrEmpty(serverUrl))
+            {
+                string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+                server = new GameServerProcess(string.IsNullOrEmpty(port) ? 8765 : int.Parse(port));
+                serverUrl = server.Url;
+            }
+
+            try
+            {
+                Boot.Start(serverUrl, setName);
+                Commands.Settle();
+                TextReader input = script != null ? new StreamReader(script) : Console.In;
+                string line;
+                while (!Application.QuitRequested && (line = input.ReadLine()) != null)
+                {
+                    if (script != null && line.Trim().Length > 0 && !line.TrimStart().StartsWith("#")) Console.WriteLine("> " + line);
+                    try
+                    {
+                        string output = Commands.Run(line);
+                        if (output != null) Console.WriteLine(output);
+                    }
+                    catch (Exception e) when (e is ArgumentException || e is FormatException || e is System.Reflection.TargetInvocationException)
+                    {
+                        Console.WriteLine("! " + (e.InnerException ?? e).Message);
+                    }
+                }
+                return 0;
+            }
+            finally
+            {
+                server?.Dispose();
+            }
+        }
+    }
+}

@@ -1,0 +1,190 @@
+// Stand-in for the game's server (a game server is not rebuilt here): the HTTP API under /api/
+// and the Socket.IO events, from a small data set of its own (data.json) and what the game sends
+// while it runs. It listens on 127.0.0.1 only, on the port of GAME_SERVER_PORT. No account holds a
+// paid program, a trial or paid access.
+'use strict';
+const http = require('http');
+const fs = require('fs');
+const path = require('path');
+const crypto = require('crypto');
+const { Server } = require('socket.io');
+
+const port = parseInt(process.env.GAME_SERVER_PORT || '8765', 10);
+const data = JSON.parse(fs.readFileSync(path.join(__dirname, 'data.json'), 'utf8'));
+
+const sessions = new Map();   // token -> account (a guest is an account too)
+const results = [];           // every trial list sent: {userId, questionId, status, difficulty, trialsList}
+const logs = { pixel: [], analytics: [] };
+let nextGuestId = 9000;
+
+function envelope(result, extra) {
+  return Object.assign({ success: true, errors: [], messages: [], result: result === undefined ? [] : result, result_info: {} }, extra || {});
+}
+
+function failure(code, message) {
+  return { success: false, errors: { code: code, message: message }, messages: [message], result: [], result_info: {} };
+}
+
+function newToken() {
+  return crypto.randomBytes(16).toString('hex');
+}
+
+function accountFor(token) {
+  return token ? sessions.get(token) : undefined;
+}
+
+// Progress in the shape the game reads: levels[] of stages[] of questions[], from the results sent.
+function progressFor(account) {
+  const byQuestion = new Map();
+  for (const r of results) {
+    if (r.userId !== account.userId) continue;
+    const stars = (r.trialsList || []).reduce((m, t) => Math.max(m, parseInt(t.starCollected, 10) || 0), 0);
+    const prev = byQuestion.get(r.questionId) || { completed: false, stars: 0 };
+    byQuestion.set(r.questionId, { completed: prev.completed || r.status === 'complete', stars: Math.max(prev.stars, stars) });
+  }
+  const questions = [];
+  for (const [id, q] of byQuestion) {
+    questions.push({ id: id, nextActiveLevel: q.completed ? 1 : 0, completed: q.completed ? 1 : 0, userStarsCollected: q.stars });
+  }
+  if (questions.length === 0) return [];
+  const collected = questions.reduce((s, q) => s + q.userStarsCollected, 0);
+  return [{ stages: [{ id: 0, unlocked: 1, collectedStars: collected, questions: questions }] }];
+}
+
+function userResult(account, token) {
+  return {
+    userToken: token,
+    displayName: account.displayName,
+    gender: account.gender,
+    role: account.role,
+    userId: account.userId,
+    ams_user_id: account.amsUserId,
+    uuid: account.uuid,
+    preferredLevel: 0,
+    preferredStage: 0,
+    programList: [],
+    levels: progressFor(account)
+  };
+}
+
+function recordResults(account, list) {
+  for (const r of list || []) {
+    results.push({ userId: account.userId, questionId: parseInt(r.questionId, 10), status: r.status, difficulty: r.difficulty, trialsList: r.trialsList || [] });
+  }
+}
+
+function login(account) {
+  const token = newToken();
+  sessions.set(token, account);
+  return envelope(userResult(account, token));
+}
+
+const routes = {
+  'GET /health': () => ({ ok: true }),
+  'POST /api/version': (body) => envelope({
+    uniqueID: body.uniqueID || crypto.randomUUID(),
+    neeedToUpdate: false,
+    isForce: 0,
+    appUrl: '',
+    configuration: { learningCentre: { showInAppReportButton: true } },
+    externalLogin: { edmodo: data.edmodo },
+    content: { level: [], question: [] }
+  }),
+  'POST /api/user/login': (body) => {
+    const account = data.accounts.find(a => a.username === body.username);
+    if (!account || account.password !== body.password) return failure(400, 'INCORRECT_LOGIN');
+    return login(account);
+  },
+  'POST /api/user/login/guest': () => {
+    const id = nextGuestId++;
+    return login({ userId: id, amsUserId: id, uuid: 'guest-' + id, displayName: 'Guest', gender: 'male', role: 'student', guest: true });
+  },
+  'POST /api/user/login/google': (body) => {
+    const account = data.accounts.find(a => a.googleAuthCode && a.googleAuthCode === body.auth_code);
+    return account ? login(account) : failure(400, 'INCORRECT_LOGIN');
+  },
+  'POST /api/user/login/edmodo': (body) => {
+    const account = data.accounts.find(a => a.edmodoToken && a.edmodoToken === body.token);
+    return account ? login(account) : failure(400, 'INCORRECT_LOGIN');
+  },
+  'POST /api/user/profile': (body) => {
+    const account = accountFor(body.token);
+    return account ? envelope(userResult(account, body.token)) : failure(401, 'Token expired');
+  },
+  'PUT /api/user/profile': (body) => {
+    const account = accountFor(body.token);
+    if (!account) return failure(401, 'Token expired');
+    if (body.displayName) account.displayName = body.displayName;
+    if (body.gender) account.gender = body.gender;
+    return envelope(userResult(account, body.token));
+  },
+  'POST /api/user/logout': (body) => {
+    const account = accountFor(body.token);
+    if (account) recordResults(account, body.resultList);
+    sessions.delete(body.token);
+    return envelope([]);
+  },
+  'POST /api/global/userProgress': (body) => {
+    const account = accountFor(body.token);
+    if (!account) return failure(401, 'Token expired');
+    recordResults(account, body.resultList);
+    return envelope(userResult(account, body.token));
+  },
+  'POST /api/result/offlineData': (body) => {
+    const account = accountFor(body.token);
+    if (!account) return failure(401, 'Token expired');
+    recordResults(account, body.resultList);
+    return envelope([]);
+  },
+  'POST /api/result/entireRoundAnswer': (body) => {
+    const account = accountFor(body.token);
+    if (!account) return failure(401, 'Token expired');
+    recordResults(account, [body]);
+    return envelope({ resultId: results.length });
+  },
+  'POST /api/result/updateDifficulty': (body) => {
+    const r = results[parseInt(body.resultId, 10) - 1];
+    if (r) r.difficulty = body.difficulty;
+    return envelope([]);
+  },
+  'POST /api/analytics': (body) => { logs.analytics.push(...(body.contentList || [])); return envelope([]); },
+  'POST /api/v1/pixel': (body) => { logs.pixel.push(...(body.contentList || [])); return envelope([]); }
+};
+
+function parseBody(req, text) {
+  const type = req.headers['content-type'] || '';
+  if (type.includes('application/json')) {
+    try { return JSON.parse(text || '{}'); } catch (e) { return {}; }
+  }
+  return Object.fromEntries(new URLSearchParams(text));
+}
+
+const server = http.createServer((req, res) => {
+  const chunks = [];
+  req.on('data', c => chunks.push(c));
+  req.on('end', () => {
+    const url = new URL(req.url, 'http://127.0.0.1');
+    const body = Object.assign(Object.fromEntries(url.searchParams), parseBody(req, Buffer.concat(chunks).toString('utf8')));
+    const route = routes[req.method + ' ' + url.pathname];
+    console.log(req.method + ' ' + url.pathname);
+    if (!route) {
+      res.writeHead(404, { 'Content-Type': 'application/json' });
+      res.end(JSON.stringify(failure(404, 'Not found')));
+      return;
+    }
+    res.writeHead(200, { 'Content-Type': 'application/json' });
+    res.end(JSON.stringify(route(body)));
+  });
+});
+
+const io = new Server(server, { allowEIO3: true, cors: { origin: '*' } });
+io.on('connection', (socket) => {
+  socket.on('login', (...args) => {
+    const token = Array.isArray(args[0]) ? args[0][0] : args[0];
+    const account = accountFor(token);
+    if (account) socket.emit('login_callback', account.userId);
+  });
+  socket.on('logout', () => {});
+});
+
+server.listen(port, '127.0.0.1', () => console.log('game server stand-in on http://127.0.0.1:' + port));

@@ -1,0 +1,37 @@
+// Stand-in for the Google Analytics v4 plug-in: an analytics service is not rebuilt. It records
+// each hit it is sent in Hits, and sends nothing.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GoogleAnalyticsV4 : MonoBehaviour
+{
+    public enum DebugMode { ERROR = 0, WARNING = 1, INFO = 2, VERBOSE = 3 }
+
+    public string androidTrackingCode;
+    public string IOSTrackingCode;
+    public string otherTrackingCode;
+    public string productName;
+    public string bundleIdentifier;
+    public string bundleVersion;
+    public int dispatchPeriod;
+    public int sampleFrequency;
+    public DebugMode logLevel;
+    public bool anonymizeIP;
+    public bool UncaughtExceptionReporting;
+    public bool sendLaunchEvent;
+    public bool dryRun;
+    public int sessionTimeout;
+
+    public readonly List<string> Hits = new List<string>();
+
+    public void StartSession() => Hits.Add("session start");
+
+    public void StopSession() => Hits.Add("session stop");
+
+    public void LogScreen(string title) => Hits.Add("screen " + title);
+
+    public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value) =>
+        Hits.Add("event " + eventCategory + "/" + eventAction + "/" + eventLabel + "/" + value);
+
+    public void DispatchHits() { }
+}
