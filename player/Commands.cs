@@ -159,7 +159,7 @@ namespace Player
 
         static string Path(Transform t) => t.parent == null ? "/" + t.name : Path(t.parent) + "/" + t.name;
 
-        /// <summary>The active scene's name, then each visible text and input, in hierarchy order.</summary>
+        /// <summary>The active scene's name, then each visible text and input, and each object the scripts have shown, in hierarchy order.</summary>
         public static string Show()
         {
             StringBuilder sb = new StringBuilder();
@@ -167,14 +167,16 @@ namespace Player
             foreach (GameObject root in Engine.Roots())
                 foreach (Component c in root.GetComponentsInChildren<Component>(false))
                 {
-                    if (c is Text t && t.isActiveAndEnabled && t.text.Trim().Length > 0 && t.GetComponentInParent<InputField>() == null)
+                    if (c is Text t && t.isActiveAndEnabled && t.text.Trim().Length > 0 && t.GetComponentsInParent<InputField>().Length == 0)
                         sb.AppendLine(Path(t.transform).TrimStart('/') + ": " + t.text);
                     else if (c is InputField f && f.isActiveAndEnabled)
                         sb.AppendLine(Path(f.transform).TrimStart('/') + " [input]: " + f.text);
+                    else if (c is Transform tr && tr.gameObject.ShownByCode && tr.GetComponents<Text>().Length == 0 && tr.GetComponents<InputField>().Length == 0)
+                        sb.AppendLine(Path(tr).TrimStart('/') + " [shown]");
                 }
             foreach (string url in Application.OpenedURLs) sb.AppendLine("[opened] " + url);
             Application.OpenedURLs.Clear();
-            return sb.ToString().TrimEnd();
+            return sb.Append("==").ToString();
         }
     }
 }

@@ -40,6 +40,7 @@ namespace Player
                     {
                         string output = Commands.Run(line);
                         if (output != null) Console.WriteLine(output);
+                        Console.Out.Flush();
                     }
                     catch (Exception e) when (e is ArgumentException || e is FormatException || e is System.Reflection.TargetInvocationException)
                     {

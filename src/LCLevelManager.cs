@@ -216,10 +216,17 @@ public class LCLevelManager
 
     /// <summary>
     /// Merges progress from a levels array into memory, then saves. The save runs even when
-    /// levelsNode is null or empty, rewriting whatever status is in memory.
+    /// levelsNode is null or empty, rewriting whatever status is in memory. Before a program is
+    /// chosen (Undefined) there is no status to update.
     /// </summary>
     public void UpdateStatus(JSONArray levelsNode, ProgramType programType)
     {
+        if (!stageStatusDictByProgramType.ContainsKey(programType))
+        {
+            Debug.LogWarning("UpdateStatus :: " + programType + " invalid. No status to update.");
+            return;
+        }
+
         if (levelsNode != null && levelsNode.Count > 0)
         {
             UpdateLevelsStatus(levelsNode, programType);

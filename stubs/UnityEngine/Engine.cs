@@ -177,11 +177,13 @@ namespace UnityEngine
         {
             building++;
             int firstNew = objects.Count;
-            try { create(); }
+            try
+            {
+                create();
+                for (int i = firstNew; i < objects.Count; i++) FillReferences(objects[i]);
+            }
             finally { building--; }
             if (building > 0) return;
-            List<GameObject> created = objects.Skip(firstNew).ToList();
-            foreach (GameObject g in created) FillReferences(g);
             List<Component> wake = pendingAwake.ToList();
             pendingAwake.Clear();
             foreach (Component c in wake) if (c.gameObject.activeInHierarchy) Wake(c);
@@ -425,6 +427,7 @@ namespace UnityEngine
             copy.activeSelfFlag = source.activeSelfFlag || source.isPrefab;
             copy.tag = source.tag;
             copy.layer = source.layer;
+            copy.isPlaceholder = source.isPlaceholder;
             RectTransform st = (RectTransform)source.transform, ct = (RectTransform)copy.transform;
             ct.localPosition = st.localPosition; ct.localRotation = st.localRotation; ct.localScale = st.localScale;
             ct.sizeDelta = st.sizeDelta; ct.anchorMin = st.anchorMin; ct.anchorMax = st.anchorMax; ct.pivot = st.pivot;
@@ -501,8 +504,8 @@ namespace UnityEngine
                 {
                     if (!IsSerialized(f)) continue;
                     object v = f.GetValue(c);
-                    if (v is Object uo ? uo != null : v != null) continue;
-                    object filled = MakeValue(f.FieldType, f.Name, c, 0);
+                    if (v is Object uo ? uo != null : v != null && !(v is Array a && a.Length == 0)) continue;
+                    object filled = FieldOverride?.Invoke(c, f) ?? MakeValue(f.FieldType, f.Name, c, 0);
                     if (filled != null) f.SetValue(c, filled);
                 }
         }
@@ -551,9 +554,30 @@ namespace UnityEngine
 
         static GameObject Placeholder(Component owner, string fieldName)
         {
-            GameObject g = new GameObject(fieldName, true);
+            GameObject g = new GameObject(fieldName, true) { isPlaceholder = true };
             g.transform.SetParent(owner.transform, false);
             return g;
+        }
+
+        /// <summary>The host's scene data for a field that a blank placeholder would not serve (array sizes, prefabs' components).</summary>
+        public static Func<Component, FieldInfo, object> FieldOverride;
+
+        /// <summary>A placeholder child of the owner carrying the components; a prefab one stays out of play until copied.</summary>
+        public static GameObject MakePlaceholder(Component owner, string name, bool active, bool prefab, params Type[] components)
+        {
+            GameObject g = Placeholder(owner, name);
+            g.activeSelfFlag = active && !prefab;
+            g.isPrefab = prefab;
+            foreach (Type t in components) g.AddComponent(t);
+            return g;
+        }
+
+        /// <summary>A value of the field's type taken from a placeholder: the object, its transform or a component.</summary>
+        public static object ValueFor(Type fieldType, GameObject g)
+        {
+            if (fieldType == typeof(GameObject)) return g;
+            if (typeof(Transform).IsAssignableFrom(fieldType)) return g.transform;
+            return g.GetComponent(fieldType) ?? g.AddComponent(fieldType);
         }
     }
 

@@ -50,8 +50,12 @@ namespace UnityEngine
         public bool activeInHierarchy => !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public Scene scene => new Scene(dontDestroyOnLoad ? "DontDestroyOnLoad" : sceneName);
 
+        /// <summary>Set once the scripts show or hide the object; the start's `show` lists such objects.</summary>
+        public bool ShownByCode { get; private set; }
+
         public void SetActive(bool value)
         {
+            ShownByCode = true;
             if (activeSelfFlag == value) return;
             bool before = activeInHierarchy;
             activeSelfFlag = value;
@@ -76,7 +80,16 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+        /// <summary>A blank object standing in for one of the scene's (scenes are not written): it has whatever engine component is asked of it.</summary>
+        internal bool isPlaceholder;
+
+        public Component GetComponent(Type type)
+        {
+            Component found = components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+            if (found == null && isPlaceholder && Engine.IsEngineType(type) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !typeof(Transform).IsAssignableFrom(type))
+                found = AddComponent(type);
+            return found;
+        }
 
         public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
 

@@ -1,44 +1,78 @@
-// Runs the start (player/) as a person would, in its own process with its own data folder and its
-// own server stand-in on a free loopback port, feeding it a script of typed commands.
+// Runs the start (player/) as a person would, in its own process with its own data folder, feeding
+// it typed commands and reading what `show` prints. Unless a server address is given, the start
+// runs its own server stand-in on a free loopback port.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 
 namespace Game.Tests
 {
-    public sealed class PlayerRun
+    public sealed class PlayerRun : IDisposable
     {
-        public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        readonly Process process;
+        readonly StringBuilder log = new StringBuilder();
 
-        public string Run(string script, Dictionary<string, string> env = null)
+        public PlayerRun(string dataDir = null, string serverUrl = null)
         {
-            string scriptFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
-            File.WriteAllText(scriptFile, script);
+            DataDir = dataDir ?? NewDataDir();
             string player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
-            ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + player + "\" --script \"" + scriptFile + "\"")
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + player + "\"")
             {
                 UseShellExecute = false,
+                RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
             info.Environment["GAME_DATA_DIR"] = DataDir;
             info.Environment["GAME_SERVER_PORT"] = Player.GameServerProcess.FreePort().ToString();
-            info.Environment.Remove("GAME_SERVER_URL");
-            if (env != null) foreach (var kv in env) info.Environment[kv.Key] = kv.Value;
-            using Process p = Process.Start(info);
-            var stdout = p.StandardOutput.ReadToEndAsync();
-            var stderr = p.StandardError.ReadToEndAsync();
-            if (!p.WaitForExit(120000)) { p.Kill(true); throw new TimeoutException("player did not finish"); }
-            File.Delete(scriptFile);
-            return stdout.Result + stderr.Result;
+            if (serverUrl != null) info.Environment["GAME_SERVER_URL"] = serverUrl;
+            else info.Environment.Remove("GAME_SERVER_URL");
+            process = Process.Start(info);
+            process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+            process.BeginErrorReadLine();
         }
 
-        /// <summary>The last `show` block of the output.</summary>
-        public static string LastScreen(string output)
+        public string DataDir { get; }
+
+        public static string NewDataDir() => Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>Types one command (see README).</summary>
+        public PlayerRun Do(string command)
         {
-            int i = output.LastIndexOf("== scene:", StringComparison.Ordinal);
-            return i < 0 ? "" : output.Substring(i);
+            process.StandardInput.WriteLine(command);
+            process.StandardInput.Flush();
+            return this;
+        }
+
+        /// <summary>What `show` prints: the scene's name, then the visible texts and shown objects.</summary>
+        public string Screen()
+        {
+            Do("show");
+            StringBuilder screen = new StringBuilder();
+            bool inScreen = false;
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null)
+            {
+                log.AppendLine(line);
+                if (line.StartsWith("== scene:")) inScreen = true;
+                if (!inScreen) continue;
+                if (line == "==") return screen.ToString();
+                screen.AppendLine(line);
+            }
+            throw new InvalidOperationException("The start ended:\n" + log);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                process.StandardInput.Close();
+                if (!process.WaitForExit(30000)) process.Kill(true);
+            }
+            catch (InvalidOperationException) { }
+            process.Dispose();
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.IO;
+using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace Game.Tests
@@ -5,13 +7,38 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void StartingTheAppShowsTheProgramChoiceOfTheFirstScene()
+        public void StartingTheAppPreparesItsDataAndShowsTheMainPanel()
         {
-            string output = new PlayerRun().Run("show\n");
-            string screen = PlayerRun.LastScreen(output);
+            using PlayerRun run = new PlayerRun();
+            string screen = run.Screen();
+
             Assert.StartsWith("== scene: VerifyAppData", screen);
-            Assert.Contains("loginBtnText: Btn login", screen);
-            Assert.DoesNotContain("Network", screen);
+            Assert.Contains("VerifyAppDataUIManager/mainPanel [shown]", screen);
+            Assert.Contains("VerifyAppDataUIManager/loginPanelBtnObject [shown]", screen);
+            string persistent = Path.Combine(run.DataDir, "persistent");
+            Assert.True(File.Exists(Path.Combine(persistent, "JSON", "LevelDetails", "levelstage_hour_of_code.json")));
+            using SqliteConnection db = new SqliteConnection("Data Source=" + Path.Combine(persistent, "coding.db"));
+            db.Open();
+            SqliteCommand cmd = db.CreateCommand();
+            cmd.CommandText = "PRAGMA user_version";
+            Assert.Equal(5L, (long)cmd.ExecuteScalar());
+            cmd.CommandText = "SELECT count(*) FROM asset_checksum WHERE asset_type = 'LevelDetails'";
+            Assert.Equal(3L, (long)cmd.ExecuteScalar());
+        }
+
+        [Fact]
+        public void WithTheServerDownTheNetworkErrorPopupRetriesTheVersionCheck()
+        {
+            int port = Player.GameServerProcess.FreePort();
+            using PlayerRun run = new PlayerRun(serverUrl: "http://127.0.0.1:" + port);
+            string screen = run.Screen();
+            Assert.Contains("contentText: Server connection failed", screen);
+            Assert.DoesNotContain("mainPanel [shown]", screen);
+
+            using Player.GameServerProcess server = new Player.GameServerProcess(port);
+            run.Do("click LCGeneralPopupCanvas(Clone)/buttonsContainerTransform/generalYellowButtonTemplate(Clone)");
+            screen = run.Screen();
+            Assert.Contains("VerifyAppDataUIManager/mainPanel [shown]", screen);
         }
     }
 }

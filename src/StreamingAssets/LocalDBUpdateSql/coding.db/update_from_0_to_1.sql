@@ -1,0 +1,2 @@
+CREATE TABLE IF NOT EXISTS asset_checksum (id INTEGER PRIMARY KEY AUTOINCREMENT, asset_type TEXT NOT NULL, checksum TEXT, additional_info TEXT);
+CREATE TABLE IF NOT EXISTS stagemap (id INTEGER PRIMARY KEY AUTOINCREMENT, question_id TEXT, checksum TEXT);

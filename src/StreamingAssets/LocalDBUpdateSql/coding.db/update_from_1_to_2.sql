@@ -1,0 +1,1 @@
+CREATE TABLE IF NOT EXISTS entire_trial_log (id INTEGER PRIMARY KEY AUTOINCREMENT, user_id INTEGER, question_id TEXT, status TEXT, trials_json TEXT, timestamp TEXT, is_sent_to_server INTEGER DEFAULT 0);

@@ -1,0 +1,2 @@
+CREATE TABLE IF NOT EXISTS thundergo_question (id INTEGER PRIMARY KEY, user_id INTEGER, question_json TEXT, timestamp TEXT, is_sent_to_server INTEGER DEFAULT 0, is_question_solved INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS thundergo_entire_trial_log (id INTEGER PRIMARY KEY AUTOINCREMENT, user_id INTEGER, question_id INTEGER, status TEXT, trials_json TEXT, timestamp TEXT, is_sent_to_server INTEGER DEFAULT 0);

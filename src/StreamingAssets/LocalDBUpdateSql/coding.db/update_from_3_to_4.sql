@@ -1,0 +1,1 @@
+CREATE TABLE IF NOT EXISTS books (id TEXT PRIMARY KEY, is_downloaded TEXT);
