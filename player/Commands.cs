@@ -91,7 +91,7 @@ namespace Player
             if (dot > 0 && !target.Contains("/"))
             {
                 string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-                MonoBehaviour mb = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == typeName)
+                MonoBehaviour mb = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => IsA(m.GetType(), typeName))
                     ?? throw new ArgumentException("No active " + typeName + " in scene " + SceneManager.GetActiveScene().name);
                 MethodInfo method = mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                     .Where(m => m.Name == methodName && m.GetParameters().Length <= (arg.Length > 0 ? 1 : 0))
@@ -106,6 +106,12 @@ namespace Player
             PointerEventData e = new PointerEventData(EventSystem.current) { pointerPress = go };
             if (!ExecuteEvents.Execute(go, e, ExecuteEvents.pointerClickHandler))
                 throw new ArgumentException(target + " has nothing to click");
+        }
+
+        static bool IsA(Type t, string typeName)
+        {
+            for (; t != null; t = t.BaseType) if (t.Name == typeName) return true;
+            return false;
         }
 
         static object Convert(string text, Type type)
@@ -149,11 +155,28 @@ namespace Player
         static Component Component(GameObject go, Type type, string verb) =>
             go.GetComponent(type) ?? throw new ArgumentException(go.name + " has no " + type.Name + " to " + verb);
 
-        /// <summary>An active object by name or by path (Root/Child/...).</summary>
+        /// <summary>
+        /// An active object by name or by path (Root/Child/...); `Type[i]` is the i-th active object
+        /// carrying that component, in hierarchy order; `Type.field` is what that field of the
+        /// scene's component points at.
+        /// </summary>
         public static GameObject Find(string name)
         {
             GameObject go = GameObject.Find(name)
                 ?? Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && Path(g.transform).EndsWith("/" + name));
+            System.Text.RegularExpressions.Match indexed = System.Text.RegularExpressions.Regex.Match(name, @"^(\w+)\[(\d+)\]$");
+            if (go == null && indexed.Success)
+                go = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(false))
+                    .Where(m => IsA(m.GetType(), indexed.Groups[1].Value)).Select(m => m.gameObject)
+                    .Distinct().Skip(int.Parse(indexed.Groups[2].Value)).FirstOrDefault();
+            int dot = name.IndexOf('.');
+            if (go == null && dot > 0 && !name.Contains("/"))
+            {
+                MonoBehaviour owner = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => IsA(m.GetType(), name.Substring(0, dot)));
+                FieldInfo field = owner?.GetType().GetField(name.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                object value = field?.GetValue(owner);
+                go = value is GameObject g ? g : (value as Component)?.gameObject;
+            }
             return go ?? throw new ArgumentException("No active object named " + name + " in scene " + SceneManager.GetActiveScene().name);
         }
 

@@ -44,7 +44,8 @@ namespace Player
                     }
                     catch (Exception e) when (e is ArgumentException || e is FormatException || e is System.Reflection.TargetInvocationException)
                     {
-                        Console.WriteLine("! " + (e.InnerException ?? e).Message);
+                        Exception cause = e.InnerException ?? e;
+                        Console.WriteLine("! " + (Environment.GetEnvironmentVariable("GAME_DEBUG") == "1" ? cause.ToString() : cause.Message));
                     }
                 }
                 return 0;

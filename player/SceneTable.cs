@@ -21,14 +21,14 @@ namespace Player
             ["StageMap"] = new Type[] { typeof(LevelMapManager), typeof(LevelMapPaging), typeof(StageDescriptionPanel), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(StageMapTutorial) },
             ["LearningCenterLevel"] = new Type[] { typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel), typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager), typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController) },
             ["InAppReport"] = new Type[] { typeof(IARManager), typeof(IARUIManager) },
-            ["ARGameMode_Single_ARKit"] = new Type[] { typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(LCMultiplayerManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
-            ["ARGameMode_Single_Vuforia"] = new Type[] { typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(LCMultiplayerManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
-            ["ARGameMode_Single_InteractiveLesson"] = new Type[] { typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(LCMultiplayerManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
-            ["ARGameMode_Collaboration"] = new Type[] { typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(CollaborationPauseMenu), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(GameLanguageManager) },
-            ["ARGameMode_ACG"] = new Type[] { typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
-            ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
-            ["ARGameMode_CreativeSpace"] = new Type[] { typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager), typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager), typeof(CSCameraSlideControl) },
-            ["ARBoardGame_Game1Only"] = new Type[] { typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(ARBoardGameModeObjectManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
+            ["ARGameMode_Single_ARKit"] = new Type[] { typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
+            ["ARGameMode_Single_Vuforia"] = new Type[] { typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
+            ["ARGameMode_Single_InteractiveLesson"] = new Type[] { typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
+            ["ARGameMode_Collaboration"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(CollaborationPauseMenu), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(GameLanguageManager) },
+            ["ARGameMode_ACG"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
+            ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
+            ["ARGameMode_CreativeSpace"] = new Type[] { typeof(GameSceneAssetRef), typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager), typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager), typeof(CSCameraSlideControl) },
+            ["ARBoardGame_Game1Only"] = new Type[] { typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(ARBoardGameModeObjectManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
             ["Classroom"] = new Type[] { typeof(ClassroomManager), typeof(ClassroomSceneUIManager), typeof(ClassroomModeCommonUIObjectManager), typeof(ClassroomLoginPanelController), typeof(ClassroomGeneralBottomBarManager), typeof(ClassroomCollabQuestionSelectionPanelManager), typeof(CRAssignmentPanelManager) },
             ["ClassroomSelectLevel"] = new Type[] { typeof(ClassroomSelectLevelManager), typeof(ClassroomSelectLevelUIManager), typeof(SelectCreativeLevelScrollManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
             ["CreativeSpace"] = new Type[] { typeof(CreativeSpaceSceneManager), typeof(CreativeSpaceMapCreationManager), typeof(CSMapEditingSceneUIManager), typeof(CSRelocationControlButtonManager), typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
@@ -53,6 +53,10 @@ namespace Player
             public bool Prefab;
             public int Count = 1;
             public Type[] Components = new Type[0];
+            public bool IsSelf;
+            public Type SceneObject;
+            public bool IsList;
+            public Func<Component, object> Build;
         }
 
         /// <summary>A placeholder object with these components.</summary>
@@ -63,6 +67,18 @@ namespace Player
 
         /// <summary>A prefab carrying these components, for Instantiate.</summary>
         public static Part Prefab(params Type[] components) => new Part { Prefab = true, Components = components };
+
+        /// <summary>The scene's object that carries this component.</summary>
+        public static Part Scene(Type component) => new Part { SceneObject = component };
+
+        /// <summary>A list of the scene's objects carrying this component, made where the scene has fewer.</summary>
+        public static Part Objects(Type component, int count) => new Part { SceneObject = component, Count = count, IsList = true };
+
+        /// <summary>A value the scene's author set by hand, built from the owner.</summary>
+        public static Part Custom(Func<Component, object> build) => new Part { Build = build };
+
+        /// <summary>The component's own object, as when a field points at the object it sits on.</summary>
+        public static Part Self() => new Part { IsSelf = true };
 
         /// <summary>An array or list of this many placeholders.</summary>
         public static Part Many(int count) => new Part { Count = count };
@@ -76,11 +92,72 @@ namespace Player
             ["LearningCenterLevelUIManager.missionPanelPrefab_Single"] = Prefab(typeof(SelectQuestionPanel_Single)),
             ["LearningCenterLevelUIManager.missionPanelPrefab_Collaboration"] = Prefab(typeof(SelectQuestionPanel_Collaboration)),
             ["LearningCenterLevelManager.chapterParent"] = Inactive(typeof(ChapterPanelPaging)),
+            ["ChapterPanelPaging.chapterParent"] = Self(),
+            ["LearningCenterLevelManager.stageDescriptionPanel"] = Scene(typeof(StageDescriptionPanel)),
+            ["LearningCenterLevelManager.stageDescriptionPanelSmall"] = Scene(typeof(StageDescriptionPanel)),
+            ["GameSceneAssetRef.commandTypePrefabMappingList"] = Custom(owner => new List<CommandTypePrefabMapping>
+            {
+                BlockPrefabs(owner, CommandDetails.CommandType.Directional, typeof(LCActionBlocks)),
+                BlockPrefabs(owner, CommandDetails.CommandType.Actions, typeof(LCActionBlocks)),
+                BlockPrefabs(owner, CommandDetails.CommandType.Loop, typeof(LCActionBlocks), typeof(LCLoopActionBlock)),
+                BlockPrefabs(owner, CommandDetails.CommandType.If, typeof(LCActionBlocks), typeof(LCIfActionBlock)),
+                BlockPrefabs(owner, CommandDetails.CommandType.Function, typeof(FunctionActionBlock)),
+            }),
+            ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController)),
+            ["SingleModeCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
+            ["CollaborationCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
+            ["ClassroomCodingGameManager.allCommandManagerList"] = Objects(typeof(ClassroomCommandManager), 4),
+            ["CSCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
+            ["CollaborationCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController)),
+            ["ClassroomCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(CRCollabPlayerController)),
+            ["CSCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(CSPlayerController)),
+            ["CRAssignmentPanelUIManager.objectiveTxts"] = Many(3),
+            ["CRCollabPlayerController.genderSpaceman"] = Many(2),
+            ["CSGameMapManager.tileTypes"] = Many(3),
+            ["CSPlayerController.sfxes"] = Many(2),
+            ["CommandManager.functionImages"] = Many(6),
+            ["CommandManager.functionOneImages"] = Many(2),
+            ["CommandManager.functionTwoImages"] = Many(2),
+            ["CommandManager.playerControllers"] = Many(1),
+            ["EntireStageObject.routeProgressImages"] = Many(2),
+            ["GameLanguageManager.localizedLabels"] = Many(50),
+            ["GeneralErrorLanguageManager.localizedLabels"] = Many(5),
+            ["IARUIManager.PageButtonArrows"] = Many(2),
+            ["IARUIManager.pageButtons"] = Many(2),
+            ["IARUIManager.pageSlideAnchoredPoses"] = Many(2),
+            ["InGameDeveloperMode.cameraValues"] = Many(2),
+            ["InGameTutorialLanguageManager.localizedLabels"] = Many(9),
+            ["LCCommandUIManager.collaborationCanvasObjects"] = Many(2),
+            ["LCIfActionBlock.ifConditionImages"] = Many(3),
+            ["LCPlayerController.genderAnimator"] = Many(2),
+            ["LCPlayerController.genderRuntimeAnimators"] = Many(2),
+            ["LCPlayerController.genderSpaceman"] = Many(2),
+            ["LCStageMapManager.tileTypes"] = Many(2),
+            ["LearningCenterLanguageManager.localizedLabels"] = Many(8),
+            ["LearningCenterLevelManager.planets"] = Many(3),
+            ["LearningCenterLevelUIManager.backgroundAuraColorsDrawer"] = Many(4),
+            ["LevelMapManager.levelScrollRect"] = Many(2),
+            ["LevelMapManager.localizedLabels"] = Many(1),
+            ["LevelStageObject.stageStatusSprites"] = Many(3),
+            ["LoginLanguageManager.localizedLabels"] = Many(20),
+            ["MultiplayerManager.playerColor"] = Many(5),
+            ["MultiplayerManager.readyColor"] = Many(1),
+            ["PlayerController.genderAnimator"] = Many(2),
+            ["PlayerController.genderRuntimeAnimators"] = Many(2),
+            ["PlayerController.genderSpaceman"] = Many(2),
+            ["ResultPanel.localizedLabels"] = Many(5),
+            ["SettingsPanelLanguageManager.localizedLabels"] = Many(19),
             ["StageDescriptionPanel.localizedLabels"] = Many(6),
+            ["StageMapManager.cameraPosition"] = Many(5),
+            ["StageMapManager.cameraRotation"] = Many(5),
+            ["StageMapManager.tileTypes"] = Many(2),
+            ["StageResult.playerControllers"] = Many(1),
+            ["StageResult.resultPanels"] = Many(2),
+            ["StageResult.starsInResultPanel"] = Many(3),
+            ["SelectQuestionPanel_Single.stars"] = Many(3),
             ["AlertPopupViewControllerBase.standardPanelTemplate"] = Prefab(typeof(LCGeneralPanel)),
             ["LCGeneralAlertPopupViewController.generalYellowButtonTemplate"] = Prefab(typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Text)),
             ["LCGeneralAlertPopupViewController.generalWhiteButtonTemplate"] = Prefab(typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Text)),
-            ["LearningCenterLanguageManager.localizedLabels"] = Many(8),
         };
 
         static object FillField(Component owner, System.Reflection.FieldInfo field)
@@ -90,17 +167,54 @@ namespace Player
                 if (!Fields.TryGetValue(t.Name + "." + field.Name, out Part part)) continue;
                 Type element = field.FieldType.IsArray ? field.FieldType.GetElementType()
                     : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : null;
+                if (part.Build != null) return part.Build(owner);
+                if (part.IsSelf) return Engine.ValueFor(field.FieldType, owner.gameObject);
+                if (part.IsList)
+                {
+                    System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+                    UnityEngine.Object[] existing = UnityEngine.Object.FindObjectsOfType(part.SceneObject);
+                    for (int i = 0; i < part.Count; i++)
+                        list.Add(i < existing.Length ? existing[i] : new GameObject(part.SceneObject.Name + i).AddComponent(part.SceneObject));
+                    return list;
+                }
+                if (part.SceneObject != null)
+                    return Engine.ValueFor(field.FieldType, ((Component)UnityEngine.Object.FindObjectOfType(part.SceneObject, true)
+                        ?? new GameObject(part.SceneObject.Name).AddComponent(part.SceneObject)).gameObject);
                 if (element == null)
                     return Engine.ValueFor(field.FieldType, Engine.MakePlaceholder(owner, field.Name, part.Active, part.Prefab, part.Components));
                 System.Collections.IList items = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
                 for (int i = 0; i < part.Count; i++)
-                    items.Add(Engine.ValueFor(element, Engine.MakePlaceholder(owner, field.Name + i, part.Active, part.Prefab, part.Components)));
+                    items.Add(element.IsValueType ? Activator.CreateInstance(element)
+                        : typeof(GameObject) == element || typeof(Component).IsAssignableFrom(element) ? Engine.ValueFor(element, Engine.MakePlaceholder(owner, field.Name + i, part.Active, part.Prefab, part.Components))
+                        : Serialized(element, owner, field.Name + i));
                 if (!field.FieldType.IsArray) return items;
                 Array array = Array.CreateInstance(element, part.Count);
                 items.CopyTo(array, 0);
                 return array;
             }
             return null;
+        }
+
+        /// <summary>The palette block and program block prefabs of one kind of command.</summary>
+        static CommandTypePrefabMapping BlockPrefabs(Component owner, CommandDetails.CommandType type, Type paletteBlock, Type answerBlockExtra = null)
+        {
+            Type[] answer = answerBlockExtra == null ? new[] { typeof(LCActionBlocksAnswer) } : new[] { typeof(LCActionBlocksAnswer), answerBlockExtra };
+            return new CommandTypePrefabMapping
+            {
+                commandType = type,
+                actionBlockPrefab = Engine.MakePlaceholder(owner, type + "Block", true, true, paletteBlock),
+                actionAnswerBlockPrefab = Engine.MakePlaceholder(owner, type + "AnswerBlock", true, true, answer),
+            };
+        }
+
+        /// <summary>A serialized plain object of the scene, its prefab references blank prefabs.</summary>
+        static object Serialized(Type type, Component owner, string name)
+        {
+            object o = Activator.CreateInstance(type);
+            foreach (System.Reflection.FieldInfo f in type.GetFields())
+                if (f.FieldType == typeof(GameObject) && f.GetValue(o) == null)
+                    f.SetValue(o, Engine.MakePlaceholder(owner, name + "." + f.Name, true, true));
+            return o;
         }
 
         /// <summary>Hands the tables to the engine stand-in.</summary>

@@ -33,25 +33,44 @@ function accountFor(token) {
   return token ? sessions.get(token) : undefined;
 }
 
-// Progress in the shape the game reads: levels[] of stages[] of questions[], from the results sent.
-function progressFor(account) {
-  const byQuestion = new Map();
+const levelFolder = path.join(__dirname, '..', '..', 'src', 'StreamingAssetsSource', 'level_details');
+const productFiles = { 'lc': 'levelstage_full_version.json', 'lc-explorer-program': 'levelstage_explorer.json', 'lc-hour-of-code': 'levelstage_hour_of_code.json' };
+
+function levelsOf(product) {
+  const file = productFiles[product];
+  return file ? JSON.parse(fs.readFileSync(path.join(levelFolder, file), 'utf8')).levels : [];
+}
+
+// Progress in the shape the game reads (levels[] of stages[] of questions[]), computed from the
+// results sent: the first stage is open, a stage opens when the one before it is completed, and
+// the first mission not yet completed in an open stage is the next one to play.
+function progressFor(account, product) {
+  const best = new Map();
   for (const r of results) {
     if (r.userId !== account.userId) continue;
     const stars = (r.trialsList || []).reduce((m, t) => Math.max(m, parseInt(t.starCollected, 10) || 0), 0);
-    const prev = byQuestion.get(r.questionId) || { completed: false, stars: 0 };
-    byQuestion.set(r.questionId, { completed: prev.completed || r.status === 'complete', stars: Math.max(prev.stars, stars) });
+    const prev = best.get(r.questionId) || { completed: false, stars: 0 };
+    best.set(r.questionId, { completed: prev.completed || r.status === 'complete', stars: Math.max(prev.stars, stars) });
   }
-  const questions = [];
-  for (const [id, q] of byQuestion) {
-    questions.push({ id: id, nextActiveLevel: q.completed ? 1 : 0, completed: q.completed ? 1 : 0, userStarsCollected: q.stars });
-  }
-  if (questions.length === 0) return [];
-  const collected = questions.reduce((s, q) => s + q.userStarsCollected, 0);
-  return [{ stages: [{ id: 0, unlocked: 1, collectedStars: collected, questions: questions }] }];
+  let open = true;
+  return levelsOf(product).map(level => ({
+    id: level.id,
+    stages: level.stages.map(stage => {
+      const unlocked = open;
+      let next = unlocked;
+      const questions = stage.questions.map(q => {
+        const done = best.get(q.id) || { completed: false, stars: 0 };
+        const isNext = next && !done.completed;
+        if (isNext) next = false;
+        return { id: q.id, nextActiveLevel: isNext, completed: done.completed, userStarsCollected: done.stars };
+      });
+      open = unlocked && questions.every(q => q.completed);
+      return { id: stage.id, unlocked: unlocked, collectedStars: questions.reduce((n, q) => n + q.userStarsCollected, 0), questions: questions };
+    })
+  }));
 }
 
-function userResult(account, token) {
+function userResult(account, token, product) {
   return {
     userToken: token,
     displayName: account.displayName,
@@ -63,7 +82,7 @@ function userResult(account, token) {
     preferredLevel: 0,
     preferredStage: 0,
     programList: [],
-    levels: progressFor(account)
+    levels: progressFor(account, product)
   };
 }
 
@@ -128,7 +147,7 @@ const routes = {
     const account = accountFor(body.token);
     if (!account) return failure(401, 'Token expired');
     recordResults(account, body.resultList);
-    return envelope(userResult(account, body.token));
+    return envelope(userResult(account, body.token, body.product));
   },
   'POST /api/result/offlineData': (body) => {
     const account = accountFor(body.token);

@@ -405,7 +405,7 @@ namespace UnityEngine
                 return copy;
             }
             GameObject source = TransformOf(original).gameObject;
-            Dictionary<object, object> map = new Dictionary<object, object>();
+            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject result = null;
             Build(() =>
             {
@@ -461,6 +461,7 @@ namespace UnityEngine
             for (Type t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    if (f.FieldType.IsValueType) continue;
                     object v = f.GetValue(c);
                     if (v == null) continue;
                     if (map.TryGetValue(v, out object mapped)) { f.SetValue(c, mapped); continue; }
@@ -469,13 +470,13 @@ namespace UnityEngine
                     {
                         Array copy = (Array)arr.Clone();
                         for (int i = 0; i < copy.Length; i++)
-                            if (copy.GetValue(i) is object e && map.TryGetValue(e, out object m)) copy.SetValue(m, i);
+                            if (copy.GetValue(i) is object e && !e.GetType().IsValueType && map.TryGetValue(e, out object m)) copy.SetValue(m, i);
                         f.SetValue(c, copy);
                     }
                     else if (v is IList list && f.FieldType.IsGenericType && !f.FieldType.GetGenericArguments()[0].IsValueType && IsSerialized(f))
                     {
                         IList copy = (IList)Activator.CreateInstance(f.FieldType);
-                        foreach (object e in list) copy.Add(e != null && map.TryGetValue(e, out object m) ? m : e);
+                        foreach (object e in list) copy.Add(e != null && !e.GetType().IsValueType && map.TryGetValue(e, out object m) ? m : e);
                         f.SetValue(c, copy);
                     }
                 }
@@ -504,8 +505,9 @@ namespace UnityEngine
                 {
                     if (!IsSerialized(f)) continue;
                     object v = f.GetValue(c);
-                    if (v is Object uo ? uo != null : v != null && !(v is Array a && a.Length == 0)) continue;
-                    object filled = FieldOverride?.Invoke(c, f) ?? MakeValue(f.FieldType, f.Name, c, 0);
+                    bool empty = v is ICollection collection && collection.Count == 0;
+                    if (v is Object uo ? uo != null : v != null && !empty) continue;
+                    object filled = FieldOverride?.Invoke(c, f) ?? (empty ? null : MakeValue(f.FieldType, f.Name, c, 0));
                     if (filled != null) f.SetValue(c, filled);
                 }
         }

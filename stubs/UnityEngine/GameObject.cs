@@ -176,6 +176,19 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
         public T[] GetComponentsInParent<T>() => transform.GetComponentsInParent<T>();
         public bool CompareTag(string tag) => owner.tag == tag;
+
+        /// <summary>An engine component's own reference on a blank placeholder: a blank child, as the scene would have wired one.</summary>
+        internal T PlaceholderReference<T>(ref T reference, string name) where T : Component
+        {
+            if (reference == null && owner != null && owner.isPlaceholder)
+            {
+                GameObject child = new GameObject(name, true) { isPlaceholder = true };
+                child.transform.SetParent(transform, false);
+                reference = (T)Engine.ValueFor(typeof(T), child);
+            }
+            return reference;
+        }
+
         public void SendMessage(string methodName) => owner.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
         public void BroadcastMessage(string methodName, object value = null) => owner.BroadcastMessage(methodName, value);

@@ -168,15 +168,14 @@ namespace UnityEngine
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
+        /// <summary>The object's own component is found even while the object is inactive; inactive children are searched only on request.</summary>
         internal T GetComponentInChildren<T>(bool includeInactive)
         {
-            if (includeInactive || gameObject.activeInHierarchy)
-            {
-                T own = gameObject.GetComponent<T>();
-                if (own != null) return own;
-            }
+            T own = gameObject.GetComponent<T>();
+            if (own != null) return own;
             foreach (Transform c in children)
             {
+                if (!includeInactive && !c.gameObject.activeSelfFlag) continue;
                 T found = c.GetComponentInChildren<T>(includeInactive);
                 if (found != null) return found;
             }

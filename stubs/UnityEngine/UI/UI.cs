@@ -254,8 +254,9 @@ namespace UnityEngine.UI
         public float maxValue { get; set; } = 1f;
         public bool wholeNumbers { get; set; }
         public Direction direction { get; set; }
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
+        RectTransform fillRef, handleRef;
+        public RectTransform fillRect { get => PlaceholderReference(ref fillRef, "Fill"); set => fillRef = value; }
+        public RectTransform handleRect { get => PlaceholderReference(ref handleRef, "Handle"); set => handleRef = value; }
         public float normalizedValue { get => maxValue == minValue ? 0 : (value - minValue) / (maxValue - minValue); set => this.value = minValue + value * (maxValue - minValue); }
 
         public float value
@@ -301,8 +302,10 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         Vector2 normalized = new Vector2(0, 1);
-        public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
+        RectTransform contentRef, viewportRef;
+        Scrollbar horizontalRef, verticalRef;
+        public RectTransform content { get => PlaceholderReference(ref contentRef, "Content"); set => contentRef = value; }
+        public RectTransform viewport { get => PlaceholderReference(ref viewportRef, "Viewport"); set => viewportRef = value; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
@@ -311,8 +314,8 @@ namespace UnityEngine.UI
         public float decelerationRate { get; set; } = 0.135f;
         public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
-        public Scrollbar horizontalScrollbar { get; set; }
-        public Scrollbar verticalScrollbar { get; set; }
+        public Scrollbar horizontalScrollbar { get => PlaceholderReference(ref horizontalRef, "Scrollbar Horizontal"); set => horizontalRef = value; }
+        public Scrollbar verticalScrollbar { get => PlaceholderReference(ref verticalRef, "Scrollbar Vertical"); set => verticalRef = value; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         public Vector2 normalizedPosition
@@ -358,8 +361,10 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChange { get => onValueChanged; set => onValueChanged = value; }
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnValidateInput onValidateInput { get; set; }
-        public Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
+        Text textRef;
+        Graphic placeholderRef;
+        public Text textComponent { get => PlaceholderReference(ref textRef, "Text"); set => textRef = value; }
+        public Graphic placeholder { get => PlaceholderReference(ref placeholderRef, "Placeholder"); set => placeholderRef = value; }
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; }
         public InputType inputType { get; set; }
@@ -431,7 +436,8 @@ namespace UnityEngine.UI
         int current;
         public List<OptionData> options { get; set; } = new List<OptionData>();
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-        public Text captionText { get; set; }
+        Text captionRef;
+        public Text captionText { get => PlaceholderReference(ref captionRef, "Label"); set => captionRef = value; }
         public int value { get => current; set { int v = Math.Max(0, Math.Min(value, options.Count - 1)); if (v == current) return; current = v; RefreshShownValue(); onValueChanged.Invoke(v); } }
         public void AddOptions(List<string> o) => options.AddRange(o.Select(s => new OptionData(s)));
         public void AddOptions(List<OptionData> o) => options.AddRange(o);
