@@ -177,6 +177,9 @@ namespace Player
                 object value = field?.GetValue(owner);
                 go = value is GameObject g ? g : (value as Component)?.gameObject;
             }
+            if (go == null && Environment.GetEnvironmentVariable("GAME_DEBUG") == "1")
+                foreach (GameObject g in Engine.AllObjects().Where(g => g.GetComponents<MonoBehaviour>().Any(m => indexed.Success && IsA(m.GetType(), indexed.Groups[1].Value))))
+                    Console.WriteLine("  candidate " + Path(g.transform) + " active=" + g.activeInHierarchy + " self=" + g.activeSelf);
             return go ?? throw new ArgumentException("No active object named " + name + " in scene " + SceneManager.GetActiveScene().name);
         }
 

@@ -56,6 +56,9 @@ namespace Player
             public bool IsSelf;
             public Type SceneObject;
             public bool IsList;
+            public bool Contained;
+            public string Name;
+            public int Layer;
             public Func<Component, object> Build;
         }
 
@@ -73,6 +76,12 @@ namespace Player
 
         /// <summary>A list of the scene's objects carrying this component, made where the scene has fewer.</summary>
         public static Part Objects(Type component, int count) => new Part { SceneObject = component, Count = count, IsList = true };
+
+        /// <summary>An object that sits inside a container object of its own (the code shows or hides the container).</summary>
+        public static Part InContainer() => new Part { Contained = true };
+
+        /// <summary>A placeholder with the name and layer that the code tells it by.</summary>
+        public static Part Named(string name, int layer = 0) => new Part { Name = name, Layer = layer };
 
         /// <summary>A value the scene's author set by hand, built from the owner.</summary>
         public static Part Custom(Func<Component, object> build) => new Part { Build = build };
@@ -93,6 +102,20 @@ namespace Player
             ["LearningCenterLevelUIManager.missionPanelPrefab_Collaboration"] = Prefab(typeof(SelectQuestionPanel_Collaboration)),
             ["LearningCenterLevelManager.chapterParent"] = Inactive(typeof(ChapterPanelPaging)),
             ["ChapterPanelPaging.chapterParent"] = Self(),
+            ["TutorialManager.overlay"] = Inactive(),
+            ["LCActionBlocksAnswer.tubeLock"] = InContainer(),
+            ["LCCommandManager.mainPanelBaseCollider"] = Named("MainCommandsParent", 8),
+            ["LCCommandManager.mainPanelTopCollider"] = Named("Main1stChildCollider", 8),
+            ["LCCommandManager.functionOnePanelBaseCollider"] = Named("FunctionOneCommandsParent", 8),
+            ["LCCommandManager.functionOnePanelTopCollider"] = Named("FunctionOne1stChildCollider", 8),
+            ["LCCommandManager.functionTwoPanelBaseCollider"] = Named("FunctionTwoCommandsParent", 8),
+            ["LCCommandManager.functionTwoPanelTopCollider"] = Named("FunctionTwo1stChildCollider", 8),
+            ["ClassroomCommandManager.mainPanelBaseCollider"] = Named("MainCommandsParent", 8),
+            ["ClassroomCommandManager.mainPanelTopCollider"] = Named("Main1stChildCollider", 8),
+            ["ClassroomCommandManager.functionOnePanelBaseCollider"] = Named("FunctionOneCommandsParent", 8),
+            ["ClassroomCommandManager.functionOnePanelTopCollider"] = Named("FunctionOne1stChildCollider", 8),
+            ["ClassroomCommandManager.functionTwoPanelBaseCollider"] = Named("FunctionTwoCommandsParent", 8),
+            ["ClassroomCommandManager.functionTwoPanelTopCollider"] = Named("FunctionTwo1stChildCollider", 8),
             ["LearningCenterLevelManager.stageDescriptionPanel"] = Scene(typeof(StageDescriptionPanel)),
             ["LearningCenterLevelManager.stageDescriptionPanelSmall"] = Scene(typeof(StageDescriptionPanel)),
             ["GameSceneAssetRef.commandTypePrefabMappingList"] = Custom(owner => new List<CommandTypePrefabMapping>
@@ -102,6 +125,12 @@ namespace Player
                 BlockPrefabs(owner, CommandDetails.CommandType.Loop, typeof(LCActionBlocks), typeof(LCLoopActionBlock)),
                 BlockPrefabs(owner, CommandDetails.CommandType.If, typeof(LCActionBlocks), typeof(LCIfActionBlock)),
                 BlockPrefabs(owner, CommandDetails.CommandType.Function, typeof(FunctionActionBlock)),
+            }),
+            ["LCStageMapManager.endObjectPrefab"] = Custom(owner =>
+            {
+                GameObject end = Engine.MakePlaceholder(owner, "endObjectPrefab", true, true);
+                Engine.MakePlaceholder(end.transform, "endPoint", true, false, typeof(BoxCollider));
+                return end;
             }),
             ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController)),
             ["SingleModeCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
@@ -146,6 +175,7 @@ namespace Player
             ["PlayerController.genderRuntimeAnimators"] = Many(2),
             ["PlayerController.genderSpaceman"] = Many(2),
             ["ResultPanel.localizedLabels"] = Many(5),
+            ["ResultPanel.stars"] = Many(3),
             ["SettingsPanelLanguageManager.localizedLabels"] = Many(19),
             ["StageDescriptionPanel.localizedLabels"] = Many(6),
             ["StageMapManager.cameraPosition"] = Many(5),
@@ -180,8 +210,18 @@ namespace Player
                 if (part.SceneObject != null)
                     return Engine.ValueFor(field.FieldType, ((Component)UnityEngine.Object.FindObjectOfType(part.SceneObject, true)
                         ?? new GameObject(part.SceneObject.Name).AddComponent(part.SceneObject)).gameObject);
+                if (part.Contained)
+                {
+                    GameObject container = Engine.MakePlaceholder(owner, field.Name + "Container", true, false);
+                    GameObject inner = Engine.MakePlaceholder(container.transform, field.Name, true, false);
+                    return Engine.ValueFor(field.FieldType, inner);
+                }
                 if (element == null)
-                    return Engine.ValueFor(field.FieldType, Engine.MakePlaceholder(owner, field.Name, part.Active, part.Prefab, part.Components));
+                {
+                    GameObject single = Engine.MakePlaceholder(owner, part.Name ?? field.Name, part.Active, part.Prefab, part.Components);
+                    single.layer = part.Layer;
+                    return Engine.ValueFor(field.FieldType, single);
+                }
                 System.Collections.IList items = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
                 for (int i = 0; i < part.Count; i++)
                     items.Add(element.IsValueType ? Activator.CreateInstance(element)
