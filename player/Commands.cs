@@ -80,8 +80,6 @@ namespace Player
         public static void Settle()
         {
             Engine.RunUntilIdle();
-            Engine.RunFrames(2);
-            Engine.RunUntilIdle();
             Input.EndFrame();
         }
 

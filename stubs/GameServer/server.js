@@ -25,6 +25,49 @@ function failure(code, message) {
   return { success: false, errors: { code: code, message: message }, messages: [message], result: [], result_info: {} };
 }
 
+// A zip of the given files (stored, no compression), as the content updates are sent.
+function zip(files) {
+  const crcTable = Array.from({ length: 256 }, (_, n) => {
+    let c = n;
+    for (let k = 0; k < 8; k++) c = c & 1 ? 0xEDB88320 ^ (c >>> 1) : c >>> 1;
+    return c >>> 0;
+  });
+  const crc32 = (buf) => {
+    let c = 0xFFFFFFFF;
+    for (const b of buf) c = crcTable[(c ^ b) & 0xFF] ^ (c >>> 8);
+    return (c ^ 0xFFFFFFFF) >>> 0;
+  };
+  const locals = [], centrals = [];
+  let offset = 0;
+  for (const [name, data] of files) {
+    const nameBuf = Buffer.from(name), crc = crc32(data);
+    const local = Buffer.alloc(30);
+    local.writeUInt32LE(0x04034b50, 0); local.writeUInt16LE(20, 4); local.writeUInt32LE(crc, 14);
+    local.writeUInt32LE(data.length, 18); local.writeUInt32LE(data.length, 22); local.writeUInt16LE(nameBuf.length, 26);
+    const central = Buffer.alloc(46);
+    central.writeUInt32LE(0x02014b50, 0); central.writeUInt16LE(20, 4); central.writeUInt16LE(20, 6); central.writeUInt32LE(crc, 16);
+    central.writeUInt32LE(data.length, 20); central.writeUInt32LE(data.length, 24); central.writeUInt16LE(nameBuf.length, 28);
+    central.writeUInt32LE(offset, 42);
+    locals.push(local, nameBuf, data);
+    centrals.push(central, nameBuf);
+    offset += 30 + nameBuf.length + data.length;
+  }
+  const centralBuf = Buffer.concat(centrals), end = Buffer.alloc(22);
+  end.writeUInt32LE(0x06054b50, 0); end.writeUInt16LE(files.length, 8); end.writeUInt16LE(files.length, 10);
+  end.writeUInt32LE(centralBuf.length, 12); end.writeUInt32LE(offset, 16);
+  return Buffer.concat([...locals, centralBuf, end]);
+}
+
+// The level content of each product, as the version answer offers it for download.
+const contentProducts = { learning_centre_full: 'levelstage_full_version.json', explorer_program: 'levelstage_explorer.json', hour_of_code: 'levelstage_hour_of_code.json' };
+
+function levelContent(base) {
+  return Object.entries(contentProducts).map(([productType, file]) => {
+    const data = fs.readFileSync(path.join(levelFolder, file));
+    return { productType: productType, checksum: crypto.createHash('md5').update(data).digest('hex'), size: data.length, url: base + '/content/' + productType + '.zip' };
+  });
+}
+
 function newToken() {
   return crypto.randomBytes(16).toString('hex');
 }
@@ -100,14 +143,14 @@ function login(account) {
 
 const routes = {
   'GET /health': () => ({ ok: true }),
-  'POST /api/version': (body) => envelope({
+  'POST /api/version': (body, base) => envelope({
     uniqueID: body.uniqueID || crypto.randomUUID(),
     neeedToUpdate: false,
     isForce: 0,
     appUrl: '',
     configuration: { learningCentre: { showInAppReportButton: true } },
     externalLogin: { edmodo: data.edmodo },
-    content: { level: [], question: [] }
+    content: { level: levelContent(base), question: [] }
   }),
   'POST /api/user/login': (body) => {
     const account = data.accounts.find(a => a.username === body.username);
@@ -184,15 +227,21 @@ const server = http.createServer((req, res) => {
   req.on('end', () => {
     const url = new URL(req.url, 'http://127.0.0.1');
     const body = Object.assign(Object.fromEntries(url.searchParams), parseBody(req, Buffer.concat(chunks).toString('utf8')));
-    const route = routes[req.method + ' ' + url.pathname];
     console.log(req.method + ' ' + url.pathname);
+    const content = url.pathname.match(/^\/content\/(\w+)\.zip$/);
+    if (req.method === 'GET' && content && contentProducts[content[1]]) {
+      res.writeHead(200, { 'Content-Type': 'application/zip' });
+      res.end(zip([['levelstage.json', fs.readFileSync(path.join(levelFolder, contentProducts[content[1]]))]]));
+      return;
+    }
+    const route = routes[req.method + ' ' + url.pathname];
     if (!route) {
       res.writeHead(404, { 'Content-Type': 'application/json' });
       res.end(JSON.stringify(failure(404, 'Not found')));
       return;
     }
     res.writeHead(200, { 'Content-Type': 'application/json' });
-    res.end(JSON.stringify(route(body)));
+    res.end(JSON.stringify(route(body, 'http://' + req.headers.host)));
   });
 });
 

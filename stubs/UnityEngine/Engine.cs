@@ -218,12 +218,16 @@ namespace UnityEngine
             while (Time.time < end) { Frame(); WaitForIO(); }
         }
 
-        /// <summary>Runs frames until nothing waits on real I/O, up to a limit of real time.</summary>
+        /// <summary>Runs frames until nothing has waited on real I/O for ten frames, up to a limit of real time.</summary>
         public static void RunUntilIdle(float maxRealSeconds = 15f)
         {
             DateTime end = DateTime.UtcNow.AddSeconds(maxRealSeconds);
-            Frame();
-            while (PendingIO > 0 && DateTime.UtcNow < end) { System.Threading.Thread.Sleep(2); Frame(); }
+            for (int quiet = 0; quiet < 10 && DateTime.UtcNow < end;)
+            {
+                Frame();
+                if (PendingIO > 0) { quiet = 0; System.Threading.Thread.Sleep(1); }
+                else quiet++;
+            }
         }
 
         static void WaitForIO() { if (PendingIO > 0) System.Threading.Thread.Sleep(2); }

@@ -22,8 +22,11 @@ namespace Game.Tests
             SqliteCommand cmd = db.CreateCommand();
             cmd.CommandText = "PRAGMA user_version";
             Assert.Equal(5L, (long)cmd.ExecuteScalar());
-            cmd.CommandText = "SELECT count(*) FROM asset_checksum WHERE asset_type = 'LevelDetails'";
-            Assert.Equal(3L, (long)cmd.ExecuteScalar());
+            cmd.CommandText = "SELECT count(*) FROM asset_checksum WHERE asset_type = 'LevelDetails' AND additional_info = 'levelstage_hour_of_code.json'";
+            Assert.Equal(1L, (long)cmd.ExecuteScalar());
+            // The version answer offered each program's level content, and it was downloaded.
+            cmd.CommandText = "SELECT count(*) FROM asset_checksum WHERE asset_type = 'LevelDetails' AND additional_info = 'hour_of_code'";
+            Assert.Equal(1L, (long)cmd.ExecuteScalar());
         }
 
         [Fact]
