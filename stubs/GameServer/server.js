@@ -14,7 +14,11 @@ const data = JSON.parse(fs.readFileSync(path.join(__dirname, 'data.json'), 'utf8
 
 const sessions = new Map();   // token -> account (a guest is an account too)
 const results = [];           // every trial list sent: {userId, questionId, status, difficulty, trialsList}
-const logs = { pixel: [], analytics: [] };
+const logs = { pixel: [], analytics: [], pllog: [] };
+const missions = [];          // creative-space missions created: {uniqueId, content, suggestedAnswer, createdBy, ...}
+const plays = [];             // creative-space plays: {questionUniqueId, name, status, trialsList}
+const arbgQuestions = [];     // ThunderGo questions with their trials
+const classroomResults = [];  // classroom rounds: {questionId, status, trialsList}
 let nextGuestId = 9000;
 
 function envelope(result, extra) {
@@ -66,6 +70,37 @@ function levelContent(base) {
     const data = fs.readFileSync(path.join(levelFolder, file));
     return { productType: productType, checksum: crypto.createHash('md5').update(data).digest('hex'), size: data.length, url: base + '/content/' + productType + '.zip' };
   });
+}
+
+function loc(text) {
+  return { zh_HK: text, zh_CN: text, en_US: text, es_MX: text, th_TH: text, ko_KR: text };
+}
+
+function map(file) {
+  return JSON.parse(fs.readFileSync(path.join(levelFolder, file), 'utf8'));
+}
+
+// A map for the given number of players: each player walks its own row to its own goal.
+function teamMap(players) {
+  const m = map('question_1.json');
+  m.players = []; m.stageMap = [];
+  for (let p = 0; p < players; p++) {
+    m.players.push({ startPosX: 0, startPosY: p * 2, startPosZ: 0, startRotation: 4, team: p + 1, endPosX: 2, endPosY: p * 2, endPosZ: 0 });
+    m.stageMap.push({ posX: 0, posY: p * 2, posZ: 0, typeId: 1 }, { posX: 1, posY: p * 2, posZ: 0, typeId: 1 });
+  }
+  return m;
+}
+
+// A blank 1x1 PNG: the stand-in has no art.
+const blankPng = Buffer.from('89504e470d0a1a0a0000000d49484452000000010000000108060000001f15c4890000000d4944415478da63f8ffff3f0005fe02fea7d6a4c80000000049454e44ae426082', 'hex');
+
+function allQuestions() {
+  const out = [];
+  for (const product of Object.keys(productFiles))
+    for (const level of levelsOf(product))
+      for (const stage of level.stages)
+        for (const q of stage.questions) out.push({ product: product, level: level, stage: stage, question: q });
+  return out;
 }
 
 function newToken() {
@@ -209,9 +244,141 @@ const routes = {
     if (r) r.difficulty = body.difficulty;
     return envelope([]);
   },
+  'POST /api/global/main': (body) => envelope({ lang: body.lang, product: body.product }),
+  'POST /api/question/level/list': (body) => {
+    const account = accountFor(body.token);
+    if (!account) return failure(401, 'Token expired');
+    const progress = progressFor(account, 'lc');
+    return envelope(levelsOf('lc').map((level, i) => {
+      const stages = progress[i] ? progress[i].stages : [];
+      return { id: level.id, levelName: 'Level ' + level.order, levelNickname: level.levelName.en_US, collectedStars: stages.reduce((n, st) => n + st.collectedStars, 0),
+        totalStars: level.stages.reduce((n, st) => n + st.totalStars, 0), imagePath: '/images/planet_' + level.id + '.png' };
+    }));
+  },
+  'POST /api/question/stage/list': (body) => {
+    const account = accountFor(body.token);
+    if (!account) return failure(401, 'Token expired');
+    const levels = levelsOf('lc'), progress = progressFor(account, 'lc');
+    const i = levels.findIndex(l => String(l.id) === String(body.levelId));
+    if (i < 0) return envelope([]);
+    return envelope(levels[i].stages.map((stage, si) => {
+      const st = progress[i].stages[si];
+      return { stageId: stage.id, stageName: stage.name, learningObjective: stage.learningObjective.en_US, unlocked: st.unlocked ? 1 : 0,
+        stages: stage.questions.map((q, qi) => ({ question_id: q.id, name: q.order, completed: st.questions[qi].completed ? 1 : 0, nextActiveLevel: st.questions[qi].nextActiveLevel ? 1 : 0,
+          userStarsCollected: st.questions[qi].userStarsCollected, checksum: crypto.createHash('md5').update(JSON.stringify(map(q.fileName))).digest('hex'), showTutorial: q.showTutorial ? 1 : 0, info: q.info })) };
+    }));
+  },
+  'POST /api/question/detail': (body) => {
+    const found = allQuestions().find(x => String(x.question.id) === String(body.questionId));
+    return found ? envelope(map(found.question.fileName)) : failure(404, 'No such question');
+  },
+  'POST /api/collaboration/getGroupDetails': (body) => {
+    const room = rooms.get(body.groupUniqueId);
+    const result = room ? [{ group_id: room.id, group_unique_id: room.id, status: room.status, is_auto_start: 0, question_id: room.questionId, order: 1, filename_ref: 'question_' + room.questionId + '.json', is_overed: room.status === 'ROUND_ENDED' ? 1 : 0 }] : [];
+    return { success: true, errors: [], messages: [], result: result, result_info: {} };
+  },
+  'POST /api/privateUse/getAllQuestions': (body) => envelope(allQuestions()
+    .filter(x => (!body.levelId || String(x.level.id) === String(body.levelId)) && (!body.stageId || String(x.stage.id) === String(body.stageId)))
+    .map(x => ({ id: x.question.id, filename_ref: x.question.fileName }))),
+  'POST /api/user/question': (body) => {
+    const account = accountFor(body.token);
+    if (!account) return failure(401, 'Token expired');
+    for (const q of body.questions || []) arbgQuestions.push({ userId: account.userId, question: q });
+    return envelope([]);
+  },
+  'POST /api/user/report': (body) => {
+    const account = accountFor(body.token);
+    if (!account) return failure(401, 'Token expired');
+    const progress = progressFor(account, 'lc');
+    return envelope(levelsOf('lc').map((level, i) => {
+      const questions = progress[i].stages.flatMap(st => st.questions);
+      const played = questions.filter(q => q.completed).length, total = questions.length;
+      const stars = questions.reduce((n, q) => n + q.userStarsCollected, 0), starTotal = level.stages.reduce((n, st) => n + st.totalStars, 0);
+      const score = starTotal ? Math.round(100 * stars / starTotal) : 0;
+      const grade = score >= 80 ? 'A' : score >= 60 ? 'B' : score >= 40 ? 'C' : 'D';
+      return { levelName: level.levelName.en_US, levelId: level.id, locked: !progress[i].stages[0].unlocked, played: played > 0,
+        report: { grade: grade, score: score, timeSpent: 0, missionTotal: total, missionPlayed: played, starTotal: starTotal, starCollected: stars, recommendation: '',
+          kpTotal: level.stages.length, kpGained: progress[i].stages.filter(st => st.questions.every(q => q.completed)).length,
+          kps: level.stages.map((st, si) => ({ kpName: st.name, grade: grade, id: st.id, score: score })),
+          completeness: { complete: { numOfMission: played, percentage: total ? Math.round(100 * played / total) : 0 }, attempted: { numOfMission: played, percentage: total ? Math.round(100 * played / total) : 0 },
+            notPlayedYet: { numOfMission: total - played, percentage: total ? Math.round(100 * (total - played) / total) : 0 } },
+          tryToImprove: { name: level.stages[0].name, description: '' }, lastUpdateAt: Math.floor(Date.now() / 1000) } };
+    }));
+  },
+  'POST /api/classroom/lesson/list': () => envelope({ lessonLists: data.lessons }),
+  'POST /api/classroom/material/list': (body) => {
+    const lesson = data.lessons.find(l => String(l.id) === String(body.lessonId));
+    return envelope({ materialLists: lesson ? lesson.chapters.flatMap(c => c.materials) : [] });
+  },
+  'POST /api/classroom/material/detail': (body) => {
+    const material = data.materials[body.uuid];
+    if (!material) return failure(404, 'No such material');
+    const pages = [];
+    for (let i = 1; i <= material.pages; i++) pages.push({ order: i, type: 'image', content: '', imageUrl: '/images/' + body.uuid + '-page' + i + '.png', thumbnailUrl: '/images/' + body.uuid + '-thumb' + i + '.png' });
+    return envelope({ contentLists: pages });
+  },
+  'POST /api/classroom/material/question': (body) => {
+    const material = data.materials[body.uuid];
+    if (!material) return failure(404, 'No such material');
+    return envelope({ materialQuestionLists: material.questions.map(q => ({ uuid: q.uuid, difficulty: q.difficulty, noOfPlayers: q.noOfPlayers, order: q.order,
+      info: { objective: loc('Reach the goal.'), imagesAndText: [{ image: loc('/images/General_1.png'), text: loc('Use Forward blocks.') }] } })) });
+  },
+  'POST /api/classroom/material/questionDetail': (body) => {
+    const q = Object.values(data.materials).flatMap(m => m.questions).find(x => x.uuid === body.uuid);
+    if (!q) return failure(404, 'No such question');
+    return envelope({ materialQuestionDetail: q.noOfPlayers > 1 ? teamMap(q.noOfPlayers) : map(q.map) });
+  },
+  'POST /api/classroom/collaboration/questionDetail': (body) => {
+    const players = parseInt(body.players, 10) || 2;
+    return envelope({ collaobrationQuestionDetail: Object.assign(teamMap(players), { questionUuid: 'collab-' + players + '-' + (body.difficulty || 'random') }) });
+  },
+  'POST /api/classroom/result/entireRoundAnswer': (body) => { classroomResults.push(body); return envelope({ resultId: classroomResults.length }); },
+  'POST /api/classroom/creativeSpace/submitGeneratedMission': (body) => {
+    const mission = { uniqueId: crypto.randomBytes(4).toString('hex'), traps: String(body.traps), crystals: String(body.crystals), content: body.content, suggestedAnswer: body.suggestedAnswer,
+      createdBy: body.name, email: body.email, createdAtTS: Math.floor(Date.now() / 1000) };
+    missions.unshift(mission);
+    return envelope({ uniqueId: mission.uniqueId, traps: mission.traps, crystals: mission.crystals, createdBy: mission.createdBy, createdAtTS: mission.createdAtTS });
+  },
+  'GET /api/classroom/creativeSpace/missionList': (body, base) => {
+    const perPage = 10, page = Math.max(1, parseInt(body.page, 10) || 1), last = Math.max(1, Math.ceil(missions.length / perPage));
+    const data_ = missions.slice((page - 1) * perPage, page * perPage).map(missionSummary);
+    const url = (p) => p >= 1 && p <= last ? base + '/api/classroom/creativeSpace/missionList?page=' + p : '';
+    return envelope({ data: data_, total: missions.length, per_total: perPage, current_page: page, last_page: last, from: (page - 1) * perPage + 1, to: (page - 1) * perPage + data_.length,
+      prev_page_url: url(page - 1), next_page_url: url(page + 1) });
+  },
+  'GET /api/classroom/creativeSpace/popularMissionList': () => envelope({ missionList: missions.slice().sort((a, b) => timesCompleted(b) - timesCompleted(a)).slice(0, 10).map(missionSummary) }),
+  'POST /api/classroom/creativeSpace/questionDetail': (body) => {
+    const mission = missions.find(m => m.uniqueId === body.uniqueId);
+    if (!mission) return failure(404, 'No such mission');
+    const content = typeof mission.content === 'string' ? JSON.parse(mission.content) : mission.content;
+    const answer = typeof mission.suggestedAnswer === 'string' ? JSON.parse(mission.suggestedAnswer) : mission.suggestedAnswer;
+    return envelope(Object.assign({}, content, { suggestedAnswer: answer }));
+  },
+  'POST /api/classroom/creativeSpace/submitMissionAnswer': (body) => { plays.push(body); return envelope([]); },
+  'POST /api/classroom/auth/scanCode': (body) => {
+    const account = accountFor(body.token);
+    const socket = qrWaiting.get(body.content);
+    if (!account || !socket) return failure(400, 'Invalid code');
+    qrWaiting.delete(body.content);
+    const token = newToken();
+    sessions.set(token, account);
+    socket.emit('loginSuccess', JSON.stringify({ userToken: token, userDisplayName: account.displayName }));
+    return envelope([]);
+  },
+  'POST /pixel': (body) => { logs.pllog.push(...(body.batch || [])); return envelope([]); },
   'POST /api/analytics': (body) => { logs.analytics.push(...(body.contentList || [])); return envelope([]); },
   'POST /api/v1/pixel': (body) => { logs.pixel.push(...(body.contentList || [])); return envelope([]); }
 };
+
+function timesCompleted(mission) {
+  return plays.filter(p => p.questionUniqueId === mission.uniqueId && p.status === 'complete').length;
+}
+
+function missionSummary(mission) {
+  const done = plays.filter(p => p.questionUniqueId === mission.uniqueId && p.status === 'complete');
+  const best = done.map(p => ({ playBy: p.name, timeSpend: ((p.trialsList || []).slice(-1)[0] || {}).timeSpend || 0 })).sort((a, b) => a.timeSpend - b.timeSpend)[0];
+  return { uniqueId: mission.uniqueId, createdBy: mission.createdBy, createdAtTS: mission.createdAtTS, crystals: mission.crystals, traps: mission.traps, compltedCount: done.length, bestPlayer: best || { playBy: '', timeSpend: 0 } };
+}
 
 function parseBody(req, text) {
   const type = req.headers['content-type'] || '';
@@ -228,6 +395,11 @@ const server = http.createServer((req, res) => {
     const url = new URL(req.url, 'http://127.0.0.1');
     const body = Object.assign(Object.fromEntries(url.searchParams), parseBody(req, Buffer.concat(chunks).toString('utf8')));
     console.log(req.method + ' ' + url.pathname);
+    if (req.method === 'GET' && /^\/(images|web)\//.test(url.pathname)) {
+      res.writeHead(200, { 'Content-Type': url.pathname.endsWith('.png') ? 'image/png' : 'text/html' });
+      res.end(url.pathname.endsWith('.png') ? blankPng : '<html><body>' + url.pathname + '</body></html>');
+      return;
+    }
     const content = url.pathname.match(/^\/content\/(\w+)\.zip$/);
     if (req.method === 'GET' && content && contentProducts[content[1]]) {
       res.writeHead(200, { 'Content-Type': 'application/zip' });
@@ -246,13 +418,120 @@ const server = http.createServer((req, res) => {
 });
 
 const io = new Server(server, { allowEIO3: true, cors: { origin: '*' } });
+const online = new Map();    // userId -> {socket, account}
+const qrWaiting = new Map(); // QR code text -> socket of the classroom screen that shows it
+const rooms = new Map();     // room id -> {id, teacher, questionId, levelKey, map, players: [userId], ready: Map(userId -> answers), status, missionNum}
+
+function roomPlayers(room) {
+  return room.players.map((id, i) => {
+    const entry = online.get(id);
+    const account = entry ? entry.account : { userId: id, amsUserId: id, displayName: 'Player ' + (i + 1), gender: 'male' };
+    return { account: account, index: i };
+  });
+}
+
+function toRoom(room, event, payload) {
+  for (const id of room.players) {
+    const entry = online.get(id);
+    if (entry) entry.socket.emit(event, payload);
+  }
+}
+
+function usersInRoom(room) {
+  return { total: room.players.length, question_id: room.questionId,
+    userList: roomPlayers(room).map(p => ({ id: p.account.amsUserId, name: p.account.displayName, isHost: p.index === 0, playerNum: p.index })) };
+}
+
+function startGame(room) {
+  room.status = 'IN_GAME';
+  room.ready = new Map();
+  return { roomID: room.id, roomInfo: { map: room.map, level: room.levelKey }, roomStatus: 'IN_GAME', roomNum: 1,
+    playerList: roomPlayers(room).map(p => ({ amsID: p.account.amsUserId, name: p.account.displayName, gender: p.account.gender, online: 'true', role: 'player' + (p.index + 1) })),
+    questionID: room.questionId, missionNum: room.missionNum };
+}
+
+function roomOf(userId) {
+  return [...rooms.values()].find(r => r.players.includes(userId));
+}
+
 io.on('connection', (socket) => {
+  let account;
   socket.on('login', (...args) => {
     const token = Array.isArray(args[0]) ? args[0][0] : args[0];
-    const account = accountFor(token);
-    if (account) socket.emit('login_callback', account.userId);
+    account = accountFor(token);
+    if (account) {
+      online.set(account.userId, { socket: socket, account: account });
+      socket.emit('login_callback', account.userId);
+      const pending = [...rooms.values()].find(r => r.invited.includes(account.username) && !r.players.includes(account.userId));
+      if (pending) socket.emit('ask_for_join_room', pending.invitation);
+    } else {
+      // A screen without a session asks for a QR code; a phone that scans it confirms the login.
+      const code = 'cg-login-' + crypto.randomBytes(6).toString('hex');
+      qrWaiting.set(code, socket);
+      socket.emit('qrcode', code);
+    }
   });
-  socket.on('logout', () => {});
+  socket.on('logout', () => { if (account) online.delete(account.userId); });
+  socket.on('join_room', (roomId) => {
+    const room = rooms.get(String(roomId));
+    if (!account || !room) return;
+    if (room.players.length >= room.size) { socket.emit('room_full', 'The room is full'); return; }
+    if (!room.players.includes(account.userId)) room.players.push(account.userId);
+    toRoom(room, 'users_in_room', usersInRoom(room));
+  });
+  socket.on('leave_room', (roomId) => {
+    const room = rooms.get(String(roomId));
+    if (!account || !room) return;
+    room.players = room.players.filter(id => id !== account.userId);
+    toRoom(room, 'user_left_room', account.displayName);
+  });
+  socket.on('submit_cmd', (...args) => {
+    const room = account && roomOf(account.userId);
+    if (!room) return;
+    room.ready.set(account.userId, JSON.parse(args[args.length === 3 ? 2 : 5] || '{"answer":[]}').answer || []);
+    toRoom(room, 'user_ready', { playerList: [...room.ready.keys()].map(id => online.get(id) ? online.get(id).account.amsUserId : id) });
+    if (room.ready.size === room.players.length) {
+      toRoom(room, 'simulation_start', { playerCommands: [...room.ready.entries()].map(([id, answers]) => ({ amsID: online.get(id) ? online.get(id).account.amsUserId : id, answers: answers })) });
+      room.ready = new Map();
+    }
+  });
+  socket.on('cancel_cmd', () => {
+    const room = account && roomOf(account.userId);
+    if (!room) return;
+    room.ready.delete(account.userId);
+    toRoom(room, 'user_ready', { playerList: [...room.ready.keys()].map(id => online.get(id).account.amsUserId) });
+  });
+  socket.on('mission_complete', () => { const room = account && roomOf(account.userId); if (room) room.status = 'ROUND_ENDED'; });
+  socket.on('mission_fail', () => {});
+  socket.on('disconnect', () => { if (account && online.get(account.userId) && online.get(account.userId).socket === socket) online.delete(account.userId); });
 });
+
+// The teacher's side of a room, driven by requests to the stand-in (see README).
+const controls = {
+  'POST /control/invite': (body) => {
+    const teacher = data.accounts.find(a => a.role === 'teacher');
+    const question = allQuestions().find(x => String(x.question.id) === String(body.questionId || 1));
+    const room = { id: String(100 + rooms.size + 1), questionId: question.question.id, levelKey: 1, map: question.question.fileName, size: parseInt(body.players, 10) || 2,
+      invited: body.usernames ? String(body.usernames).split(',') : data.accounts.filter(a => a.role === 'student').map(a => a.username),
+      players: [], ready: new Map(), status: 'WAITING', missionNum: 1 };
+    room.invitation = { groupId: room.id, teacherDisplayName: teacher.displayName,
+      questionDetails: { mapName: question.stage.name, levelName: question.level.levelName.en_US, totalPlayer: String(room.size), thumbnail: '/images/map.png' },
+      mission: [question.question.info.objective.en_US], status: 'WAITING' };
+    rooms.set(room.id, room);
+    for (const entry of online.values()) if (room.invited.includes(entry.account.username)) entry.socket.emit('ask_for_join_room', room.invitation);
+    return { roomId: room.id };
+  },
+  'POST /control/start': (body) => { const room = rooms.get(String(body.roomId)); if (room) toRoom(room, 'start_game', startGame(room)); return { ok: !!room }; },
+  'POST /control/pause': (body) => { const room = rooms.get(String(body.roomId)); if (room) toRoom(room, 'pause_room'); return { ok: !!room }; },
+  'POST /control/unpause': (body) => { const room = rooms.get(String(body.roomId)); if (room) toRoom(room, 'unpause_room'); return { ok: !!room }; },
+  'POST /control/kick': (body) => {
+    const entry = [...online.values()].find(e => e.account.username === body.username);
+    if (entry) entry.socket.emit('kick_out');
+    return { ok: !!entry };
+  },
+  'POST /control/end': (body) => { const room = rooms.get(String(body.roomId)); if (room) { toRoom(room, 'end_game'); rooms.delete(room.id); } return { ok: !!room }; },
+  'GET /control/results': () => ({ results: results, classroomResults: classroomResults, missions: missions, plays: plays, logs: logs })
+};
+Object.assign(routes, controls);
 
 server.listen(port, '127.0.0.1', () => console.log('game server stand-in on http://127.0.0.1:' + port));
