@@ -57,6 +57,7 @@ namespace Player
             public Type SceneObject;
             public bool IsList;
             public bool Contained;
+            public bool IsContainer;
             public string Name;
             public int Layer;
             public Func<Component, object> Build;
@@ -82,6 +83,9 @@ namespace Player
 
         /// <summary>A placeholder with the name and layer that the code tells it by.</summary>
         public static Part Named(string name, int layer = 0) => new Part { Name = name, Layer = layer };
+
+        /// <summary>A container object holding this many children that carry these components.</summary>
+        public static Part Children(int count, params Type[] components) => new Part { Count = count, Components = components, IsContainer = true };
 
         /// <summary>A value the scene's author set by hand, built from the owner.</summary>
         public static Part Custom(Func<Component, object> build) => new Part { Build = build };
@@ -176,6 +180,15 @@ namespace Player
             ["PlayerController.genderSpaceman"] = Many(2),
             ["ResultPanel.localizedLabels"] = Many(5),
             ["ResultPanel.stars"] = Many(3),
+            ["TeacherInvitation.missionTexts"] = Many(3),
+            ["TeacherInvitation.playersList"] = Children(4, typeof(PlayerInfo)),
+            ["LCMultiplayerManager.playerColor"] = Many(8),
+            ["LCMultiplayerManager.readyColor"] = Many(4),
+            ["CollaborationPauseMenu.frameColors"] = Many(4),
+            ["LCMultiplayerManager.resultPlayerNames"] = Many(4),
+            ["TeacherInvitation.waitingRoomMissionTexts"] = Many(3),
+            ["VerifyAppData.orderedExplorerProgramSpriteList"] = Many(4),
+            ["LearningCenterLevelManager.orderedGetFullVersionSpriteList"] = Many(4),
             ["SettingsPanelLanguageManager.localizedLabels"] = Many(19),
             ["StageDescriptionPanel.localizedLabels"] = Many(6),
             ["StageMapManager.cameraPosition"] = Many(5),
@@ -210,6 +223,12 @@ namespace Player
                 if (part.SceneObject != null)
                     return Engine.ValueFor(field.FieldType, ((Component)UnityEngine.Object.FindObjectOfType(part.SceneObject, true)
                         ?? new GameObject(part.SceneObject.Name).AddComponent(part.SceneObject)).gameObject);
+                if (part.IsContainer)
+                {
+                    GameObject container = Engine.MakePlaceholder(owner, field.Name, true, false);
+                    for (int i = 0; i < part.Count; i++) Engine.MakePlaceholder(container.transform, field.Name + i, true, false, part.Components);
+                    return Engine.ValueFor(field.FieldType, container);
+                }
                 if (part.Contained)
                 {
                     GameObject container = Engine.MakePlaceholder(owner, field.Name + "Container", true, false);

@@ -521,7 +521,14 @@ const controls = {
     for (const entry of online.values()) if (room.invited.includes(entry.account.username)) entry.socket.emit('ask_for_join_room', room.invitation);
     return { roomId: room.id };
   },
-  'POST /control/start': (body) => { const room = rooms.get(String(body.roomId)); if (room) toRoom(room, 'start_game', startGame(room)); return { ok: !!room }; },
+  'POST /control/start': (body) => {
+    const room = rooms.get(String(body.roomId));
+    if (!room) return { ok: false };
+    toRoom(room, 'start_game', startGame(room));
+    toRoom(room, 'user_ready', { playerList: [] });
+    toRoom(room, 'list_online_players', { playerList: roomPlayers(room).map(p => p.account.amsUserId) });
+    return { ok: true };
+  },
   'POST /control/pause': (body) => { const room = rooms.get(String(body.roomId)); if (room) toRoom(room, 'pause_room'); return { ok: !!room }; },
   'POST /control/unpause': (body) => { const room = rooms.get(String(body.roomId)); if (room) toRoom(room, 'unpause_room'); return { ok: !!room }; },
   'POST /control/kick': (body) => {

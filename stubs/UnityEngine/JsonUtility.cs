@@ -29,7 +29,7 @@ namespace UnityEngine
         public static object FromJson(string json, Type type)
         {
             if (string.IsNullOrEmpty(json)) return null;
-            object target = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
+            object target = Create(type);
             target = Overwrite(ParseObject(json), target);
             return target;
         }
@@ -39,6 +39,11 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return;
             Overwrite(ParseObject(json), objectToOverwrite);
         }
+
+        /// <summary>Like Unity, a class without a parameterless constructor is made without running one.</summary>
+        static object Create(Type t) =>
+            t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 
         static JObject ParseObject(string json)
         {
@@ -89,8 +94,7 @@ namespace UnityEngine
             if (t == typeof(string)) return null;
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
             if (t.IsGenericType) return Activator.CreateInstance(t);
-            return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Overwrite(new JObject(), Activator.CreateInstance(t, true)) : null;
+            return Overwrite(new JObject(), Create(t));
         }
 
         static object Read(JToken token, Type t, object existing)
@@ -115,7 +119,7 @@ namespace UnityEngine
                     items.CopyTo(a, 0);
                     return a;
                 }
-                object target = Activator.CreateInstance(t, true);
+                object target = Create(t);
                 return token is JObject o ? Overwrite(o, target) : Overwrite(new JObject(), target);
             }
             catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
@@ -162,7 +166,7 @@ namespace UnityEngine
                 return;
             }
             if (depth > 10) { sb.Append("{}"); return; }
-            WriteObject(sb, v ?? Activator.CreateInstance(t, true), depth);
+            WriteObject(sb, v ?? Create(t), depth);
         }
     }
 }

@@ -64,6 +64,19 @@ namespace Game.Tests
             throw new InvalidOperationException("The start ended:\n" + log);
         }
 
+        /// <summary>Lets game time pass until the screen shows what is expected (events from the server arrive in real time).</summary>
+        public string WaitFor(string expected, int seconds = 20)
+        {
+            string screen = "";
+            for (DateTime end = DateTime.UtcNow.AddSeconds(seconds); DateTime.UtcNow < end;)
+            {
+                screen = Do("sec 0.5").Screen();
+                if (screen.Contains(expected)) return screen;
+                System.Threading.Thread.Sleep(100);
+            }
+            return screen;
+        }
+
         public void Dispose()
         {
             try
