@@ -537,7 +537,7 @@ const controls = {
     return { ok: !!entry };
   },
   'POST /control/end': (body) => { const room = rooms.get(String(body.roomId)); if (room) { toRoom(room, 'end_game'); rooms.delete(room.id); } return { ok: !!room }; },
-  'GET /control/results': () => ({ results: results, classroomResults: classroomResults, missions: missions, plays: plays, logs: logs })
+  'GET /control/results': () => ({ results: results, classroomResults: classroomResults, missions: missions, plays: plays, logs: logs, qrCodes: [...qrWaiting.keys()] })
 };
 Object.assign(routes, controls);
 
