@@ -30,6 +30,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOlderLocalDatabaseIsBroughtUpToDateByTheUpdateScripts()
+        {
+            string dataDir = PlayerRun.NewDataDir();
+            string persistent = Path.Combine(dataDir, "persistent");
+            Directory.CreateDirectory(persistent);
+            string scripts = Path.Combine(UnityEngine.Application.streamingAssetsPath, "LocalDBUpdateSql", "coding.db");
+            using (SqliteConnection old = new SqliteConnection("Data Source=" + Path.Combine(persistent, "coding.db") + ";Pooling=False"))
+            {
+                old.Open();
+                SqliteCommand create = old.CreateCommand();
+                create.CommandText = File.ReadAllText(Path.Combine(scripts, "update_from_0_to_1.sql")) + File.ReadAllText(Path.Combine(scripts, "update_from_1_to_2.sql")) + "PRAGMA user_version = 2;";
+                create.ExecuteNonQuery();
+            }
+
+            using (PlayerRun run = new PlayerRun(dataDir))
+                Assert.Contains("mainPanel [shown]", run.Screen());
+
+            using SqliteConnection db = new SqliteConnection("Data Source=" + Path.Combine(persistent, "coding.db") + ";Pooling=False");
+            db.Open();
+            SqliteCommand cmd = db.CreateCommand();
+            cmd.CommandText = "PRAGMA user_version";
+            Assert.Equal(5L, (long)cmd.ExecuteScalar());
+            cmd.CommandText = "SELECT count(*) FROM pragma_table_info('entire_trial_log') WHERE name = 'difficulty'";
+            Assert.Equal(1L, (long)cmd.ExecuteScalar());
+        }
+
+        [Fact]
         public void WithTheServerDownTheNetworkErrorPopupRetriesTheVersionCheck()
         {
             int port = Player.GameServerProcess.FreePort();
