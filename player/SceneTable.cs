@@ -94,7 +94,7 @@ namespace Player
         public static Part Self() => new Part { IsSelf = true };
 
         /// <summary>An array or list of this many placeholders.</summary>
-        public static Part Many(int count) => new Part { Count = count };
+        public static Part Many(int count, params Type[] components) => new Part { Count = count, Components = components };
 
         /// <summary>Keyed "Component.field".</summary>
         public static readonly Dictionary<string, Part> Fields = new Dictionary<string, Part>
@@ -180,6 +180,11 @@ namespace Player
             ["PlayerController.genderSpaceman"] = Many(2),
             ["ResultPanel.localizedLabels"] = Many(5),
             ["ResultPanel.stars"] = Many(3),
+            ["IARUIManager.spacemanSpriteDrawer"] = Many(5),
+            ["IARUIManager.gradeColorDishSteps"] = Many(5),
+            ["IARUIManager.pageButtonArrowColorsDrawer"] = Many(2),
+            ["IARUIManager.pageObjsDrawer"] = Many(2, typeof(UnityEngine.UI.Image)),
+            ["IARGradeBreakdownController.gradeBgSpritesDrawer"] = Many(5),
             ["TeacherInvitation.missionTexts"] = Many(3),
             ["TeacherInvitation.playersList"] = Children(4, typeof(PlayerInfo)),
             ["LCMultiplayerManager.playerColor"] = Many(8),
