@@ -130,6 +130,8 @@ namespace Player
                 BlockPrefabs(owner, CommandDetails.CommandType.If, typeof(LCActionBlocks), typeof(LCIfActionBlock)),
                 BlockPrefabs(owner, CommandDetails.CommandType.Function, typeof(FunctionActionBlock)),
             }),
+            ["GameSceneAssetRef.commandUIMappingList"] = Custom(owner => Enum.GetValues(typeof(CommandDetails.CommandActions)).Cast<CommandDetails.CommandActions>()
+                .Select(action => new CommandUIMapping { commandAction = action, actionBlockButtonSprite = new Sprite(), iconSprite = new Sprite() }).ToList()),
             ["LCStageMapManager.endObjectPrefab"] = Custom(owner =>
             {
                 GameObject end = Engine.MakePlaceholder(owner, "endObjectPrefab", true, true);
@@ -267,8 +269,16 @@ namespace Player
             {
                 commandType = type,
                 actionBlockPrefab = Engine.MakePlaceholder(owner, type + "Block", true, true, paletteBlock),
-                actionAnswerBlockPrefab = Engine.MakePlaceholder(owner, type + "AnswerBlock", true, true, answer),
+                actionAnswerBlockPrefab = AnswerBlockPrefab(owner, type + "AnswerBlock", answer),
             };
+        }
+
+        /// <summary>An answer block prefab; its collider lies on the command layer 9 that the blocks' triggers look for.</summary>
+        static GameObject AnswerBlockPrefab(Component owner, string name, Type[] components)
+        {
+            GameObject block = Engine.MakePlaceholder(owner, name, true, true, components);
+            block.layer = 9;
+            return block;
         }
 
         /// <summary>A serialized plain object of the scene, its prefab references blank prefabs.</summary>

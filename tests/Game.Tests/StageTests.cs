@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
 using Xunit;
 
 namespace Game.Tests
@@ -31,6 +34,44 @@ namespace Game.Tests
             screen = run.Screen();
             Assert.StartsWith("== scene: LearningCenterLevel", screen);
             Assert.Contains("missionPanelPrefab_Single(Clone)/stars2 [shown]", screen);
+        }
+
+        [Fact]
+        public void ABlockDroppedOnALoopIsSentAsTheLoopsChild()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url);
+            run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick")
+                .Do("click SelectQuestionPanelBase.OnSelectBtnClick")
+                .Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton")
+                .Do("sec 2");
+            for (int i = 0; i < 2; i++)
+                run.Do("down LCActionBlocks[0]")
+                    .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
+                    .Do("up LCActionBlocks[0]");
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
+                .Do("enter LCPlayerController[0] endPoint").Do("sec 20")
+                .Do("click ResultPanel.OnClickNextButton").Do("sec 5");
+
+            run.Do("down LoopBlock(Clone)")
+                .Do("enter LoopAnswerBlock(Clone) LCCommandManager.mainPanelBaseCollider")
+                .Do("up LoopBlock(Clone)")
+                .Do("down DirectionalBlock(Clone)")
+                .Do("enter DirectionalAnswerBlock(Clone) LCCommandManager.mainPanelBaseCollider")
+                .Do("enter DirectionalAnswerBlock(Clone) LoopAnswerBlock(Clone)")
+                .Do("up DirectionalBlock(Clone)");
+            Assert.Contains("commandsLimitText: 2/6", run.Screen());
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
+                .Do("enter LCPlayerController[0] endPoint").Do("sec 20")
+                .Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen();
+
+            using HttpClient client = new HttpClient();
+            JsonElement results = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results");
+            JsonElement loop = results.EnumerateArray().Single(r => r.GetProperty("questionId").GetInt32() == 202)
+                .GetProperty("trialsList")[0].GetProperty("answer").EnumerateArray().Single();
+            Assert.Equal(10, loop.GetProperty("actionId").GetInt32());
+            Assert.Equal(1, loop.GetProperty("count").GetInt32());
+            Assert.Equal(7, loop.GetProperty("child").EnumerateArray().Single().GetProperty("actionId").GetInt32());
         }
     }
 }
