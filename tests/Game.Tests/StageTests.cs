@@ -7,10 +7,9 @@ namespace Game.Tests
 {
     public class StageTests
     {
-        [Fact]
-        public void AProgramOfBlocksWalksTheAstronautToTheGoalAndTheStarsGoToTheServer()
+        /// <summary>As a guest, opens the first Hour of Code mission and drags two Forward blocks into the main panel.</summary>
+        static void PutTwoForwardBlocksInTheFirstHourOfCodeMission(PlayerRun run)
         {
-            using PlayerRun run = new PlayerRun();
             run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick")
                 .Do("click SelectQuestionPanelBase.OnSelectBtnClick")
                 .Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton")
@@ -19,6 +18,13 @@ namespace Game.Tests
                 run.Do("down LCActionBlocks[0]")
                     .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
                     .Do("up LCActionBlocks[0]");
+        }
+
+        [Fact]
+        public void AProgramOfBlocksWalksTheAstronautToTheGoalAndTheStarsGoToTheServer()
+        {
+            using PlayerRun run = new PlayerRun();
+            PutTwoForwardBlocksInTheFirstHourOfCodeMission(run);
             string screen = run.Screen();
             Assert.StartsWith("== scene: ARGameMode_Single_", screen);
             Assert.Contains("commandsLimitText: 2/5", screen);
@@ -41,14 +47,7 @@ namespace Game.Tests
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
-            run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick")
-                .Do("click SelectQuestionPanelBase.OnSelectBtnClick")
-                .Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton")
-                .Do("sec 2");
-            for (int i = 0; i < 2; i++)
-                run.Do("down LCActionBlocks[0]")
-                    .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
-                    .Do("up LCActionBlocks[0]");
+            PutTwoForwardBlocksInTheFirstHourOfCodeMission(run);
             run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
                 .Do("enter LCPlayerController[0] endPoint").Do("sec 20")
                 .Do("click ResultPanel.OnClickNextButton").Do("sec 5");
