@@ -27,10 +27,10 @@ namespace Player
             ["ARGameMode_Collaboration"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(CollaborationPauseMenu), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(GameLanguageManager) },
             ["ARGameMode_ACG"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
             ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
-            ["ARGameMode_CreativeSpace"] = new Type[] { typeof(GameSceneAssetRef), typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager), typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager), typeof(CSCameraSlideControl) },
+            ["ARGameMode_CreativeSpace"] = new Type[] { typeof(GameSceneAssetRef), typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager), typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager), typeof(LCStarConditionManager), typeof(CSCameraSlideControl) },
             ["ARBoardGame_Game1Only"] = new Type[] { typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(ARBoardGameModeObjectManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
             ["Classroom"] = new Type[] { typeof(ClassroomManager), typeof(ClassroomSceneUIManager), typeof(ClassroomModeCommonUIObjectManager), typeof(ClassroomLoginPanelController), typeof(ClassroomGeneralBottomBarManager), typeof(ClassroomCollabQuestionSelectionPanelManager), typeof(CRAssignmentPanelManager) },
-            ["ClassroomSelectLevel"] = new Type[] { typeof(ClassroomSelectLevelManager), typeof(ClassroomSelectLevelUIManager), typeof(SelectCreativeLevelScrollManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
+            ["ClassroomSelectLevel"] = new Type[] { typeof(ClassroomSelectLevelManager), typeof(ClassroomSelectLevelUIManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
             ["CreativeSpace"] = new Type[] { typeof(CreativeSpaceSceneManager), typeof(CreativeSpaceMapCreationManager), typeof(CSMapEditingSceneUIManager), typeof(CSRelocationControlButtonManager), typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
             ["InteractiveLessons"] = new Type[] { typeof(InteractiveLessonsManager), typeof(TextbookCanvasController), typeof(InteractiveLessonsUIManager), typeof(TextbookDownloadManager), typeof(TextbookEditModeController), typeof(StageDescriptionPanel) },
             ["ARMode"] = new Type[] { typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult), typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager) },
@@ -132,6 +132,7 @@ namespace Player
             }),
             ["GameSceneAssetRef.commandUIMappingList"] = Custom(owner => Enum.GetValues(typeof(CommandDetails.CommandActions)).Cast<CommandDetails.CommandActions>()
                 .Select(action => new CommandUIMapping { commandAction = action, actionBlockButtonSprite = new Sprite(), iconSprite = new Sprite() }).ToList()),
+            ["LCStageResult.stageMapManager"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageMapManager>(true) ?? Engine.LeaveEmpty),
             ["LCStageMapManager.endObjectPrefab"] = Custom(owner =>
             {
                 GameObject end = Engine.MakePlaceholder(owner, "endObjectPrefab", true, true);
@@ -139,6 +140,9 @@ namespace Player
                 return end;
             }),
             ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController)),
+            ["ClassroomSelectLevelManager.quesitonDetailPanelManager"] = Scene(typeof(CreativeSpaceQuestionDetailPanelManager)),
+            ["ClassroomSelectLevelManager.questionScrollViewPrefab"] = Prefab(typeof(SelectCreativeLevelScrollManager)),
+            ["SelectCreativeLevelScrollManager.selectLevelBtnPrefab"] = Prefab(typeof(SelectCreativeLevelInfo)),
             ["SingleModeCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
             ["CollaborationCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
             ["ClassroomCodingGameManager.allCommandManagerList"] = Objects(typeof(ClassroomCommandManager), 4),

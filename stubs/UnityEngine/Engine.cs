@@ -447,6 +447,7 @@ namespace UnityEngine
             }
             foreach (Transform child in source.transform.children)
             {
+                if (child.gameObject.isPrefab) continue; // a prefab that the copied object refers to stays an asset
                 GameObject cc = CopyTree(child.gameObject, map);
                 cc.transform.parentTransform = copy.transform;
                 copy.transform.children.Add(cc.transform);
@@ -512,7 +513,7 @@ namespace UnityEngine
                     bool empty = v is ICollection collection && collection.Count == 0;
                     if (v is Object uo ? uo != null : v != null && !empty) continue;
                     object filled = FieldOverride?.Invoke(c, f) ?? (empty ? null : MakeValue(f.FieldType, f.Name, c, 0));
-                    if (filled != null) f.SetValue(c, filled);
+                    if (filled != null && filled != LeaveEmpty) f.SetValue(c, filled);
                 }
         }
 
@@ -567,6 +568,9 @@ namespace UnityEngine
 
         /// <summary>The host's scene data for a field that a blank placeholder would not serve (array sizes, prefabs' components).</summary>
         public static Func<Component, FieldInfo, object> FieldOverride;
+
+        /// <summary>What FieldOverride answers for a field that the scene leaves unassigned.</summary>
+        public static readonly object LeaveEmpty = new object();
 
         /// <summary>A placeholder child of the owner carrying the components; a prefab one stays out of play until copied.</summary>
         public static GameObject MakePlaceholder(Component owner, string name, bool active, bool prefab, params Type[] components)
