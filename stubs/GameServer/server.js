@@ -310,11 +310,11 @@ const routes = {
     const lesson = data.lessons.find(l => String(l.id) === String(body.lessonId));
     return envelope({ materialLists: lesson ? lesson.chapters.flatMap(c => c.materials) : [] });
   },
-  'POST /api/classroom/material/detail': (body) => {
+  'POST /api/classroom/material/detail': (body, base) => {
     const material = data.materials[body.uuid];
     if (!material) return failure(404, 'No such material');
     const pages = [];
-    for (let i = 1; i <= material.pages; i++) pages.push({ order: i, type: 'image', content: '', imageUrl: '/images/' + body.uuid + '-page' + i + '.png', thumbnailUrl: '/images/' + body.uuid + '-thumb' + i + '.png' });
+    for (let i = 1; i <= material.pages; i++) pages.push({ order: i, type: 'image', content: '', imageUrl: base + '/images/' + body.uuid + '-page' + i + '.png', thumbnailUrl: base + '/images/' + body.uuid + '-thumb' + i + '.png' });
     return envelope({ contentLists: pages });
   },
   'POST /api/classroom/material/question': (body) => {

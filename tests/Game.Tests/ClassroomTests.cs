@@ -36,6 +36,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATextbookMissionIsPlayedAndTheGameReturnsToTheSamePageOfTheBook()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url, configSet: "Classroom Production");
+            run.Do("click ClassroomManager.OnInteractiveClassroomBtnClick").Do("sec 3")
+                .Do("click ChapterInfo.OnLeftBookBtnClick").Do("sec 3")
+                .Do("click TextbookEditModeController.OnNextPageBtnClick")
+                .Do("click TextbookEditModeController.OnMissionBtnClick")
+                .Do("click MissionButtonController.OnMissionBtnClick").Do("sec 1")
+                .Do("click TextbookEditModeController.OnStageDescPanelStartBtnClick").Do("sec 5")
+                .Do("down LCActionBlocks[0]")
+                .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
+                .Do("up LCActionBlocks[0]")
+                .Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
+                .Do("enter LCPlayerController[0] endPoint").Do("sec 20");
+            Assert.StartsWith("== scene: ARGameMode_Single_InteractiveLesson", run.Screen());
+
+            string screen = run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 5").Screen();
+            Assert.StartsWith("== scene: InteractiveLessons", screen);
+            Assert.Contains("pageControllerSlideNumTxt: Il slide 2 / 3", screen);
+            using HttpClient client = new HttpClient();
+            JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("classroomResults")[0];
+            Assert.Equal("mq-1", result.GetProperty("questionId").GetString());
+            Assert.Equal("complete", result.GetProperty("status").GetString());
+        }
+
+        [Fact]
         public void AQrCodeDrawnByTheGameReadsBackToItsText()
         {
             UnityEngine.Texture2D texture = GameManager.GetQRCodeTexture("https://example.invalid/play?qid=42", 256, 256);
