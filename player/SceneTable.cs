@@ -28,7 +28,7 @@ namespace Player
             ["ARGameMode_ACG"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
             ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
             ["ARGameMode_CreativeSpace"] = new Type[] { typeof(GameSceneAssetRef), typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager), typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager), typeof(LCStarConditionManager), typeof(CSCameraSlideControl) },
-            ["ARBoardGame_Game1Only"] = new Type[] { typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(ARBoardGameModeObjectManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
+            ["ARBoardGame_Game1Only"] = new Type[] { typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(EndGamePanelUIManager), typeof(ARBoardGameVFXManager), typeof(SpaceWalkCoreGameUIManager), typeof(SpeedMatchCoreGameUIManager), typeof(SpeedMatchEndGameUIManager), typeof(ThunderGoCoreGameUIManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(ARBoardGameModeObjectManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
             ["Classroom"] = new Type[] { typeof(ClassroomManager), typeof(ClassroomSceneUIManager), typeof(ClassroomModeCommonUIObjectManager), typeof(ClassroomLoginPanelController), typeof(ClassroomGeneralBottomBarManager), typeof(ClassroomCollabQuestionSelectionPanelManager), typeof(CRAssignmentPanelManager) },
             ["ClassroomSelectLevel"] = new Type[] { typeof(ClassroomSelectLevelManager), typeof(ClassroomSelectLevelUIManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
             ["CreativeSpace"] = new Type[] { typeof(CreativeSpaceSceneManager), typeof(CreativeSpaceMapCreationManager), typeof(CSMapEditingSceneUIManager), typeof(CSRelocationControlButtonManager), typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
@@ -141,6 +141,13 @@ namespace Player
             }),
             ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController)),
             ["LCCommandUIManager.runButton_Single"] = With(typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)),
+            ["ARBoardGameModeObjectManager.view"] = Custom(owner =>
+            {
+                owner.transform.root.gameObject.AddComponent<UnityEngine.UI.CanvasScaler>();
+                return Engine.MakePlaceholder(owner, "view", true, false, typeof(ARBoardGameModeObjectView)).GetComponent<ARBoardGameModeObjectView>();
+            }),
+            ["ARBoardGameModeObjectManager.swiper"] = With(typeof(UnityEngine.UI.ScrollRect), typeof(ARBoardGameModeObjectSwiper)),
+            ["ARBoardGameModeObjectSwiper.stageObjectContainerTransform"] = Custom(owner => UnityEngine.Object.FindObjectOfType<ARBoardGameModeObjectManager>().transform),
             ["LessonButtonController.lessonIconArry"] = Custom(owner => new[] { new Sprite(), new Sprite(), new Sprite() }),
             ["TextbookCanvasController.lessonButtonPrefab"] = Prefab(typeof(LessonButtonController)),
             ["TextbookCanvasController.lessonScrollRectPrefab"] = Prefab(typeof(SelectChapterScrollManager)),

@@ -882,6 +882,7 @@ namespace Dallatix.Core
 
         public void CheckPermissionGranted(FrameworkConstant.PermissionType permissionType, Action<bool> permissionCallback)
         {
+            StartCoroutine(CheckPermission(permissionType == FrameworkConstant.PermissionType.Camera ? UserAuthorization.WebCam : UserAuthorization.Microphone, permissionCallback));
         }
 
         public void AndroidOpenSettingsApp()
