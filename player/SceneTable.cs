@@ -26,7 +26,7 @@ namespace Player
             ["ARGameMode_Single_InteractiveLesson"] = new Type[] { typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
             ["ARGameMode_Collaboration"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(CollaborationPauseMenu), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(GameLanguageManager) },
             ["ARGameMode_ACG"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
-            ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
+            ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCStarConditionManager), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
             ["ARGameMode_CreativeSpace"] = new Type[] { typeof(GameSceneAssetRef), typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager), typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager), typeof(LCStarConditionManager), typeof(CSCameraSlideControl) },
             ["ARBoardGame_Game1Only"] = new Type[] { typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(EndGamePanelUIManager), typeof(ARBoardGameVFXManager), typeof(SpaceWalkCoreGameUIManager), typeof(SpeedMatchCoreGameUIManager), typeof(SpeedMatchEndGameUIManager), typeof(ThunderGoCoreGameUIManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(ARBoardGameModeObjectManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
             ["Classroom"] = new Type[] { typeof(ClassroomManager), typeof(ClassroomSceneUIManager), typeof(ClassroomModeCommonUIObjectManager), typeof(ClassroomLoginPanelController), typeof(ClassroomGeneralBottomBarManager), typeof(ClassroomCollabQuestionSelectionPanelManager), typeof(CRAssignmentPanelManager) },
@@ -114,6 +114,8 @@ namespace Player
             ["LCCommandManager.functionOnePanelTopCollider"] = Named("FunctionOne1stChildCollider", 8),
             ["LCCommandManager.functionTwoPanelBaseCollider"] = Named("FunctionTwoCommandsParent", 8),
             ["LCCommandManager.functionTwoPanelTopCollider"] = Named("FunctionTwo1stChildCollider", 8),
+            ["ClassroomCommandManager.uiManager"] = With(typeof(ClassroomCommandUIManager)),
+            ["ClassroomCommandManager.joinBtn"] = InContainer(),
             ["ClassroomCommandManager.mainPanelBaseCollider"] = Named("MainCommandsParent", 8),
             ["ClassroomCommandManager.mainPanelTopCollider"] = Named("Main1stChildCollider", 8),
             ["ClassroomCommandManager.functionOnePanelBaseCollider"] = Named("FunctionOneCommandsParent", 8),
@@ -148,6 +150,16 @@ namespace Player
             }),
             ["ARBoardGameModeObjectManager.swiper"] = With(typeof(UnityEngine.UI.ScrollRect), typeof(ARBoardGameModeObjectSwiper)),
             ["ARBoardGameModeObjectSwiper.stageObjectContainerTransform"] = Custom(owner => UnityEngine.Object.FindObjectOfType<ARBoardGameModeObjectManager>().transform),
+            ["ClassroomCollabQuestionSelectionPanelManager.playModeBtnList"] = Custom(owner => new[] { ClassroomCollabQuestionSelectionPanelManager.PlayMode.TwoPlayers, ClassroomCollabQuestionSelectionPanelManager.PlayMode.FourPlayers }
+                .Select(mode =>
+                {
+                    ClassroomCollabPlayModeButtonController button = Engine.MakePlaceholder(owner, "playModeBtn" + (int)mode + "P", true, false, typeof(ClassroomCollabPlayModeButtonController)).GetComponent<ClassroomCollabPlayModeButtonController>();
+                    button.playMode = mode;
+                    button.questionSelectionManager = (ClassroomCollabQuestionSelectionPanelManager)owner;
+                    return button;
+                }).ToList()),
+            ["ClassroomCollabQuestionSelectionPanelManager.difficultyBtnList"] = Many(4),
+            ["ClassroomCollabQuestionSelectionPanelManager.difficultyBtnTextList"] = Many(3),
             ["LessonButtonController.lessonIconArry"] = Custom(owner => new[] { new Sprite(), new Sprite(), new Sprite() }),
             ["TextbookCanvasController.lessonButtonPrefab"] = Prefab(typeof(LessonButtonController)),
             ["TextbookCanvasController.lessonScrollRectPrefab"] = Prefab(typeof(SelectChapterScrollManager)),
@@ -208,9 +220,16 @@ namespace Player
             ["IARGradeBreakdownController.gradeBgSpritesDrawer"] = Many(5),
             ["TeacherInvitation.missionTexts"] = Many(3),
             ["TeacherInvitation.playersList"] = Children(4, typeof(PlayerInfo)),
+            ["LCMultiplayerManager.reconnectingPanel"] = Inactive(),
             ["LCMultiplayerManager.playerColor"] = Many(8),
             ["LCMultiplayerManager.readyColor"] = Many(4),
             ["CollaborationPauseMenu.frameColors"] = Many(4),
+            ["CollaborationPauseMenu.menuOverlay"] = Inactive(),
+            ["ClassroomCollaborationAllTagUIManager.heightRefObjects"] = Many(4),
+            ["CRCollabPendingCommandListController.pendingCmdObjTemplate"] = Prefab(typeof(CRCollabPendingCommandBehaviour)),
+            ["CRCollabPendingCommandBehaviour.directionCmdBlockTemplate"] = Prefab(typeof(LCActionBlocksAnswer)),
+            ["CRCollabPendingCommandBehaviour.actionCmdBlockTemplate"] = Prefab(typeof(LCActionBlocksAnswer)),
+            ["ClassroomCollaborationTagView.teamBaseSprites"] = Custom(owner => new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() }),
             ["LCMultiplayerManager.resultPlayerNames"] = Many(4),
             ["TeacherInvitation.waitingRoomMissionTexts"] = Many(3),
             ["VerifyAppData.orderedExplorerProgramSpriteList"] = Many(4),

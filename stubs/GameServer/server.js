@@ -83,7 +83,7 @@ function map(file) {
 // A map for the given number of players: each player walks its own row to its own goal.
 function teamMap(players) {
   const m = map('question_1.json');
-  m.players = []; m.stageMap = [];
+  m.players = []; m.stageMap = []; m.presetCommand = [];
   for (let p = 0; p < players; p++) {
     m.players.push({ startPosX: 0, startPosY: p * 2, startPosZ: 0, startRotation: 4, team: p + 1, endPosX: 2, endPosY: p * 2, endPosZ: 0 });
     m.stageMap.push({ posX: 0, posY: p * 2, posZ: 0, typeId: 1 }, { posX: 1, posY: p * 2, posZ: 0, typeId: 1 });

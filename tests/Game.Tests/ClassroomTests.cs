@@ -63,6 +63,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TwoStudentsJoinTheSharedScreenAndTheirProgramsRunTogetherToTheTeamResult()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url, configSet: "Classroom Production");
+            run.Do("click ClassroomManager.OnCollaborationLessonsBtnClick").Do("sec 1")
+                .Do("click ClassroomCollabPlayModeButtonController.OnPlayModeBtnClick")
+                .Do("click ClassroomCollabQuestionSelectionPanelManager.OnDifficultyBtnClick 1")
+                .Do("click ClassroomCollabQuestionSelectionPanelManager.OnNextBtnClick").Do("sec 5");
+            for (int student = 0; student < 2; student++)
+            {
+                string manager = "ClassroomCommandManager" + student;
+                run.Do("down " + manager + "/joinBtnContainer/joinBtn").Do("sec 1.5");
+                for (int i = 0; i < 2; i++)
+                    run.Do("down " + manager + "/uiManager/answerBlockContainer/DirectionalBlock(Clone)")
+                        .Do("enter " + manager + "/uiManager/answerBlockAnswerContainer/DirectionalAnswerBlock(Clone) " + manager + "/MainCommandsParent")
+                        .Do("up " + manager + "/uiManager/answerBlockContainer/DirectionalBlock(Clone)");
+            }
+            run.Do("click ClassroomCommandManager0.OnClassroomModeReadyBtnClick")
+                .Do("click ClassroomCommandManager1.OnClassroomModeReadyBtnClick").Do("sec 1")
+                .Do("enter CRCollabPlayerController[0] endPoint")
+                .Do("enter CRCollabPlayerController[1] endPoint").Do("sec 20");
+            Assert.Contains("ClassroomCollaborationResultPanelBehaviour/missionSuccessTitleText: Mission success", run.Screen());
+
+            Assert.StartsWith("== scene: Classroom", run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen());
+            using HttpClient client = new HttpClient();
+            JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("classroomResults")[0];
+            Assert.Equal("complete", result.GetProperty("status").GetString());
+            Assert.Equal(2, result.GetProperty("trialsList").GetArrayLength());
+        }
+
+        [Fact]
         public void AQrCodeDrawnByTheGameReadsBackToItsText()
         {
             UnityEngine.Texture2D texture = GameManager.GetQRCodeTexture("https://example.invalid/play?qid=42", 256, 256);
