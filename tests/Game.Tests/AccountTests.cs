@@ -62,5 +62,19 @@ namespace Game.Tests
             Assert.Contains("VerifyAppDataUIManager/loginPanelBtnObject [shown]", screen);
             Assert.DoesNotContain("userDisplayNameText", screen);
         }
+
+        [Fact]
+        public void TheProgressReportShowsTheStudentsLevelsAndTurnsItsPages()
+        {
+            using PlayerRun run = new PlayerRun();
+            string screen = LogIn(run, "student123").Do("sec 2").Do("click VerifyAppData.OnInAppReportBtnClick").Do("sec 3").Screen();
+            Assert.StartsWith("== scene: InAppReport", screen);
+            Assert.Contains("IARUIManager/userNameTxt: Amy Student", screen);
+            Assert.Contains("tabNameTxt: Planet One", screen);
+            Assert.Contains("IARUIManager/missionPlayedTotalTxt:  / 3", screen);
+
+            Assert.Contains("IARUIManager/pageNumTxt: 2 / 4", run.Do("click IARManager.OnNextBtnClick").Do("sec 1").Screen());
+            Assert.StartsWith("== scene: VerifyAppData", run.Do("click IARManager.OnBackBtnClick").Do("sec 3").Screen());
+        }
     }
 }
