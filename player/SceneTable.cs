@@ -221,6 +221,8 @@ namespace Player
             ["TeacherInvitation.missionTexts"] = Many(3),
             ["TeacherInvitation.playersList"] = Children(4, typeof(PlayerInfo)),
             ["LCMultiplayerManager.reconnectingPanel"] = Inactive(),
+            ["LCMultiplayerManager.otherPlayers"] = Children(3, typeof(InGamePlayerStatus)),
+            ["CollaborationPauseMenu.userAndStatusPrefab"] = Prefab(typeof(UserAndOnlineStatus)),
             ["LCMultiplayerManager.playerColor"] = Many(8),
             ["LCMultiplayerManager.readyColor"] = Many(4),
             ["CollaborationPauseMenu.frameColors"] = Many(4),

@@ -12,26 +12,48 @@ namespace Game.Tests
             client.PostAsync(server.Url + path, new StringContent(json, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
         }
 
-        [Fact]
-        public void ATeachersInvitationLeadsThroughTheWaitingRoomIntoTheCollaborationRound()
+        static PlayerRun LogInToTheLevelMap(Player.GameServerProcess server, string username, string password)
         {
-            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
-            using PlayerRun run = new PlayerRun(serverUrl: server.Url);
-            run.Do("click LCLoginManager.OnOpenLoginPanelBtnClick").Do("type usernameField student")
-                .Do("type passwordField student123").Do("click LCLoginManager.OnLoginBtnClick")
+            PlayerRun run = new PlayerRun(serverUrl: server.Url);
+            run.Do("click LCLoginManager.OnOpenLoginPanelBtnClick").Do("type usernameField " + username)
+                .Do("type passwordField " + password).Do("click LCLoginManager.OnLoginBtnClick")
                 .Do("click VerifyAppData.OnFullVersionBtnClick");
             Assert.StartsWith("== scene: LearningCenterLevel", run.Screen());
+            return run;
+        }
 
-            Control(server, "/control/invite", "{\"questionId\":1,\"players\":1}");
-            string screen = run.WaitFor("TeacherInvitation/invitePanel [shown]");
-            Assert.Contains("TeacherInvitation/teacherName: Tom Teacher", screen);
+        [Fact]
+        public void ATeachersInvitationLeadsThroughTheWaitingRoomIntoARoundThatBothStudentsPlay()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using PlayerRun amy = LogInToTheLevelMap(server, "student", "student123");
+            using PlayerRun ben = LogInToTheLevelMap(server, "student2", "student234");
 
-            screen = run.Do("click TeacherInvitation.JoinRoom").WaitFor("TeacherInvitation/waitingRoom [shown]");
-            Assert.Contains("TeacherInvitation/waitingRoom [shown]", screen);
+            Control(server, "/control/invite", "{\"questionId\":4,\"players\":2}");
+            foreach (PlayerRun run in new[] { amy, ben })
+            {
+                string screen = run.WaitFor("TeacherInvitation/invitePanel [shown]");
+                Assert.Contains("TeacherInvitation/teacherName: Tom Teacher", screen);
+                Assert.Contains("TeacherInvitation/waitingRoom [shown]", run.Do("click TeacherInvitation.JoinRoom").WaitFor("TeacherInvitation/waitingRoom [shown]"));
+            }
 
             Control(server, "/control/start", "{\"roomId\":\"101\"}");
-            screen = run.WaitFor("== scene: ARGameMode_Collaboration");
-            Assert.StartsWith("== scene: ARGameMode_Collaboration", screen);
+            foreach (PlayerRun run in new[] { amy, ben })
+            {
+                Assert.StartsWith("== scene: ARGameMode_Collaboration", run.WaitFor("== scene: ARGameMode_Collaboration"));
+                run.Do("sec 2");
+                for (int i = 0; i < 2; i++)
+                    run.Do("down LCActionBlocks[0]")
+                        .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
+                        .Do("up LCActionBlocks[0]");
+                run.Do("click CollaborationCodingGameManager.OnReadyBtnClick");
+            }
+            System.Threading.Thread.Sleep(1000); // the server's simulation_start reaches Amy's game
+            amy.Do("sec 1.5").Do("enter LCPlayerController[0] endPoint").Do("enter LCPlayerController[1] endPoint");
+            string result = amy.WaitFor("LCStageResult/resultPanelParent [shown]");
+            Assert.Contains("LCStageResult/resultPanelParent [shown]", result);
+            Assert.Contains("LCMultiplayerManager/resultPlayerNames1: Ben Student", result);
+            Assert.DoesNotContain("tryAgainButton [shown]", result);
         }
     }
 }
