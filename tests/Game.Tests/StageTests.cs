@@ -72,5 +72,23 @@ namespace Game.Tests
             Assert.Equal(1, loop.GetProperty("count").GetInt32());
             Assert.Equal(7, loop.GetProperty("child").EnumerateArray().Single().GetProperty("actionId").GetInt32());
         }
+
+        [Fact]
+        public void QuittingARunThatMissedTheGoalSendsItAsIncompleteAndGivesNoStars()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url);
+            PutTwoForwardBlocksInTheFirstHourOfCodeMission(run);
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
+                .Do("click SingleModeGameSceneManager.OnQuitBtnClick")
+                .Do("click SingleModeGameSceneManager.OnConfirmLeaveGameBtnClick").Do("sec 3");
+            string screen = run.Screen();
+            Assert.StartsWith("== scene: LearningCenterLevel", screen);
+            Assert.DoesNotContain("missionPanelPrefab_Single(Clone)/stars0 [shown]", screen);
+
+            using HttpClient client = new HttpClient();
+            JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results").EnumerateArray().Single();
+            Assert.Equal("incomplete", result.GetProperty("status").GetString());
+        }
     }
 }
