@@ -43,7 +43,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABlockDroppedOnALoopIsSentAsTheLoopsChild()
+        public void ALoopIsSentWithItsCountAndChildAndAnIfWithItsCondition()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
@@ -55,22 +55,28 @@ namespace Game.Tests
             run.Do("down LoopBlock(Clone)")
                 .Do("enter LoopAnswerBlock(Clone) LCCommandManager.mainPanelBaseCollider")
                 .Do("up LoopBlock(Clone)")
+                .Do("click LCLoopActionBlock.SetLoopCount 2")
                 .Do("down DirectionalBlock(Clone)")
                 .Do("enter DirectionalAnswerBlock(Clone) LCCommandManager.mainPanelBaseCollider")
                 .Do("enter DirectionalAnswerBlock(Clone) LoopAnswerBlock(Clone)")
-                .Do("up DirectionalBlock(Clone)");
-            Assert.Contains("commandsLimitText: 2/6", run.Screen());
+                .Do("up DirectionalBlock(Clone)")
+                .Do("down IfBlock(Clone)")
+                .Do("enter IfAnswerBlock(Clone) LCCommandManager.mainPanelBaseCollider")
+                .Do("up IfBlock(Clone)")
+                .Do("click LCIfActionBlock.SetCondition 4");
+            Assert.Contains("commandsLimitText: 3/6", run.Screen());
             run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
                 .Do("enter LCPlayerController[0] endPoint").Do("sec 20")
                 .Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen();
 
             using HttpClient client = new HttpClient();
             JsonElement results = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results");
-            JsonElement loop = results.EnumerateArray().Single(r => r.GetProperty("questionId").GetInt32() == 202)
-                .GetProperty("trialsList")[0].GetProperty("answer").EnumerateArray().Single();
-            Assert.Equal(10, loop.GetProperty("actionId").GetInt32());
-            Assert.Equal(1, loop.GetProperty("count").GetInt32());
+            JsonElement[] answer = results.EnumerateArray().Single(r => r.GetProperty("questionId").GetInt32() == 202)
+                .GetProperty("trialsList")[0].GetProperty("answer").EnumerateArray().ToArray();
+            JsonElement loop = answer.Single(a => a.GetProperty("actionId").GetInt32() == 10);
+            Assert.Equal(2, loop.GetProperty("count").GetInt32());
             Assert.Equal(7, loop.GetProperty("child").EnumerateArray().Single().GetProperty("actionId").GetInt32());
+            Assert.Equal(4, answer.Single(a => a.GetProperty("actionId").GetInt32() == 11).GetProperty("condition").GetInt32());
         }
 
         [Fact]
