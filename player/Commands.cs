@@ -200,6 +200,7 @@ namespace Player
                         sb.AppendLine(Path(tr).TrimStart('/') + " [shown]");
                 }
             foreach (string url in Application.OpenedURLs) sb.AppendLine("[opened] " + url);
+            foreach (UniWebView view in UnityEngine.Object.FindObjectsOfType<UniWebView>().Where(v => v.Url.Length > 0)) sb.AppendLine("[web view] " + view.Url);
             Application.OpenedURLs.Clear();
             return sb.Append("==").ToString();
         }

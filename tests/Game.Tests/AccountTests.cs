@@ -46,6 +46,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ExplorerWithoutTheProgramOffersItsSignupPage()
+        {
+            using PlayerRun run = new PlayerRun();
+            string screen = run.Do("click VerifyAppData.OnExplorerProgramBtnClick").Do("sec 1").Screen();
+            Assert.StartsWith("== scene: VerifyAppData", screen);
+            Assert.Contains("DecreteSwipeImagePanelView/bottomButtonText: Join program", screen);
+
+            screen = run.Do("click DecreteSwipeImagePanelManager.OnBottomBtnClick").Do("sec 1").Screen();
+            Assert.Contains("explorer-program%23explorer-signup", screen);
+        }
+
+        [Fact]
         public void FullVersionWithoutTheProgramOffersItAndLogoutWipesTheSession()
         {
             using PlayerRun run = new PlayerRun();
