@@ -1,6 +1,6 @@
 // The typed commands that stand in for the touch screen. Each one delivers to a named object what
 // Unity would deliver, then the engine runs frames until the work it started is done.
-//   click <Component>.<Method> [arg]   the handler the Inspector would wire to a button
+//   click <Component>.<Method> [arg]   the handler the Inspector would wire to a button (<Object>.<Method>: on that object)
 //   click <object>                      a click on the object's Button or Toggle
 //   down|drag|up <object> [x y]         pointer events on the object's handlers
 //   enter|exit <object> <other>         trigger enter/exit with the other object's collider
@@ -9,7 +9,7 @@
 //   vbutton <object> press|release      a Vuforia virtual button
 //   web <url>                           a tap on a link in the open web view
 //   wait <frames> | sec <seconds>       let time pass
-//   show                                the active scene's name and the visible texts
+//   show                                the active scene's name, the visible texts and an open web view's page
 using System;
 using System.Collections.Generic;
 using System.Globalization;
