@@ -46,6 +46,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MusicTurnedOffInTheSettingsStaysOffAtTheNextStart()
+        {
+            string dataDir = PlayerRun.NewDataDir();
+            using (PlayerRun run = new PlayerRun(dataDir))
+                Assert.Contains("LCSettingsPanelView/bgmOffButton [shown]",
+                    run.Do("click SettingsPanelModel.OnSettingsBtnClick").Do("click SettingsPanelModel.OnTurnBGMOffBtnClick").Screen());
+
+            using PlayerRun again = new PlayerRun(dataDir);
+            string screen = again.Do("click SettingsPanelModel.OnSettingsBtnClick").Screen();
+            Assert.Contains("LCSettingsPanelView/bgmOffButton [shown]", screen);
+            Assert.Contains("LCSettingsPanelView/sfxOnButton [shown]", screen);
+        }
+
+        [Fact]
         public void ExplorerWithoutTheProgramOffersItsSignupPage()
         {
             using PlayerRun run = new PlayerRun();
