@@ -48,7 +48,7 @@ namespace Game.Tests
                         .Do("up LCActionBlocks[0]");
                 run.Do("click CollaborationCodingGameManager.OnReadyBtnClick");
             }
-            System.Threading.Thread.Sleep(1000); // the server's simulation_start reaches Amy's game
+            Assert.Contains("readyGoCanvas [shown]", amy.WaitFor("readyGoCanvas [shown]"));
             amy.Do("sec 1.5").Do("enter LCPlayerController[0] endPoint").Do("enter LCPlayerController[1] endPoint");
             string result = amy.WaitFor("LCStageResult/resultPanelParent [shown]");
             Assert.Contains("LCStageResult/resultPanelParent [shown]", result);
