@@ -17,13 +17,13 @@ namespace Player
             ["VerifyAppData_SOD"] = new Type[] {  },
             ["login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
             ["Login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
-            ["LevelMap"] = new Type[] { typeof(ChooseLevelManager), typeof(TutorialManager), typeof(SettingsPanel), typeof(TeacherInvitation) },
-            ["StageMap"] = new Type[] { typeof(LevelMapManager), typeof(LevelMapPaging), typeof(StageDescriptionPanel), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(StageMapTutorial) },
+            ["LevelMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ChooseLevelManager), typeof(TutorialManager), typeof(SettingsPanel), typeof(TeacherInvitation) },
+            ["StageMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(LevelMapManager), typeof(LevelMapPaging), typeof(StageDescriptionPanel), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(StageMapTutorial) },
             ["LearningCenterLevel"] = new Type[] { typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel), typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager), typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController) },
             ["InAppReport"] = new Type[] { typeof(IARManager), typeof(IARUIManager) },
-            ["ARGameMode_Single_ARKit"] = new Type[] { typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
-            ["ARGameMode_Single_Vuforia"] = new Type[] { typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
-            ["ARGameMode_Single_InteractiveLesson"] = new Type[] { typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
+            ["ARGameMode_Single_ARKit"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
+            ["ARGameMode_Single_Vuforia"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
+            ["ARGameMode_Single_InteractiveLesson"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
             ["ARGameMode_Collaboration"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(CollaborationPauseMenu), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(GameLanguageManager) },
             ["ARGameMode_ACG"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
             ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCStarConditionManager), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
@@ -90,6 +90,9 @@ namespace Player
         /// <summary>A value the scene's author set by hand, built from the owner.</summary>
         public static Part Custom(Func<Component, object> build) => new Part { Build = build };
 
+        /// <summary>A text of the loading screen, drawn on its canvas.</summary>
+        static Part InCanvas(string name) => Custom(owner => Engine.MakePlaceholder(((GeneralLoadingScreen)owner).canvas.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
+
         /// <summary>The component's own object, as when a field points at the object it sits on.</summary>
         public static Part Self() => new Part { IsSelf = true };
 
@@ -99,6 +102,30 @@ namespace Player
         /// <summary>Keyed "Component.field".</summary>
         public static readonly Dictionary<string, Part> Fields = new Dictionary<string, Part>
         {
+            ["ChooseLevelManager.levelPrefab"] = Prefab(typeof(LevelObject)),
+            ["LevelMapManager.levelOneStageContainer"] = Children(2, typeof(EntireStageObject)),
+            ["LevelMapManager.levelTwoStageContainer"] = Children(2, typeof(EntireStageObject)),
+            ["LevelMapManager.stageDescriptionPanel"] = Scene(typeof(StageDescriptionPanel)),
+            ["LevelMapManager.stageDescriptionPanelSmall"] = Scene(typeof(StageDescriptionPanel)),
+            ["EntireStageObject.stageObjectsParent"] = Custom(owner =>
+            {
+                // The route's stage buttons, hidden until the stage list fills them, numbered as the scene draws them.
+                GameObject parent = Engine.MakePlaceholder(owner, "stageObjectsParent", true, false);
+                for (int i = 1; i <= 4; i++)
+                {
+                    LevelStageObject stage = Engine.MakePlaceholder(parent.transform, "stage" + i, false, false, typeof(LevelStageObject)).GetComponent<LevelStageObject>();
+                    stage.stageImage = Engine.MakePlaceholder(stage, "stageImage", true, false, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Image>();
+                    stage.stageImage.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(stage.SetStageLevel);
+                    stage.stageNumberText = Engine.MakePlaceholder(stage, "stageNumberText", true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+                    stage.stageNumberText.text = i.ToString();
+                }
+                return parent.transform;
+            }),
+            ["LevelStageObject.stars"] = Many(3),
+            ["LevelStageObject.rocketShip"] = Inactive(),
+            ["GeneralLoadingScreen.loadingText"] = InCanvas("loadingText"),
+            ["GeneralLoadingScreen.textBookEditionText"] = InCanvas("textBookEditionText"),
+            ["GeneralLoadingScreen.versionNumText"] = InCanvas("versionNumText"),
             ["LearningCenterLevelManager.levelSelectPrefab"] = Prefab(typeof(LevelSelect)),
             ["LearningCenterLevelManager.chapterPanelPrefab"] = Prefab(typeof(ChapterPanel), typeof(UnityEngine.UI.Image)),
             ["LearningCenterLevelManager.levelSelectParent"] = Inactive(),

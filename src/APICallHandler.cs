@@ -94,9 +94,8 @@ public class APICallHandler : Singleton<APICallHandler>
     public APICallHandler() : base() { }
 
     /// <summary>
-    /// Picks the converter from the game mode: LearningCenter and Classroom share the LC converter,
-    /// and JSA gets its own. Any other mode leaves apiConverter null, so later forwarding calls
-    /// have nothing to call.
+    /// Picks the converter from the game mode: LearningCenter, Classroom and MERS share the LC
+    /// converter, and JSA gets its own.
     /// </summary>
     public void Init(GameConfigEnum.GameMode gameMode) {
         if (apiConverter != null) {
@@ -106,7 +105,7 @@ public class APICallHandler : Singleton<APICallHandler>
         }
 
         // Init Apiconverter if need
-        if (gameMode == GameConfigEnum.GameMode.LearningCenter || gameMode == GameConfigEnum.GameMode.Classroom) {
+        if (gameMode == GameConfigEnum.GameMode.LearningCenter || gameMode == GameConfigEnum.GameMode.Classroom || gameMode == GameConfigEnum.GameMode.MERS) {
             // The converter is attached as a component to this singleton's own GameObject, so it
             // exists exactly as long as that object does.
             apiConverter = gameObject.AddComponent<LCAPICallRequestConverter>();

@@ -712,7 +712,7 @@ public class LCStageResult : MonoBehaviour
             }
         };
 
-        if (GameConfig.GameMode == GameConfigEnum.GameMode.LearningCenter)
+        if (GameConfig.GameMode == GameConfigEnum.GameMode.LearningCenter || GameConfig.GameMode == GameConfigEnum.GameMode.MERS)
         {
             AccountManager.Instance.SendResultToServer(
                 trialsObj,

@@ -259,7 +259,7 @@ public class SingleModeGameSceneManager : CodingGameSceneManagerBase
     private void LeaveGameBeforeGameFinished()
     {
         Action exitGameProcess = () => { 
-            if (GameConfig.GameMode == GameConfigEnum.GameMode.LearningCenter)
+            if (GameConfig.GameMode == GameConfigEnum.GameMode.LearningCenter || GameConfig.GameMode == GameConfigEnum.GameMode.MERS)
             {
                 stageResult.SendEntireTrialsToServer(false, ExitGame);
             }

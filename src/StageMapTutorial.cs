@@ -1,6 +1,6 @@
 /*
  * First-visit tutorial of the stage route map: an arrow points at the stage to play. It starts
- * only while the saved tutorial state says the welcome tutorial is not yet done.
+ * at tutorial state 1, which the level map's welcome sets when it closes, until a stage is entered.
  */
 using UnityEngine;
 
@@ -17,7 +17,7 @@ public class StageMapTutorial : MonoBehaviour
 
     public void StartTutorial()
     {
-        SetTutorialArrowActive(Singleton<AccountManager>.instance.TutorialState == 0);
+        SetTutorialArrowActive(Singleton<AccountManager>.instance.TutorialState == 1);
     }
 
     public void SetTutorialArrowActive(bool isActive)

@@ -190,6 +190,7 @@ const routes = {
   'POST /api/user/login': (body) => {
     const account = data.accounts.find(a => a.username === body.username);
     if (!account || account.password !== body.password) return failure(400, 'INCORRECT_LOGIN');
+    if (body.loginType === 'merspass') return failure(403, 'NO_MERS_ACCESS'); // MERS access is paid: no account holds it
     return login(account);
   },
   'POST /api/user/login/guest': () => {
@@ -263,9 +264,11 @@ const routes = {
     if (i < 0) return envelope([]);
     return envelope(levels[i].stages.map((stage, si) => {
       const st = progress[i].stages[si];
-      return { stageId: stage.id, stageName: stage.name, learningObjective: stage.learningObjective.en_US, unlocked: st.unlocked ? 1 : 0,
-        stages: stage.questions.map((q, qi) => ({ question_id: q.id, name: q.order, completed: st.questions[qi].completed ? 1 : 0, nextActiveLevel: st.questions[qi].nextActiveLevel ? 1 : 0,
-          userStarsCollected: st.questions[qi].userStarsCollected, checksum: crypto.createHash('md5').update(JSON.stringify(map(q.fileName))).digest('hex'), showTutorial: q.showTutorial ? 1 : 0, info: q.info })) };
+      const lang = String(body.lang || 'en-US').replace('-', '_'), say = (text) => text && (text[lang] || text.en_US);
+      const info = (i) => ({ objective: say(i.objective), imagesAndText: (i.imagesAndText || []).map(x => ({ image: say(x.image), text: say(x.text) })) });
+      return { stageId: stage.id, stageName: stage.name, learningObjective: say(stage.learningObjective), unlocked: st.unlocked,
+        stages: stage.questions.map((q, qi) => ({ question_id: q.id, name: q.order, completed: st.questions[qi].completed, nextActiveLevel: st.questions[qi].nextActiveLevel,
+          userStarsCollected: st.questions[qi].userStarsCollected, checksum: crypto.createHash('md5').update(JSON.stringify(map(q.fileName))).digest('hex'), showTutorial: !!q.showTutorial, info: info(q.info) })) };
     }));
   },
   'POST /api/question/detail': (body) => {
