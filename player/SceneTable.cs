@@ -161,14 +161,15 @@ namespace Player
             }),
             ["GameSceneAssetRef.commandUIMappingList"] = Custom(owner => Enum.GetValues(typeof(CommandDetails.CommandActions)).Cast<CommandDetails.CommandActions>()
                 .Select(action => new CommandUIMapping { commandAction = action, actionBlockButtonSprite = new Sprite(), iconSprite = new Sprite() }).ToList()),
+            ["LCCommandManager.cSGameResult"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<CSGameResult>(true) ?? Engine.LeaveEmpty),
             ["LCStageResult.stageMapManager"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageMapManager>(true) ?? Engine.LeaveEmpty),
             ["LCStageMapManager.endObjectPrefab"] = Custom(owner =>
             {
                 GameObject end = Engine.MakePlaceholder(owner, "endObjectPrefab", true, true);
-                Engine.MakePlaceholder(end.transform, "endPoint", true, false, typeof(BoxCollider));
+                Engine.MakePlaceholder(end.transform, "endPoint", true, false, typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
                 return end;
             }),
-            ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController)),
+            ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController), typeof(BoxCollider), typeof(Rigidbody)),
             ["LCCommandUIManager.runButton_Single"] = With(typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)),
             ["ARBoardGameModeObjectManager.view"] = Custom(owner =>
             {
@@ -201,9 +202,9 @@ namespace Player
             ["CollaborationCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
             ["ClassroomCodingGameManager.allCommandManagerList"] = Objects(typeof(ClassroomCommandManager), 4),
             ["CSCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
-            ["CollaborationCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController)),
-            ["ClassroomCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(CRCollabPlayerController)),
-            ["CSCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(CSPlayerController)),
+            ["CollaborationCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController), typeof(BoxCollider), typeof(Rigidbody)),
+            ["ClassroomCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(CRCollabPlayerController), typeof(BoxCollider), typeof(Rigidbody)),
+            ["CSCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(CSPlayerController), typeof(BoxCollider), typeof(Rigidbody)),
             ["CRAssignmentPanelUIManager.objectiveTxts"] = Many(3),
             ["CRCollabPlayerController.genderSpaceman"] = Many(2),
             ["CSGameMapManager.tileTypes"] = Many(3),

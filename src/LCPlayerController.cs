@@ -175,6 +175,7 @@ public class LCPlayerController : PlayerCtrlBase
             case GameMapGeneralInfo.PlayerActionSituation.RotateRight:
             case GameMapGeneralInfo.PlayerActionSituation.JumpUp:
             case GameMapGeneralInfo.PlayerActionSituation.JumpDown:
+            case GameMapGeneralInfo.PlayerActionSituation.Forward:
                 UpdateCurrentPos(playerActionDetails.destPos);
                 break;
         }

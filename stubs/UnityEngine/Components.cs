@@ -2,6 +2,7 @@
 // holders of the values the scripts set. Nothing is drawn, played or simulated.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -451,6 +452,53 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => new RaycastHit[0];
         public static Collider[] OverlapSphere(Vector3 position, float radius) => new Collider[0];
+
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        /// <summary>
+        /// The trigger contacts of one fixed step: a trigger collider and a collider with a Rigidbody
+        /// (on it or above it), both on active objects, that start or stop overlapping at their
+        /// transforms' positions with their sizes get OnTriggerEnter or OnTriggerExit on both sides.
+        /// </summary>
+        internal static void Step(IEnumerable<GameObject> objects)
+        {
+            List<Collider> live = objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+            HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider a = live[i], b = live[j];
+                    Rigidbody bodyA = a.GetComponentInParent<Rigidbody>(), bodyB = b.GetComponentInParent<Rigidbody>();
+                    if ((a.isTrigger || b.isTrigger) && (bodyA != null || bodyB != null) && bodyA != bodyB && Overlap(a, b)) now.Add((a, b));
+                }
+            HashSet<(Collider, Collider)> before = touching;
+            touching = now;
+            foreach ((Collider a, Collider b) in now) if (!before.Contains((a, b))) Contact("OnTriggerEnter", a, b);
+            foreach ((Collider a, Collider b) in before)
+                if (!now.Contains((a, b)) && live.Contains(a) && live.Contains(b)) Contact("OnTriggerExit", a, b);
+        }
+
+        static void Contact(string message, Collider a, Collider b)
+        {
+            a.gameObject.SendMessage(message, b);
+            b.gameObject.SendMessage(message, a);
+        }
+
+        static bool Overlap(Collider a, Collider b)
+        {
+            (Vector3 centreA, Vector3 halfA) = Box(a);
+            (Vector3 centreB, Vector3 halfB) = Box(b);
+            return Math.Abs(centreA.x - centreB.x) < halfA.x + halfB.x && Math.Abs(centreA.y - centreB.y) < halfA.y + halfB.y
+                && Math.Abs(centreA.z - centreB.z) < halfA.z + halfB.z;
+        }
+
+        /// <summary>The collider's world centre and half extents (a sphere as its enclosing box).</summary>
+        static (Vector3, Vector3) Box(Collider c)
+        {
+            Vector3 scale = c.transform.lossyScale, size = c is BoxCollider box ? box.size : c is SphereCollider sphere ? Vector3.one * sphere.radius * 2 : Vector3.one;
+            Vector3 half = Vector3.Scale(size, scale) * 0.5f;
+            return (c.transform.TransformPoint(c is BoxCollider b ? b.center : Vector3.zero), new Vector3(Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z)));
+        }
     }
 
     public static class Physics2D

@@ -201,6 +201,7 @@ namespace UnityEngine
             foreach (Component c in LiveBehaviours())
                 if (!started.Contains(c) && awoken.Contains(c) && IsRunning(c)) { started.Add(c); Message(c, "Start"); }
             foreach (Component c in LiveBehaviours()) if (started.Contains(c) && IsRunning(c)) Message(c, "FixedUpdate");
+            Physics.Step(AllObjects());
             foreach (Component c in LiveBehaviours()) if (started.Contains(c) && IsRunning(c)) Message(c, "Update");
             RunTimers();
             StepCoroutines(false);

@@ -45,12 +45,10 @@ namespace Game.Tests
                 .Do("click TextbookEditModeController.OnNextPageBtnClick")
                 .Do("click TextbookEditModeController.OnMissionBtnClick")
                 .Do("click MissionButtonController.OnMissionBtnClick").Do("sec 1")
-                .Do("click TextbookEditModeController.OnStageDescPanelStartBtnClick").Do("sec 5")
-                .Do("down LCActionBlocks[0]")
-                .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
-                .Do("up LCActionBlocks[0]")
-                .Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
-                .Do("enter LCPlayerController[0] endPoint").Do("sec 20");
+                .Do("click TextbookEditModeController.OnStageDescPanelStartBtnClick").Do("sec 5");
+            for (int i = 0; i < 2; i++)
+                run.Do("down LCActionBlocks[0]").Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[0]");
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30");
             Assert.StartsWith("== scene: ARGameMode_Single_InteractiveLesson", run.Screen());
 
             string screen = run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 5").Screen();
@@ -81,9 +79,7 @@ namespace Game.Tests
                         .Do("up " + manager + "/uiManager/answerBlockContainer/DirectionalBlock(Clone)");
             }
             run.Do("click ClassroomCommandManager0.OnClassroomModeReadyBtnClick")
-                .Do("click ClassroomCommandManager1.OnClassroomModeReadyBtnClick").Do("sec 1")
-                .Do("enter CRCollabPlayerController[0] endPoint")
-                .Do("enter CRCollabPlayerController[1] endPoint").Do("sec 20");
+                .Do("click ClassroomCommandManager1.OnClassroomModeReadyBtnClick").Do("sec 30");
             Assert.Contains("ClassroomCollaborationResultPanelBehaviour/missionSuccessTitleText: Mission success", run.Screen());
 
             Assert.StartsWith("== scene: Classroom", run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen());

@@ -49,8 +49,7 @@ namespace Game.Tests
                 run.Do("click CollaborationCodingGameManager.OnReadyBtnClick");
             }
             Assert.Contains("readyGoCanvas [shown]", amy.WaitFor("readyGoCanvas [shown]"));
-            amy.Do("sec 1.5").Do("enter LCPlayerController[0] endPoint").Do("enter LCPlayerController[1] endPoint");
-            string result = amy.WaitFor("LCStageResult/resultPanelParent [shown]");
+                        string result = amy.WaitFor("LCStageResult/resultPanelParent [shown]");
             Assert.Contains("LCStageResult/resultPanelParent [shown]", result);
             Assert.Contains("LCMultiplayerManager/resultPlayerNames1: Ben Student", result);
             Assert.DoesNotContain("tryAgainButton [shown]", result);

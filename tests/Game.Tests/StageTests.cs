@@ -7,14 +7,14 @@ namespace Game.Tests
 {
     public class StageTests
     {
-        /// <summary>As a guest, opens the first Hour of Code mission and drags two Forward blocks into the main panel.</summary>
-        static void PutTwoForwardBlocksInTheFirstHourOfCodeMission(PlayerRun run)
+        /// <summary>As a guest, opens the first Hour of Code mission (the goal two tiles ahead) and drags Forward blocks into the main panel.</summary>
+        static void PutForwardBlocksInTheFirstHourOfCodeMission(PlayerRun run, int blocks = 2)
         {
             run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick")
                 .Do("click SelectQuestionPanelBase.OnSelectBtnClick")
                 .Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton")
                 .Do("sec 2");
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < blocks; i++)
                 run.Do("down LCActionBlocks[0]")
                     .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
                     .Do("up LCActionBlocks[0]");
@@ -24,13 +24,12 @@ namespace Game.Tests
         public void AProgramOfBlocksWalksTheAstronautToTheGoalAndTheStarsGoToTheServer()
         {
             using PlayerRun run = new PlayerRun();
-            PutTwoForwardBlocksInTheFirstHourOfCodeMission(run);
+            PutForwardBlocksInTheFirstHourOfCodeMission(run);
             string screen = run.Screen();
             Assert.StartsWith("== scene: ARGameMode_Single_", screen);
             Assert.Contains("commandsLimitText: 2/5", screen);
 
-            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
-                .Do("enter LCPlayerController[0] endPoint").Do("sec 20");
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30");
             screen = run.Screen();
             Assert.Contains("ResultPanel/resultPanel [shown]", screen);
             Assert.Contains("ResultPanel/stars2 [shown]", screen);
@@ -47,15 +46,14 @@ namespace Game.Tests
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
-            PutTwoForwardBlocksInTheFirstHourOfCodeMission(run);
-            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
-                .Do("enter LCPlayerController[0] endPoint").Do("sec 20")
+            PutForwardBlocksInTheFirstHourOfCodeMission(run);
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30")
                 .Do("click ResultPanel.OnClickNextButton").Do("sec 5");
 
             run.Do("down LoopBlock(Clone)")
                 .Do("enter LoopAnswerBlock(Clone) LCCommandManager.mainPanelBaseCollider")
                 .Do("up LoopBlock(Clone)")
-                .Do("click LCLoopActionBlock.SetLoopCount 2")
+                .Do("click LCLoopActionBlock.SetLoopCount 3")
                 .Do("down DirectionalBlock(Clone)")
                 .Do("enter DirectionalAnswerBlock(Clone) LCCommandManager.mainPanelBaseCollider")
                 .Do("enter DirectionalAnswerBlock(Clone) LoopAnswerBlock(Clone)")
@@ -65,8 +63,7 @@ namespace Game.Tests
                 .Do("up IfBlock(Clone)")
                 .Do("click LCIfActionBlock.SetCondition 4");
             Assert.Contains("commandsLimitText: 3/6", run.Screen());
-            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
-                .Do("enter LCPlayerController[0] endPoint").Do("sec 20")
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30")
                 .Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen();
 
             using HttpClient client = new HttpClient();
@@ -74,19 +71,19 @@ namespace Game.Tests
             JsonElement[] answer = results.EnumerateArray().Single(r => r.GetProperty("questionId").GetInt32() == 202)
                 .GetProperty("trialsList")[0].GetProperty("answer").EnumerateArray().ToArray();
             JsonElement loop = answer.Single(a => a.GetProperty("actionId").GetInt32() == 10);
-            Assert.Equal(2, loop.GetProperty("count").GetInt32());
+            Assert.Equal(3, loop.GetProperty("count").GetInt32());
             Assert.Equal(7, loop.GetProperty("child").EnumerateArray().Single().GetProperty("actionId").GetInt32());
             Assert.Equal(4, answer.Single(a => a.GetProperty("actionId").GetInt32() == 11).GetProperty("condition").GetInt32());
         }
 
         [Fact]
-        public void QuittingARunThatMissedTheGoalSendsItAsIncompleteAndGivesNoStars()
+        public void AProgramOneTileShortGetsNoResultAndQuittingSendsItAsIncompleteWithNoStars()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
-            PutTwoForwardBlocksInTheFirstHourOfCodeMission(run);
-            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 10")
-                .Do("click SingleModeGameSceneManager.OnQuitBtnClick")
+            PutForwardBlocksInTheFirstHourOfCodeMission(run, 1);
+            Assert.DoesNotContain("ResultPanel/resultPanel [shown]", run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30").Screen());
+            run.Do("click SingleModeGameSceneManager.OnQuitBtnClick")
                 .Do("click SingleModeGameSceneManager.OnConfirmLeaveGameBtnClick").Do("sec 3");
             string screen = run.Screen();
             Assert.StartsWith("== scene: LearningCenterLevel", screen);
