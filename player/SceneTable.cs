@@ -169,6 +169,8 @@ namespace Player
                 Engine.MakePlaceholder(end.transform, "endPoint", true, false, typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
                 return end;
             }),
+            ["LCStageMapManager.starPrefab"] = Custom(owner => CrystalPrefab(owner, "starPrefab", "collectable", GameMapGeneralInfo.CollectableType.GoodCrystal)),
+            ["LCStageMapManager.badCrystalPrefab"] = Custom(owner => CrystalPrefab(owner, "badCrystalPrefab", "badCrystal", GameMapGeneralInfo.CollectableType.BadCrystal)),
             ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController), typeof(BoxCollider), typeof(Rigidbody)),
             ["LCCommandUIManager.runButton_Single"] = With(typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)),
             ["ARBoardGameModeObjectManager.view"] = Custom(owner =>
@@ -348,6 +350,15 @@ namespace Player
             GameObject block = Engine.MakePlaceholder(owner, name, true, true, components);
             block.layer = 9;
             return block;
+        }
+
+        /// <summary>A crystal prefab: its CollectableItem of that type, and its trigger collider on a child named as the astronaut tells it.</summary>
+        static GameObject CrystalPrefab(Component owner, string name, string colliderName, GameMapGeneralInfo.CollectableType type)
+        {
+            GameObject crystal = Engine.MakePlaceholder(owner, name, true, true, typeof(CollectableItem));
+            crystal.GetComponent<CollectableItem>().collectableType = type;
+            Engine.MakePlaceholder(crystal.transform, colliderName, true, false, typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
+            return crystal;
         }
 
         /// <summary>A serialized plain object of the scene, its prefab references blank prefabs.</summary>
