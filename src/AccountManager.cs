@@ -1104,7 +1104,7 @@ public class AccountManager : Singleton <AccountManager> {
 
     /// <summary>
     /// Exchanges a Google auth code for a server session using the same guest-wipe and store order
-    /// as Login. This method does not set IsGoogleLogin.
+    /// as Login, then sets IsGoogleLogin, as the Edmodo login sets its flag after the wipe.
     /// </summary>
     public void GoogleLogin(string authCode, Action<JSONNode> onSuccess = null, Action<AccountManager.ErrorType> onFailure = null)
     {
@@ -1129,6 +1129,7 @@ public class AccountManager : Singleton <AccountManager> {
                 JSONNode loginResult = jsonNode ["result"];
                 UpdateLoggedInUserInfo (loginResult, true);
                 UpdateLoggedInUserLevelStatus (loginResult);
+                IsGoogleLogin = true;
 
                 if (onSuccess != null) {
                     onSuccess.Invoke (loginResult);

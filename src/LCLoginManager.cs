@@ -402,7 +402,7 @@ public class LCLoginManager : MonoBehaviour
                     afterAction();
                 }
 
-        });
+        }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
 	}
 
 	//--------------------------------------------
@@ -502,7 +502,7 @@ public class LCLoginManager : MonoBehaviour
 		// GoogleLogin's callbacks.
 		uiManager.ShowLoginInProgress();
 
-        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished);
+        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
 	}
 
 	#endregion

@@ -194,10 +194,22 @@ namespace UnityEngine
         /// <summary>Work handed to the main thread by outside libraries (socket events); run at each frame's start.</summary>
         public static event Action BeforeFrame;
 
+        /// <summary>The main thread's SynchronizationContext, as the engine installs one: what is posted to it runs at a frame's start.</summary>
+        sealed class MainThreadContext : System.Threading.SynchronizationContext
+        {
+            readonly System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)> posted = new System.Collections.Concurrent.ConcurrentQueue<(System.Threading.SendOrPostCallback, object)>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+            internal void Run() { while (posted.TryDequeue(out var work)) work.Item1(work.Item2); }
+        }
+
+        static readonly MainThreadContext mainThreadContext = new MainThreadContext();
+
         public static void Frame()
         {
+            if (System.Threading.SynchronizationContext.Current != mainThreadContext) System.Threading.SynchronizationContext.SetSynchronizationContext(mainThreadContext);
             Time.Advance(FrameStep);
             BeforeFrame?.Invoke();
+            mainThreadContext.Run();
             foreach (Component c in LiveBehaviours())
                 if (!started.Contains(c) && awoken.Contains(c) && IsRunning(c)) { started.Add(c); Message(c, "Start"); }
             foreach (Component c in LiveBehaviours()) if (started.Contains(c) && IsRunning(c)) Message(c, "FixedUpdate");
