@@ -463,19 +463,20 @@ namespace UnityEngine
         internal static void Step(IEnumerable<GameObject> objects)
         {
             List<Collider> live = objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+            Rigidbody[] bodies = live.Select(c => c.GetComponentInParent<Rigidbody>()).ToArray();
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider a = live[i], b = live[j];
-                    Rigidbody bodyA = a.GetComponentInParent<Rigidbody>(), bodyB = b.GetComponentInParent<Rigidbody>();
-                    if ((a.isTrigger || b.isTrigger) && (bodyA != null || bodyB != null) && bodyA != bodyB && Overlap(a, b)) now.Add((a, b));
+                    if ((a.isTrigger || b.isTrigger) && (bodies[i] != null || bodies[j] != null) && bodies[i] != bodies[j] && Overlap(a, b)) now.Add((a, b));
                 }
+            HashSet<Collider> alive = new HashSet<Collider>(live);
             HashSet<(Collider, Collider)> before = touching;
             touching = now;
             foreach ((Collider a, Collider b) in now) if (!before.Contains((a, b))) Contact("OnTriggerEnter", a, b);
             foreach ((Collider a, Collider b) in before)
-                if (!now.Contains((a, b)) && live.Contains(a) && live.Contains(b)) Contact("OnTriggerExit", a, b);
+                if (!now.Contains((a, b)) && alive.Contains(a) && alive.Contains(b)) Contact("OnTriggerExit", a, b);
         }
 
         static void Contact(string message, Collider a, Collider b)
