@@ -156,17 +156,17 @@ namespace Player
 
         /// <summary>
         /// An active object by name or by path (Root/Child/...); `Type[i]` is the i-th active object
-        /// carrying that component, in hierarchy order; `Type.field` is what that field of the
+        /// carrying that component or so named, in hierarchy order; `Type.field` is what that field of the
         /// scene's component points at.
         /// </summary>
         public static GameObject Find(string name)
         {
             GameObject go = GameObject.Find(name)
                 ?? Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && Path(g.transform).EndsWith("/" + name));
-            System.Text.RegularExpressions.Match indexed = System.Text.RegularExpressions.Regex.Match(name, @"^(\w+)\[(\d+)\]$");
+            System.Text.RegularExpressions.Match indexed = System.Text.RegularExpressions.Regex.Match(name, @"^([^/\[]+)\[(\d+)\]$");
             if (go == null && indexed.Success)
-                go = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(false))
-                    .Where(m => IsA(m.GetType(), indexed.Groups[1].Value)).Select(m => m.gameObject)
+                go = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(false))
+                    .Where(c => c.name == indexed.Groups[1].Value || c.GetComponents<MonoBehaviour>().Any(m => IsA(m.GetType(), indexed.Groups[1].Value))).Select(c => c.gameObject)
                     .Distinct().Skip(int.Parse(indexed.Groups[2].Value)).FirstOrDefault();
             int dot = name.IndexOf('.');
             if (go == null && dot > 0 && !name.Contains("/"))

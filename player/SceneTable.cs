@@ -103,6 +103,11 @@ namespace Player
         public static readonly Dictionary<string, Part> Fields = new Dictionary<string, Part>
         {
             ["ChooseLevelManager.levelPrefab"] = Prefab(typeof(LevelObject)),
+            ["LoginManager.versionCheckPanel"] = Inactive(),
+            ["LCSettingsPanelView.languageButtonList"] = Custom(owner => LanguageButtons(((LCSettingsPanelView)owner).settingsLanguagePanel.transform, typeof(LCLanguageButton)).Cast<LanguageButtonBase>().ToList()),
+            ["SettingsPanel.languagePanelParentTransform"] = Custom(owner => LanguageButtons(Engine.MakePlaceholder(owner, "languagePanelParentTransform", true, false).transform, typeof(LanguageButton)).First().transform.parent),
+            ["SettingsPanel.languageButtonList"] = Custom(owner => ((SettingsPanel)owner).languagePanelParentTransform.GetComponentsInChildren<LanguageButton>(true).ToList()),
+            ["LoginManager.versionSkipButton"] = Inactive(),
             ["LevelMapManager.levelOneStageContainer"] = Children(2, typeof(EntireStageObject)),
             ["LevelMapManager.levelTwoStageContainer"] = Children(2, typeof(EntireStageObject)),
             ["LevelMapManager.stageDescriptionPanel"] = Scene(typeof(StageDescriptionPanel)),
@@ -359,6 +364,22 @@ namespace Player
             crystal.GetComponent<CollectableItem>().collectableType = type;
             Engine.MakePlaceholder(crystal.transform, colliderName, true, false, typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
             return crystal;
+        }
+
+        /// <summary>One button a language, named by it and wired to its OnButtonClick; an LC button's indicator starts hidden.</summary>
+        static List<Component> LanguageButtons(Transform parent, Type buttonType)
+        {
+            List<Component> buttons = new List<Component>();
+            foreach (LanguageManager.LangType lang in new[] { LanguageManager.LangType.English, LanguageManager.LangType.TraditionalChinese, LanguageManager.LangType.SimplifiedChinese, LanguageManager.LangType.Spanish, LanguageManager.LangType.Thai, LanguageManager.LangType.Korean })
+            {
+                GameObject go = Engine.MakePlaceholder(parent, lang.ToString(), true, false, buttonType, typeof(UnityEngine.UI.Button));
+                Component button = go.GetComponent(buttonType);
+                if (button is LanguageButtonBase lc) { lc.langType = lang; ((LCLanguageButton)lc).indicator = Engine.MakePlaceholder(go.transform, "indicator", false, false); }
+                if (button is LanguageButton mers) { mers.langType = lang; mers.languageButton = go.GetComponent<UnityEngine.UI.Button>(); }
+                go.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => button.SendMessage("OnButtonClick"));
+                buttons.Add(button);
+            }
+            return buttons;
         }
 
         /// <summary>A serialized plain object of the scene, its prefab references blank prefabs.</summary>

@@ -216,7 +216,7 @@ public class AccountManager : Singleton <AccountManager> {
     }
 
     /// <summary>
-    /// Nothing in this class sets this to true; it is read to decide whether to call GoogleSignIn
+    /// GoogleLogin sets this after its guest wipe; it is read to decide whether to call GoogleSignIn
     /// SignOut, and cleared after a failed GoogleLogin or in InitAfterLogout.
     /// </summary>
     public bool IsGoogleLogin {

@@ -152,7 +152,7 @@ public class LoginManager : MonoBehaviour
                     bool needUpdate = resultJSONObject["neeedToUpdate"].AsBool;
                     if (needUpdate)
                     {
-                        appUpdateURL = resultJSONObject["appUrl"].ToString();
+                        appUpdateURL = resultJSONObject["appUrl"].Value;
 
                         int isForceUpdate = resultJSONObject["isForce"].AsInt;
                         // An isForce value of 0 makes the update optional by revealing the skip

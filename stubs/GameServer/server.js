@@ -13,6 +13,7 @@ const port = parseInt(process.env.GAME_SERVER_PORT || '8765', 10);
 const data = JSON.parse(fs.readFileSync(path.join(__dirname, 'data.json'), 'utf8'));
 
 const sessions = new Map();   // token -> account (a guest is an account too)
+const endedSessions = new Set(); // tokens of sessions ended by the same account's login elsewhere
 const results = [];           // every trial list sent: {userId, questionId, status, difficulty, trialsList}
 const logs = { pixel: [], analytics: [], pllog: [] };
 const missions = data.missions; // creative-space missions, with those created: {uniqueId, content, suggestedAnswer, createdBy, ...}
@@ -20,6 +21,8 @@ const plays = [];             // creative-space plays: {questionUniqueId, name, 
 const arbgQuestions = [];     // ThunderGo questions with their trials
 const classroomResults = [];  // classroom rounds: {questionId, status, trialsList}
 let nextGuestId = 9000;
+// What the version answer says of the app, set by /control/update.
+let appUpdate = { needUpdate: false, force: false, appUrl: '' };
 
 function envelope(result, extra) {
   return Object.assign({ success: true, errors: [], messages: [], result: result === undefined ? [] : result, result_info: {} }, extra || {});
@@ -171,6 +174,7 @@ function recordResults(account, list) {
 }
 
 function login(account) {
+  for (const [old, other] of sessions) if (other === account) { sessions.delete(old); endedSessions.add(old); }
   const token = newToken();
   sessions.set(token, account);
   return envelope(userResult(account, token));
@@ -180,9 +184,9 @@ const routes = {
   'GET /health': () => ({ ok: true }),
   'POST /api/version': (body, base) => envelope({
     uniqueID: body.uniqueID || crypto.randomUUID(),
-    neeedToUpdate: false,
-    isForce: 0,
-    appUrl: '',
+    neeedToUpdate: appUpdate.needUpdate,
+    isForce: appUpdate.force ? 1 : 0,
+    appUrl: appUpdate.appUrl,
     configuration: { learningCentre: { showInAppReportButton: true } },
     externalLogin: { edmodo: data.edmodo },
     content: { level: levelContent(base), question: [] }
@@ -203,6 +207,7 @@ const routes = {
   },
   'POST /api/user/login/edmodo': (body) => {
     const account = data.accounts.find(a => a.edmodoToken && a.edmodoToken === body.token);
+    if (account && account.loginBlocked) return failure(406, 'STUDENT_LOGIN_BLOCKED');
     return account ? login(account) : failure(400, 'INCORRECT_LOGIN');
   },
   'POST /api/user/profile': (body) => {
@@ -416,7 +421,7 @@ const server = http.createServer((req, res) => {
       return;
     }
     res.writeHead(200, { 'Content-Type': 'application/json' });
-    res.end(JSON.stringify(route(body, 'http://' + req.headers.host)));
+    res.end(JSON.stringify(endedSessions.has(body.token) ? failure(101, 'OTHER_DEVICE_LOGGED_IN') : route(body, 'http://' + req.headers.host)));
   });
 });
 
@@ -540,6 +545,10 @@ const controls = {
     return { ok: !!entry };
   },
   'POST /control/end': (body) => { const room = rooms.get(String(body.roomId)); if (room) { toRoom(room, 'end_game'); rooms.delete(room.id); } return { ok: !!room }; },
+  'POST /control/update': (body) => {
+    appUpdate = { needUpdate: body.needUpdate !== false && body.needUpdate !== 'false', force: body.force === true || body.force === 'true', appUrl: body.appUrl || '' };
+    return appUpdate;
+  },
   'GET /control/results': () => ({ results: results, classroomResults: classroomResults, missions: missions, plays: plays, logs: logs, qrCodes: [...qrWaiting.keys()] })
 };
 Object.assign(routes, controls);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Net.Http;
 using Xunit;
 
 namespace Game.Tests
@@ -101,6 +103,83 @@ namespace Game.Tests
 
             Assert.Contains("IARUIManager/pageNumTxt: 2 / 4", run.Do("click IARManager.OnNextBtnClick").Do("sec 1").Screen());
             Assert.StartsWith("== scene: VerifyAppData", run.Do("click IARManager.OnBackBtnClick").Do("sec 3").Screen());
+        }
+        static void Post(Player.GameServerProcess server, string path, Dictionary<string, string> form)
+        {
+            using HttpClient client = new HttpClient();
+            client.PostAsync(server.Url + path, new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
+        }
+
+        [Fact]
+        public void AnUpdateOffersSkipWhichCarriesOnToTheMainPanelAndAForcedOneOffersUpdateOnly()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            Post(server, "/control/update", new Dictionary<string, string> { ["appUrl"] = "https://example.org/app" });
+            using (PlayerRun run = new PlayerRun(serverUrl: server.Url))
+            {
+                string screen = run.Screen();
+                Assert.Contains("titleText: New version available", screen);
+                Assert.Contains("generalYellowButtonTemplate(Clone): Skip", screen);
+                Assert.DoesNotContain("VerifyAppDataUIManager/mainPanel [shown]", screen);
+                Assert.Contains("VerifyAppDataUIManager/mainPanel [shown]", run.Do("click generalYellowButtonTemplate(Clone)[0]").Screen());
+            }
+
+            Post(server, "/control/update", new Dictionary<string, string> { ["appUrl"] = "https://example.org/app", ["force"] = "true" });
+            using PlayerRun forced = new PlayerRun(serverUrl: server.Url);
+            string forcedScreen = forced.Screen();
+            Assert.Contains("generalYellowButtonTemplate(Clone): Update", forcedScreen);
+            Assert.DoesNotContain("Skip", forcedScreen);
+        }
+
+        [Fact]
+        public void AGoogleSignInShowsTheUserAndTheNextStartSignsInAgainSilently()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            string dataDir = PlayerRun.NewDataDir();
+            using (PlayerRun run = new PlayerRun(dataDir, server.Url, googleAuthCode: "google-student-code"))
+                Assert.Contains("userDisplayNameText: Amy Student",
+                    run.Do("click LCLoginManager.OnOpenLoginPanelBtnClick").Do("click LCLoginManager.OnGoogleLoginBtnClick").WaitFor("userDisplayNameText"));
+
+            // The next start takes the silent Google path only when the sign-in left its flag set.
+            Assert.Matches("\"IS_GOOGLE_LOGIN\": \\{[^}]*\"Value\": \"1\"", System.IO.File.ReadAllText(System.IO.Path.Combine(dataDir, "PlayerPrefs.json")));
+            using PlayerRun again = new PlayerRun(dataDir, server.Url, googleAuthCode: "google-student-code");
+            Assert.Contains("userDisplayNameText: Amy Student", again.WaitFor("userDisplayNameText"));
+        }
+
+        [Fact]
+        public void AChosenLanguageRedrawsTheTextsAndIsKeptAtTheNextStart()
+        {
+            string dataDir = PlayerRun.NewDataDir();
+            using (PlayerRun run = new PlayerRun(dataDir))
+            {
+                string screen = run.Do("click SettingsPanelModel.OnSettingsBtnClick").Do("click SettingsPanelModel.OnLanguageBtnClick").Do("click Spanish").Screen();
+                Assert.Contains("LCSettingsPanelView/languageBtnText: Español", screen);
+                screen = run.Do("click SettingsPanelModel.OnLanguageBtnClick").Screen();
+                Assert.Contains("LCSettingsPanelView/settingsLanguagePanel/Spanish/indicator [shown]", screen);
+            }
+
+            using PlayerRun again = new PlayerRun(dataDir);
+            Assert.Contains("VerifyAppDataUIManager/loginBtnText: Iniciar sesión", again.Screen());
+        }
+
+        [Fact]
+        public void ALoginElsewhereEndsTheSessionWithItsPopupAndABlockedEdmodoStudentIsToldSo()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            string dataDir = PlayerRun.NewDataDir();
+            using (PlayerRun run = new PlayerRun(dataDir, server.Url))
+                Assert.Contains("userDisplayNameText: Amy Student", LogIn(run, "student123").Screen());
+
+            Post(server, "/api/user/login", new Dictionary<string, string> { ["username"] = "student", ["password"] = "student123" });
+            using PlayerRun again = new PlayerRun(dataDir, server.Url);
+            string screen = again.Screen();
+            Assert.Contains("contentText: Other device logged in", screen);
+            screen = again.Do("click generalYellowButtonTemplate(Clone)").Screen();
+            Assert.Contains("LCLoginUIManager/loginPanel [shown]", screen);
+            Assert.DoesNotContain("userDisplayNameText", screen);
+
+            screen = again.Do("click LCLoginManager.OnEdmodoLoginBtnClick").Do("web nd-cg://edmodo?access_token=edmodo-blocked-token").Do("sec 1").Screen();
+            Assert.Contains("contentText: Edmodo login reject student", screen);
         }
     }
 }
