@@ -120,11 +120,14 @@ namespace Player
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
+        static Vector2 pressPosition;
+
         static void Pointer(string verb, GameObject go, string at)
         {
             string[] xy = at.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             Vector2 pos = xy.Length == 2 ? new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) : (Vector2)go.transform.position;
-            PointerEventData e = new PointerEventData(EventSystem.current) { position = pos, pointerPress = go, pointerDrag = go };
+            if (verb == "down") pressPosition = pos;
+            PointerEventData e = new PointerEventData(EventSystem.current) { position = pos, pressPosition = pressPosition, pointerPress = go, pointerDrag = go };
             Input.mousePosition = pos;
             switch (verb)
             {

@@ -14,10 +14,11 @@ namespace Player
 
         public string Url { get; }
 
-        public GameServerProcess(int port)
+        /// <summary>The stand-in of this checkout, or the server.js of another copy (a test's, with data of its own).</summary>
+        public GameServerProcess(int port, string script = null)
         {
             Url = "http://127.0.0.1:" + port;
-            string script = Path.Combine(Path.GetDirectoryName(UnityEngine.Application.SourceRoot), "stubs", "GameServer", "server.js");
+            script ??= Path.Combine(ScriptFolder, "server.js");
             ProcessStartInfo info = new ProcessStartInfo("node", "\"" + script + "\"")
             {
                 UseShellExecute = false,
@@ -43,6 +44,8 @@ namespace Player
             }
             throw new InvalidOperationException("The server stand-in did not start (is Node.js installed and `npm ci` run in stubs/GameServer?)");
         }
+
+        public static string ScriptFolder => Path.Combine(Path.GetDirectoryName(UnityEngine.Application.SourceRoot), "stubs", "GameServer");
 
         public static bool Verbose = Environment.GetEnvironmentVariable("GAME_SERVER_LOG") == "1";
 

@@ -19,7 +19,7 @@ namespace Player
             ["Login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
             ["LevelMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ChooseLevelManager), typeof(TutorialManager), typeof(SettingsPanel), typeof(TeacherInvitation) },
             ["StageMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(LevelMapManager), typeof(LevelMapPaging), typeof(StageDescriptionPanel), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(StageMapTutorial) },
-            ["LearningCenterLevel"] = new Type[] { typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel), typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager), typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController) },
+            ["LearningCenterLevel"] = new Type[] { typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel), typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager), typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController), typeof(ChapterPagingDragController) },
             ["InAppReport"] = new Type[] { typeof(IARManager), typeof(IARUIManager) },
             ["ARGameMode_Single_ARKit"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
             ["ARGameMode_Single_Vuforia"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
@@ -131,13 +131,20 @@ namespace Player
             ["GeneralLoadingScreen.loadingText"] = InCanvas("loadingText"),
             ["GeneralLoadingScreen.textBookEditionText"] = InCanvas("textBookEditionText"),
             ["GeneralLoadingScreen.versionNumText"] = InCanvas("versionNumText"),
-            ["LearningCenterLevelManager.levelSelectPrefab"] = Prefab(typeof(LevelSelect)),
+            ["LearningCenterLevelManager.levelSelectPrefab"] = Custom(owner =>
+            {
+                // A level's row is a button that chooses it.
+                GameObject row = Engine.MakePlaceholder(owner, "levelSelectPrefab", true, true, typeof(LevelSelect), typeof(UnityEngine.UI.Button));
+                row.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(row.GetComponent<LevelSelect>().ChooseLevel);
+                return row;
+            }),
             ["LearningCenterLevelManager.chapterPanelPrefab"] = Prefab(typeof(ChapterPanel), typeof(UnityEngine.UI.Image)),
-            ["LearningCenterLevelManager.levelSelectParent"] = Inactive(),
+            ["LearningCenterLevelManager.levelSelectParent"] = Custom(owner => Engine.MakePlaceholder(((LearningCenterLevelManager)owner).levelSelectOverlay.transform, "levelSelectParent", true, false).transform),
             ["LearningCenterLevelUIManager.missionPanelPrefab_Single"] = Prefab(typeof(SelectQuestionPanel_Single)),
             ["LearningCenterLevelUIManager.missionPanelPrefab_Collaboration"] = Prefab(typeof(SelectQuestionPanel_Collaboration)),
             ["LearningCenterLevelManager.chapterParent"] = Inactive(typeof(ChapterPanelPaging)),
             ["ChapterPanelPaging.chapterParent"] = Self(),
+            ["ChapterPagingDragController.chapterPanelPagingObj"] = Scene(typeof(ChapterPanelPaging)),
             ["TutorialManager.overlay"] = Inactive(),
             ["LCActionBlocksAnswer.tubeLock"] = InContainer(),
             ["LCCommandManager.mainPanelBaseCollider"] = Named("MainCommandsParent", 8),

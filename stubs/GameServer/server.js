@@ -162,7 +162,7 @@ function userResult(account, token, product) {
     uuid: account.uuid,
     preferredLevel: 0,
     preferredStage: 0,
-    programList: [],
+    programList: account.programList || [],
     levels: progressFor(account, product)
   };
 }

@@ -38,6 +38,24 @@ namespace Game.Tests
 
         public string DataDir { get; }
 
+        /// <summary>
+        /// A copy of the server stand-in whose data gives the account these programs (JSON, as the
+        /// login answers them): the licence is passed by the test alone, never by the shipped data.
+        /// </summary>
+        public static Player.GameServerProcess ServerWithPrograms(string username, string programListJson)
+        {
+            string root = NewDataDir(), folder = Path.Combine(root, "stubs", "GameServer");
+            Directory.CreateDirectory(folder);
+            Directory.CreateSymbolicLink(Path.Combine(root, "src"), Path.Combine(Path.GetDirectoryName(Player.GameServerProcess.ScriptFolder), "..", "src"));
+            Directory.CreateSymbolicLink(Path.Combine(folder, "node_modules"), Path.Combine(Player.GameServerProcess.ScriptFolder, "node_modules"));
+            File.Copy(Path.Combine(Player.GameServerProcess.ScriptFolder, "server.js"), Path.Combine(folder, "server.js"));
+            System.Text.Json.Nodes.JsonNode data = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Player.GameServerProcess.ScriptFolder, "data.json")));
+            foreach (System.Text.Json.Nodes.JsonNode account in data["accounts"].AsArray())
+                if ((string)account["username"] == username) account["programList"] = System.Text.Json.Nodes.JsonNode.Parse(programListJson);
+            File.WriteAllText(Path.Combine(folder, "data.json"), data.ToJsonString());
+            return new Player.GameServerProcess(Player.GameServerProcess.FreePort(), Path.Combine(folder, "server.js"));
+        }
+
         public static string NewDataDir() => Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
         /// <summary>Types one command (see README).</summary>
