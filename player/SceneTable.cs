@@ -289,6 +289,12 @@ namespace Player
             ["StageResult.starsInResultPanel"] = Many(3),
             ["SelectQuestionPanel_Single.stars"] = Many(3),
             ["AlertPopupViewControllerBase.standardPanelTemplate"] = Prefab(typeof(LCGeneralPanel)),
+            ["ResultPanel.difficultyScrollbar"] = Custom(owner =>
+            {
+                UnityEngine.UI.Scrollbar bar = Engine.MakePlaceholder(owner, "difficultyScrollbar", true, false, typeof(UnityEngine.UI.Scrollbar)).GetComponent<UnityEngine.UI.Scrollbar>();
+                bar.onValueChanged.AddListener(_ => ((ResultPanel)owner).OnDifficultyScrollValueChanged());
+                return bar;
+            }),
             ["LCGeneralAlertPopupViewController.generalYellowButtonTemplate"] = Prefab(typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Text)),
             ["LCGeneralAlertPopupViewController.generalWhiteButtonTemplate"] = Prefab(typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Text)),
         };

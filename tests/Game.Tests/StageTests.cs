@@ -42,6 +42,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDifficultyChosenOnTheResultSliderShowsAndIsSent()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url);
+            PutForwardBlocksInTheFirstHourOfCodeMission(run);
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30");
+            Assert.Contains("ResultPanel/slideText: ?", run.Screen());
+
+            Assert.Contains("ResultPanel/slideText: Hard", run.Do("down ResultPanel.difficultyScrollbar 40 0").Do("up ResultPanel.difficultyScrollbar 40 0").Screen());
+            Assert.StartsWith("== scene: LearningCenterLevel", run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen());
+            using HttpClient client = new HttpClient();
+            JsonElement sent = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results")[0];
+            Assert.Equal("hard", sent.GetProperty("difficulty").GetString());
+        }
+
+        [Fact]
         public void ALoopIsSentWithItsCountAndChildAndAnIfWithItsCondition()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());

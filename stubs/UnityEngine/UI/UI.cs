@@ -277,7 +277,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
+    public class Scrollbar : Selectable, IDragHandler
     {
         public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
 
@@ -291,6 +291,16 @@ namespace UnityEngine.UI
         public Direction direction { get; set; }
         public RectTransform handleRect { get; set; }
         public float value { get => current; set { float v = Mathf.Clamp01(value); if (v == current) return; current = v; onValueChanged.Invoke(v); } }
+
+        public override void OnPointerDown(PointerEventData eventData) => MoveHandleTo(eventData.position);
+        public void OnDrag(PointerEventData eventData) => MoveHandleTo(eventData.position);
+
+        /// <summary>The handle follows the pointer along the bar, left to right across its rect.</summary>
+        void MoveHandleTo(Vector2 screenPoint)
+        {
+            Rect bar = transform is RectTransform rt ? rt.rect : new Rect(-50, -50, 100, 100);
+            value = (((Vector2)transform.InverseTransformPoint(screenPoint)).x - bar.xMin) / bar.width;
+        }
     }
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IInitializePotentialDragHandler, IScrollHandler
