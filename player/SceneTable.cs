@@ -289,6 +289,9 @@ namespace Player
             ["StageResult.starsInResultPanel"] = Many(3),
             ["SelectQuestionPanel_Single.stars"] = Many(3),
             ["AlertPopupViewControllerBase.standardPanelTemplate"] = Prefab(typeof(LCGeneralPanel)),
+            ["LCARModeManager.imageTarget"] = With(typeof(Vuforia.ImageTargetBehaviour), typeof(ARGameBaseTrackableEventHandler)),
+            ["LCARModeManager.mTrackableBehaviour"] = Custom(owner => ((LCARModeManager)owner).imageTarget.GetComponent<Vuforia.ImageTargetBehaviour>()),
+            ["LCARModeManager.vuforiaCam"] = With(typeof(Camera), typeof(Vuforia.VuforiaBehaviour), typeof(ARCameraFocusController)),
             ["ResultPanel.difficultyScrollbar"] = Custom(owner =>
             {
                 UnityEngine.UI.Scrollbar bar = Engine.MakePlaceholder(owner, "difficultyScrollbar", true, false, typeof(UnityEngine.UI.Scrollbar)).GetComponent<UnityEngine.UI.Scrollbar>();

@@ -58,6 +58,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithTheCameraTheARViewShowsTheStageOnTheMarkerAndGoesBackToTheNormalView()
+        {
+            using PlayerRun run = new PlayerRun(cameraAllowed: true);
+            PutForwardBlocksInTheFirstHourOfCodeMission(run, 0);
+            string screen = run.Do("click SingleModeGameSceneManager.OnARBtnClick").Do("sec 2").Screen();
+            Assert.Contains("LCARModeManager/vuforiaCam [shown]", screen);
+            Assert.DoesNotContain("gameBase [shown]", screen);
+
+            Assert.Contains("LCARModeManager/imageTarget/gameBase [shown]", run.Do("marker LCARModeManager.imageTarget found").Screen());
+            Assert.DoesNotContain("gameBase [shown]", run.Do("marker LCARModeManager.imageTarget lost").Screen());
+
+            screen = run.Do("click SingleModeGameSceneManager.OnARBtnClick").Do("sec 2").Screen();
+            Assert.Contains("LCARModeManager/perspectiveCamera [shown]", screen);
+            Assert.DoesNotContain("vuforiaCam [shown]", screen);
+        }
+
+        [Fact]
         public void ALoopIsSentWithItsCountAndChildAndAnIfWithItsCondition()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
