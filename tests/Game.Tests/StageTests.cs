@@ -75,6 +75,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFunctionFilledInItsPanelIsCalledFromTheProgramAndPlaysToTheGoal()
+        {
+            using PlayerRun run = new PlayerRun();
+            PutForwardBlocksInTheFirstHourOfCodeMission(run);
+            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30").Do("click ResultPanel.OnClickNextButton").Do("sec 5")
+                .Do("down FunctionActionBlock[0]").Do("up FunctionActionBlock[0]").Do("sec 1");
+            for (int i = 0; i < 2; i++)
+                run.Do("down DirectionalBlock(Clone)").Do("enter LCActionBlocksAnswer[0] LCCommandManager.functionOnePanelBaseCollider").Do("up DirectionalBlock(Clone)");
+            string screen = run.Do("click LCCommandManager.OnCloseFunctionOnePanelBtnClick").Do("sec 1").Screen();
+            Assert.Contains("LCCommandUIManager/functionOneLimitText: 2", screen);
+            Assert.DoesNotContain("mainPanel/DirectionalAnswerBlock(Clone)", screen);
+
+            // Forward, Collect (the crystal), then the function's two Forwards to the goal; dropped last block first.
+            foreach (string block in new[] { "FunctionActionBlock[0]", "ActionsBlock(Clone)", "DirectionalBlock(Clone)" })
+                run.Do("down " + block).Do("drag " + block).Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up " + block);
+            screen = run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30").Screen();
+            Assert.Contains("ResultPanel/crystalText: 1/1", screen);
+            Assert.Contains("ResultPanel/stars2 [shown]", screen);
+        }
+
+        [Fact]
         public void ALoopIsSentWithItsCountAndChildAndAnIfWithItsCondition()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
