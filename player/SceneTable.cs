@@ -93,6 +93,14 @@ namespace Player
         /// <summary>A text of the loading screen, drawn on its canvas.</summary>
         static Part InCanvas(string name) => Custom(owner => Engine.MakePlaceholder(((GeneralLoadingScreen)owner).canvas.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
 
+        /// <summary>A command panel: its blocks stacked by a layout group, on a canvas that draws 100 px to the camera's unit.</summary>
+        static Part AnswerPanel(string name) => Custom(owner =>
+        {
+            GameObject panel = Engine.MakePlaceholder(owner, name, true, false, typeof(UnityEngine.UI.VerticalLayoutGroup));
+            panel.transform.localScale = Vector3.one * 0.01f;
+            return panel;
+        });
+
         /// <summary>The component's own object, as when a field points at the object it sits on.</summary>
         public static Part Self() => new Part { IsSelf = true };
 
@@ -184,6 +192,9 @@ namespace Player
             ["LCStageMapManager.starPrefab"] = Custom(owner => CrystalPrefab(owner, "starPrefab", "collectable", GameMapGeneralInfo.CollectableType.GoodCrystal)),
             ["LCStageMapManager.badCrystalPrefab"] = Custom(owner => CrystalPrefab(owner, "badCrystalPrefab", "badCrystal", GameMapGeneralInfo.CollectableType.BadCrystal)),
             ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController), typeof(BoxCollider), typeof(Rigidbody)),
+            ["LCCommandUIManager.mainPanel"] = AnswerPanel("mainPanel"),
+            ["LCCommandUIManager.functionOne"] = AnswerPanel("functionOne"),
+            ["LCCommandUIManager.functionTwo"] = AnswerPanel("functionTwo"),
             ["LCCommandUIManager.runButton_Single"] = With(typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)),
             ["ARBoardGameModeObjectManager.view"] = Custom(owner =>
             {

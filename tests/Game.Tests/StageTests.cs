@@ -7,17 +7,55 @@ namespace Game.Tests
 {
     public class StageTests
     {
-        /// <summary>As a guest, opens the first Hour of Code mission (the goal two tiles ahead) and drags Forward blocks into the main panel.</summary>
+        /// <summary>The steps of the first Hour of Code mission's tutorial, each with the tip it opens, up to where the learner builds freely.</summary>
+        static readonly (string[] Commands, string Tip)[] TutorialSteps =
+        {
+            (new[] { "down LCActionBlocks[0]", "enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider", "up LCActionBlocks[0]",
+                "down LCActionBlocks[2]", "drag LCActionBlocks[2] 960 0", "enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider", "up LCActionBlocks[2] 960 0" }, "Tutorial e 01 01 2"),
+            (new[] { "click SingleModeCodingGameManager.OnRunCommandBtnClick", "sec 10" }, "Tutorial e 01 01 3"),
+            (new[] { "click SingleModeCodingGameManager.OnStopCommandBtnClick", "sec 2" }, "Tutorial e 01 01 4"),
+            (new[] { "down LCActionBlocksAnswer[1]", "drag LCActionBlocksAnswer[1] 100 100", "exit LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider", "up LCActionBlocksAnswer[0] 100 100" }, "Tutorial e 01 01 5"),
+            (new[] { "click SingleModeGameSceneManager.OnResetCommandsBtnClick", "sec 2" }, "Tutorial e 01 01 6"),
+        };
+
+        /// <summary>Closes the open tip (the first tap ends its typing).</summary>
+        static PlayerRun CloseTip(PlayerRun run) => run.Do("click TutorialManager.CloseTutorialPanel").Do("click TutorialManager.CloseTutorialPanel");
+
+        /// <summary>As a guest, opens the first Hour of Code mission (the goal two tiles ahead), follows its tutorial and drags Forward blocks into the main panel.</summary>
         static void PutForwardBlocksInTheFirstHourOfCodeMission(PlayerRun run, int blocks = 2)
         {
             run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick")
                 .Do("click SelectQuestionPanelBase.OnSelectBtnClick")
                 .Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton")
                 .Do("sec 2");
+            CloseTip(run);
+            foreach ((string[] commands, string tip) in TutorialSteps)
+            {
+                foreach (string command in commands) run.Do(command);
+                CloseTip(run);
+            }
             for (int i = 0; i < blocks; i++)
                 run.Do("down LCActionBlocks[0]")
                     .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
                     .Do("up LCActionBlocks[0]");
+        }
+
+        [Fact]
+        public void TheFirstMissionsTutorialStepsShowInTurnAndFreeTheProgramAtTheEnd()
+        {
+            using PlayerRun run = new PlayerRun();
+            run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("click SelectQuestionPanelBase.OnSelectBtnClick").Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton");
+            Assert.Contains("TutorialManager/tutorialText: Tutorial e 01 01 1", run.WaitFor("Tutorial e 01 01 1"));
+            // Until its step, a Turn right is refused.
+            Assert.DoesNotContain("actionText: Turn right", run.Do("click TutorialManager.CloseTutorialPanel")
+                .Do("down LCActionBlocks[2]").Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[2]").Screen());
+            foreach ((string[] commands, string tip) in TutorialSteps)
+            {
+                foreach (string command in commands) run.Do(command);
+                Assert.Contains("TutorialManager/tutorialText: " + tip, run.WaitFor(tip));
+                run.Do("click TutorialManager.CloseTutorialPanel");
+            }
+            Assert.Contains("LCInGameTutorial/runButton [shown]", run.Screen());
         }
 
         [Fact]
@@ -87,9 +125,9 @@ namespace Game.Tests
             Assert.Contains("LCCommandUIManager/functionOneLimitText: 2", screen);
             Assert.DoesNotContain("mainPanel/DirectionalAnswerBlock(Clone)", screen);
 
-            // Forward, Collect (the crystal), then the function's two Forwards to the goal; dropped last block first.
-            foreach (string block in new[] { "FunctionActionBlock[0]", "ActionsBlock(Clone)", "DirectionalBlock(Clone)" })
-                run.Do("down " + block).Do("drag " + block).Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up " + block);
+            // Forward, Collect (the crystal), then the function's two Forwards to the goal; each dragged below the blocks before it.
+            foreach (string block in new[] { "DirectionalBlock(Clone)", "ActionsBlock(Clone)", "FunctionActionBlock[0]" })
+                run.Do("down " + block).Do("drag " + block + " 960 0").Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up " + block + " 960 0");
             screen = run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30").Screen();
             Assert.Contains("ResultPanel/crystalText: 1/1", screen);
             Assert.Contains("ResultPanel/stars2 [shown]", screen);

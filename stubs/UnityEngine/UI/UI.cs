@@ -521,7 +521,20 @@ namespace UnityEngine.UI
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        /// <summary>Stacks the active children downward from the top, each by its height (100 without a RectTransform) and the spacing.</summary>
+        void LateUpdate()
+        {
+            float y = -padding.top;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3(child.localPosition.x, y, child.localPosition.z);
+                y -= (child is RectTransform rt ? rt.sizeDelta.y : 100) + spacing;
+            }
+        }
+    }
 
     public class GridLayoutGroup : LayoutGroup
     {
