@@ -122,10 +122,14 @@ namespace Player
 
         static Vector2 pressPosition;
 
+        /// <summary>Where an object is on screen: a world object with a collider (a map tile) as the main camera sees it, any other at its position.</summary>
+        static Vector2 ScreenPoint(GameObject go) =>
+            go.GetComponents<Collider>().Length > 0 && go.GetComponents<Graphic>().Length == 0 && Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(go.transform.position) : (Vector2)go.transform.position;
+
         static void Pointer(string verb, GameObject go, string at)
         {
             string[] xy = at.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            Vector2 pos = xy.Length == 2 ? new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) : (Vector2)go.transform.position;
+            Vector2 pos = xy.Length == 2 ? new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) : ScreenPoint(go);
             if (verb == "down") pressPosition = pos;
             PointerEventData e = new PointerEventData(EventSystem.current) { position = pos, pressPosition = pressPosition, pointerPress = go, pointerDrag = go };
             Input.mousePosition = pos;

@@ -93,6 +93,24 @@ namespace Player
         /// <summary>A text of the loading screen, drawn on its canvas.</summary>
         static Part InCanvas(string name) => Custom(owner => Engine.MakePlaceholder(((GeneralLoadingScreen)owner).canvas.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
 
+        static GameObject RelocationButton(CSRelocationControlButtonManager manager, string name, UnityEngine.Events.UnityAction onClick)
+        {
+            GameObject button = Engine.MakePlaceholder(manager, name, true, false, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
+            button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onClick);
+            return button;
+        }
+
+        /// <summary>A map tile: its brick and the anchor that holds a placed object, and its collider on the tile layer 22.</summary>
+        static GameObject TilePrefab(Component owner, string name)
+        {
+            GameObject tile = Engine.MakePlaceholder(owner, name, true, true, typeof(CSTileBehaviour), typeof(BoxCollider));
+            tile.layer = 22;
+            CSTileBehaviour behaviour = tile.GetComponent<CSTileBehaviour>();
+            behaviour.brickTransform = Engine.MakePlaceholder(tile.transform, "brick", true, false).transform;
+            behaviour.additionalPlacingTrans = Engine.MakePlaceholder(tile.transform, "additionalPlacingTrans", true, false).transform;
+            return tile;
+        }
+
         /// <summary>A command panel: its blocks stacked by a layout group, on a canvas that draws 100 px to the camera's unit.</summary>
         static Part AnswerPanel(string name) => Custom(owner =>
         {
@@ -220,6 +238,80 @@ namespace Player
             ["TextbookEditModeController.bookPagePrefab"] = Prefab(typeof(ScrollPageInfo)),
             ["TextbookEditModeController.thumbnailPrefab"] = Prefab(typeof(TextbookThumbnail)),
             ["TextbookEditModeController.missionPrefab"] = Prefab(typeof(MissionButtonController)),
+            ["CreativeSpaceMapCreationManager.mapCamera"] = Custom(owner =>
+            {
+                // The map camera looks straight down on the middle of the grid from inside the part that pans it.
+                Transform mover = Engine.MakePlaceholder(owner, "mapCamMovementParent", true, false).transform;
+                Camera camera = Engine.MakePlaceholder(mover, "mapCamera", true, false, typeof(Camera)).GetComponent<Camera>();
+                camera.transform.localPosition = new Vector3(-0.548f, 10f, 5.66f);
+                camera.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+                camera.gameObject.tag = "MainCamera";
+                return camera;
+            }),
+            ["CreativeSpaceMapCreationManager.mapCamMovementParent"] = Custom(owner => ((CreativeSpaceMapCreationManager)owner).mapCamera.transform.parent),
+            ["CreativeSpaceMapCreationManager.tileParent"] = Custom(owner =>
+            {
+                // The grid lies inside the bounds that a dragged object is kept to.
+                Transform grid = Engine.MakePlaceholder(owner, "tileParent", true, false).transform;
+                grid.position = new Vector3(-8.547932f, 0f, -2.339263f);
+                return grid;
+            }),
+            ["CreativeSpaceMapCreationManager.tileTemplateArray"] = Custom(owner => new[] { TilePrefab(owner, "lightTile"), TilePrefab(owner, "darkTile") }),
+            ["CreativeSpaceMapCreationManager.typeInGameTemplatePairList"] = Custom(owner =>
+            {
+                CreativeSpaceMapCreationManager manager = (CreativeSpaceMapCreationManager)owner;
+                GameObject start = Engine.MakePlaceholder(owner, "startPoint", true, true, typeof(CSStartPointBehaviour));
+                start.GetComponent<CSStartPointBehaviour>().playerObjTransform = Engine.MakePlaceholder(start.transform, "player", true, false, typeof(Animator)).transform;
+                List<CreativeSpaceMapCreationManager.TypeTemplatePair> pairs = new List<CreativeSpaceMapCreationManager.TypeTemplatePair>
+                    { new CreativeSpaceMapCreationManager.TypeTemplatePair { type = CreativeSpaceMapCreationManager.Type.StartPoint, template = start } };
+                foreach (CreativeSpaceMapCreationManager.Type type in new[] { CreativeSpaceMapCreationManager.Type.EndPoint, CreativeSpaceMapCreationManager.Type.Obstacle, CreativeSpaceMapCreationManager.Type.Crystal })
+                {
+                    GameObject template = Engine.MakePlaceholder(owner, type.ToString(), true, true, typeof(CSAdditionalObjectBehaviour));
+                    template.GetComponent<CSAdditionalObjectBehaviour>().objType = type;
+                    pairs.Add(new CreativeSpaceMapCreationManager.TypeTemplatePair { type = type, template = template });
+                }
+                foreach (CreativeSpaceMapCreationManager.TypeTemplatePair pair in pairs) pair.template.GetComponent<CSAdditionalObjectBehaviour>().mapCreationManager = manager;
+                return pairs;
+            }),
+            ["CreativeSpaceMapCreationManager.typeAdditionalBtnPairList"] = Custom(owner =>
+            {
+                // One create button a type, named as the code tells them apart.
+                List<CreativeSpaceMapCreationManager.TypeButtonPair> pairs = new List<CreativeSpaceMapCreationManager.TypeButtonPair>();
+                foreach (CreativeSpaceMapCreationManager.Type type in new[] { CreativeSpaceMapCreationManager.Type.StartPoint, CreativeSpaceMapCreationManager.Type.EndPoint, CreativeSpaceMapCreationManager.Type.Obstacle, CreativeSpaceMapCreationManager.Type.Crystal })
+                {
+                    CSAdditionalButton button = Engine.MakePlaceholder(owner, "Button_Create" + type, true, false, typeof(CSAdditionalButton), typeof(UnityEngine.UI.Button)).GetComponent<CSAdditionalButton>();
+                    button.buttonType = type;
+                    button.mapCreationManager = (CreativeSpaceMapCreationManager)owner;
+                    button.selfButton = button.GetComponent<UnityEngine.UI.Button>();
+                    button.selfButton.onClick.AddListener(button.OnBtnClick);
+                    pairs.Add(new CreativeSpaceMapCreationManager.TypeButtonPair { type = type, button = button });
+                }
+                return pairs;
+            }),
+            ["CSMapEditingSceneUIManager.ADD_OBJ_TYPE_INTRO_SPRITE_REFERENCE_LIST"] = Many(4),
+            ["CSMapEditingSceneUIManager.additionalObjTypeIntroPanelObj"] = Inactive(typeof(Animator)),
+            ["CSMapEditingSceneUIManager.verifyQuestionBtnObj"] = Inactive(typeof(UnityEngine.UI.Image)),
+            ["CSMapEditingSceneUIManager.validatingSetupOverlayObj"] = Inactive(),
+            ["CSMapEditingSceneUIManager.relocatingModeGridObj"] = Inactive(),
+            ["CSMapEditingSceneUIManager.missionCreateSuccessOverlayObj"] = Inactive(),
+            ["CSMapEditingSceneUIManager.buildYourMissionOverlayObj"] = Custom(owner => UnityEngine.Object.FindObjectOfType<CreativeSpaceSceneManager>().buildYourMissionPanel),
+            ["CSMapEditingSceneUIManager.invalidSetupOverlayObj"] = Custom(owner =>
+            {
+                // Its confirm button closes it.
+                GameObject overlay = Engine.MakePlaceholder(owner, "invalidSetupOverlayObj", false, false);
+                UnityEngine.UI.Button confirm = Engine.MakePlaceholder(overlay.transform, "invalidSetupConfirmBtn", true, false, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>();
+                confirm.onClick.AddListener(() => ((CSMapEditingSceneUIManager)owner).SetInvalidSetupOverlayActive(false));
+                return overlay;
+            }),
+            ["CSRelocationControlButtonManager.leftRotateBtnObj"] = Custom(owner =>
+            {
+                // The floating buttons over a selected object: confirm and remove, and the start point's rotate buttons.
+                CSRelocationControlButtonManager manager = (CSRelocationControlButtonManager)owner;
+                RelocationButton(manager, "confirmBtn", manager.OnConfirmBtnClick);
+                RelocationButton(manager, "removeBtn", manager.OnRemoveBtnClick);
+                return RelocationButton(manager, "leftRotateBtn", manager.OnLeftRotateBtnClick);
+            }),
+            ["CSRelocationControlButtonManager.rightRotateBtnObj"] = Custom(owner => RelocationButton((CSRelocationControlButtonManager)owner, "rightRotateBtn", ((CSRelocationControlButtonManager)owner).OnRightRotateBtnClick)),
             ["ClassroomSelectLevelManager.quesitonDetailPanelManager"] = Scene(typeof(CreativeSpaceQuestionDetailPanelManager)),
             ["ClassroomSelectLevelManager.questionScrollViewPrefab"] = Prefab(typeof(SelectCreativeLevelScrollManager)),
             ["SelectCreativeLevelScrollManager.selectLevelBtnPrefab"] = Prefab(typeof(SelectCreativeLevelInfo)),
@@ -428,6 +520,9 @@ namespace Player
             Engine.FieldOverride = FillField;
         }
 
+        /// <summary>Root panels that the scenes keep hidden until the code shows them.</summary>
+        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type> { typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager) };
+
         static void Build(string sceneName)
         {
             if (!Scenes.TryGetValue(sceneName, out Type[] roots))
@@ -435,7 +530,12 @@ namespace Player
                 Debug.LogError("Scene '" + sceneName + "' is not in the scene table.");
                 return;
             }
-            foreach (Type t in roots) new GameObject(t.Name).AddComponent(t);
+            foreach (Type t in roots)
+            {
+                GameObject root = new GameObject(t.Name);
+                if (HiddenRoots.Contains(t)) root.SetActive(false);
+                root.AddComponent(t);
+            }
         }
 
         static GameObject BuildPrefab(string name)

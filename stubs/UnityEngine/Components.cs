@@ -133,8 +133,9 @@ namespace UnityEngine
         {
             get
             {
+                foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (c.CompareTag("MainCamera")) return c;
                 if (mainCamera != null && mainCamera.gameObject.activeInHierarchy) return mainCamera;
-                foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (c.CompareTag("MainCamera") || mainCamera == null) mainCamera = c;
+                foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (mainCamera == null) mainCamera = c;
                 return mainCamera;
             }
         }
@@ -444,9 +445,45 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity, -1);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, -1);
+
+        /// <summary>The nearest enabled collider of an active object on a layer of the mask that the ray meets (each collider as its box).</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            float nearest = maxDistance;
+            foreach (Collider c in Engine.AllObjects().Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled))
+            {
+                (Vector3 centre, Vector3 half) = Box(c);
+                if (Entry(ray, centre - half, centre + half, out float distance) && distance <= nearest)
+                {
+                    nearest = distance;
+                    hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(distance), distance = distance };
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        /// <summary>Where the ray enters the box (slab test), if it does ahead of its origin.</summary>
+        static bool Entry(Ray ray, Vector3 min, Vector3 max, out float distance)
+        {
+            float near = 0, far = float.PositiveInfinity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float origin = ray.origin[axis], direction = ray.direction[axis];
+                if (Math.Abs(direction) < 1e-6f)
+                {
+                    if (origin < min[axis] || origin > max[axis]) { distance = 0; return false; }
+                    continue;
+                }
+                float t1 = (min[axis] - origin) / direction, t2 = (max[axis] - origin) / direction;
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+            }
+            distance = near;
+            return near <= far;
+        }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => false;
         public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
