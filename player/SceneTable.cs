@@ -93,6 +93,14 @@ namespace Player
         /// <summary>A text of the loading screen, drawn on its canvas.</summary>
         static Part InCanvas(string name) => Custom(owner => Engine.MakePlaceholder(((GeneralLoadingScreen)owner).canvas.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
 
+        /// <summary>The other players' status objects of a multiplayer scene.</summary>
+        static Transform OtherPlayers(Component owner)
+        {
+            GameObject container = Engine.MakePlaceholder(owner, "otherPlayersPanelTransform", true, false);
+            for (int i = 0; i < 3; i++) Engine.MakePlaceholder(container.transform, "otherPlayer" + i, true, false, typeof(InGamePlayerStatus));
+            return container.transform;
+        }
+
         static GameObject RelocationButton(CSRelocationControlButtonManager manager, string name, UnityEngine.Events.UnityAction onClick)
         {
             GameObject button = Engine.MakePlaceholder(manager, name, true, false, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
@@ -237,7 +245,14 @@ namespace Player
             ["SelectChapterScrollManager.chapterPrefab"] = Prefab(typeof(ChapterInfo)),
             ["TextbookEditModeController.bookPagePrefab"] = Prefab(typeof(ScrollPageInfo)),
             ["TextbookEditModeController.thumbnailPrefab"] = Prefab(typeof(TextbookThumbnail)),
-            ["TextbookEditModeController.missionPrefab"] = Prefab(typeof(MissionButtonController)),
+            ["TextbookEditModeController.missionPrefab"] = Custom(owner =>
+            {
+                // A mission's button plays it.
+                MissionButtonController mission = Engine.MakePlaceholder(owner, "missionPrefab", true, true, typeof(MissionButtonController), typeof(UnityEngine.UI.Button)).GetComponent<MissionButtonController>();
+                mission.missionBtn = mission.GetComponent<UnityEngine.UI.Button>();
+                mission.missionBtn.onClick.AddListener(mission.OnMissionBtnClick);
+                return mission.gameObject;
+            }),
             ["CreativeSpaceMapCreationManager.mapCamera"] = Custom(owner =>
             {
                 // The map camera looks straight down on the middle of the grid from inside the part that pans it.
@@ -367,7 +382,8 @@ namespace Player
             ["TeacherInvitation.missionTexts"] = Many(3),
             ["TeacherInvitation.playersList"] = Children(4, typeof(PlayerInfo)),
             ["LCMultiplayerManager.reconnectingPanel"] = Inactive(),
-            ["LCMultiplayerManager.otherPlayers"] = Children(3, typeof(InGamePlayerStatus)),
+            ["CollaborationGameSceneUIManager.otherPlayersPanelTransform"] = Custom(OtherPlayers),
+            ["LCMultiplayerManager.otherPlayers"] = Custom(owner => UnityEngine.Object.FindObjectOfType<CollaborationGameSceneUIManager>()?.otherPlayersPanelTransform ?? OtherPlayers(owner)),
             ["CollaborationPauseMenu.userAndStatusPrefab"] = Prefab(typeof(UserAndOnlineStatus)),
             ["LCMultiplayerManager.playerColor"] = Many(8),
             ["LCMultiplayerManager.readyColor"] = Many(4),
@@ -521,7 +537,7 @@ namespace Player
         }
 
         /// <summary>Root panels that the scenes keep hidden until the code shows them.</summary>
-        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type> { typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager) };
+        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type> { typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager), typeof(ClassroomLoginPanelController), typeof(CRAssignmentPanelManager) };
 
         static void Build(string sceneName)
         {

@@ -445,14 +445,13 @@ public class LCGameSocket : Singleton<LCGameSocket>
     #region Socket Listeners
 
     /// <summary>
-    /// Needs singleModeCodingGameManager to have been found on a scene load; the answer text comes
-    /// from the main panel of the first in-use command manager and is sent back with the chosen
-    /// stage id.
+    /// Needs a game scene's coding game manager; the answer text comes from the main panel of its
+    /// first in-use command manager and is sent back with the chosen stage id.
     /// </summary>
     public void GetGameStatusListener(Socket socket, Packet packet, params object[] args)
     {
         print("get game status listener");
-        string answerJSON = singleModeCodingGameManager.GetAllInUseCommandManagers()[0].GetAnswerJSONString(CommandManagerDetails.PanelType.MainPanel);
+        string answerJSON = CodingGameManagerBase.Instance.GetAllInUseCommandManagers()[0].GetAnswerJSONString(CommandManagerDetails.PanelType.MainPanel);
         Manager.Socket.Emit("init_webgl", AccountManager.instance.ChosenStageId, answerJSON);
     }
 

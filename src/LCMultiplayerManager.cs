@@ -325,6 +325,7 @@ public class LCMultiplayerManager : MonoBehaviour
 
     public void EndGameButton()
     {
+        LCGameSocket.instance.ResetSavedGameJson();
         EndGame();
     }
 

@@ -16,6 +16,7 @@ const sessions = new Map();   // token -> account (a guest is an account too)
 const endedSessions = new Set(); // tokens of sessions ended by the same account's login elsewhere
 const results = [];           // every trial list sent: {userId, questionId, status, difficulty, trialsList}
 const logs = { pixel: [], analytics: [], pllog: [] };
+const gameStatuses = []; // what students' games answered to the teacher's game_status
 const missions = data.missions; // creative-space missions, with those created: {uniqueId, content, suggestedAnswer, createdBy, ...}
 const plays = [];             // creative-space plays: {questionUniqueId, name, status, trialsList}
 const arbgQuestions = [];     // ThunderGo questions with their trials
@@ -480,6 +481,7 @@ io.on('connection', (socket) => {
     }
   });
   socket.on('logout', () => { if (account) online.delete(account.userId); });
+  socket.on('init_webgl', (stageId, answer) => gameStatuses.push({ userId: account && account.userId, stageId: stageId, answer: answer }));
   socket.on('join_room', (roomId) => {
     const room = rooms.get(String(roomId));
     if (!account || !room) return;
@@ -549,7 +551,12 @@ const controls = {
     appUpdate = { needUpdate: body.needUpdate !== false && body.needUpdate !== 'false', force: body.force === true || body.force === 'true', appUrl: body.appUrl || '' };
     return appUpdate;
   },
-  'GET /control/results': () => ({ results: results, classroomResults: classroomResults, missions: missions, plays: plays, logs: logs, qrCodes: [...qrWaiting.keys()] })
+  'POST /control/gameStatus': (body) => {
+    const entry = [...online.values()].find(e => e.account.username === body.username);
+    if (entry) entry.socket.emit('game_status');
+    return { ok: !!entry };
+  },
+  'GET /control/results': () => ({ results: results, classroomResults: classroomResults, missions: missions, plays: plays, logs: logs, gameStatuses: gameStatuses, qrCodes: [...qrWaiting.keys()] })
 };
 Object.assign(routes, controls);
 

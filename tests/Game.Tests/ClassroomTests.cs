@@ -61,6 +61,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATextbooksTwoPlayerMissionOpensTheSharedScreenGame()
+        {
+            using PlayerRun run = new PlayerRun(configSet: "Classroom Production");
+            string screen = run.Do("click ClassroomManager.OnInteractiveClassroomBtnClick").Do("sec 3").Screen();
+            Assert.Contains("lessonButtonPrefab(Clone)/lessonBtnTxt: Loops", screen);
+            Assert.Contains("lessonButtonPrefab(Clone)/lockIcon [shown]", screen);
+
+            run.Do("click ChapterInfo.OnLeftBookBtnClick").Do("sec 3").Do("click TextbookEditModeController.OnNextPageBtnClick")
+                .Do("click TextbookEditModeController.OnMissionBtnClick").Do("click missionPrefab(Clone)[1]").Do("sec 1")
+                .Do("click TextbookEditModeController.OnStageDescPanelStartBtnClick").Do("sec 5");
+            Assert.StartsWith("== scene: ARGameMode_ClassroomCollab", run.Screen());
+        }
+
+        [Fact]
         public void TwoStudentsJoinTheSharedScreenAndTheirProgramsRunTogetherToTheTeamResult()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());

@@ -47,12 +47,17 @@ namespace Game.Tests
                         .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
                         .Do("up LCActionBlocks[0]");
                 run.Do("click CollaborationCodingGameManager.OnReadyBtnClick");
+                if (run == amy) Assert.Contains("otherPlayersPanelTransform/otherPlayer0/readyCase [shown]", ben.WaitFor("readyCase [shown]"));
             }
             Assert.Contains("readyGoCanvas [shown]", amy.WaitFor("readyGoCanvas [shown]"));
-                        string result = amy.WaitFor("LCStageResult/resultPanelParent [shown]");
+            string result = amy.WaitFor("LCStageResult/resultPanelParent [shown]");
             Assert.Contains("LCStageResult/resultPanelParent [shown]", result);
             Assert.Contains("LCMultiplayerManager/resultPlayerNames1: Ben Student", result);
             Assert.DoesNotContain("tryAgainButton [shown]", result);
+
+            // Ending the game leaves the room for the level map, which stays.
+            Assert.StartsWith("== scene: LearningCenterLevel", amy.Do("click LCMultiplayerManager.EndGameButton").Do("sec 3").Screen());
+            Assert.StartsWith("== scene: LearningCenterLevel", amy.Do("sec 3").Screen());
         }
     }
 }
