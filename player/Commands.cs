@@ -120,7 +120,7 @@ namespace Player
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
-        static Vector2 pressPosition;
+        static Vector2 pressPosition, lastPosition;
 
         /// <summary>Where an object is on screen: a world object with a collider (a map tile) as the main camera sees it, any other at its position.</summary>
         static Vector2 ScreenPoint(GameObject go) =>
@@ -130,8 +130,9 @@ namespace Player
         {
             string[] xy = at.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             Vector2 pos = xy.Length == 2 ? new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) : ScreenPoint(go);
-            if (verb == "down") pressPosition = pos;
-            PointerEventData e = new PointerEventData(EventSystem.current) { position = pos, pressPosition = pressPosition, pointerPress = go, pointerDrag = go };
+            if (verb == "down") pressPosition = lastPosition = pos;
+            PointerEventData e = new PointerEventData(EventSystem.current) { position = pos, pressPosition = pressPosition, delta = pos - lastPosition, pointerPress = go, pointerDrag = go };
+            lastPosition = pos;
             Input.mousePosition = pos;
             switch (verb)
             {

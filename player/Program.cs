@@ -42,7 +42,7 @@ namespace Player
                         if (output != null) Console.WriteLine(output);
                         Console.Out.Flush();
                     }
-                    catch (Exception e) when (e is ArgumentException || e is FormatException || e is System.Reflection.TargetInvocationException)
+                    catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidCastException || e is System.Reflection.TargetInvocationException)
                     {
                         Exception cause = e.InnerException ?? e;
                         Console.WriteLine("! " + (Environment.GetEnvironmentVariable("GAME_DEBUG") == "1" ? cause.ToString() : cause.Message));

@@ -93,6 +93,10 @@ namespace Player
         /// <summary>A text of the loading screen, drawn on its canvas.</summary>
         static Part InCanvas(string name) => Custom(owner => Engine.MakePlaceholder(((GeneralLoadingScreen)owner).canvas.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
 
+        /// <summary>A text of the creative-space solution dialog.</summary>
+        static UnityEngine.UI.Text DialogText(Component owner, string name) =>
+            Engine.MakePlaceholder(((CSResultPanelViewPresenter)owner).viewSolutionObj.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+
         /// <summary>The other players' status objects of a multiplayer scene.</summary>
         static Transform OtherPlayers(Component owner)
         {
@@ -327,9 +331,45 @@ namespace Player
                 return RelocationButton(manager, "leftRotateBtn", manager.OnLeftRotateBtnClick);
             }),
             ["CSRelocationControlButtonManager.rightRotateBtnObj"] = Custom(owner => RelocationButton((CSRelocationControlButtonManager)owner, "rightRotateBtn", ((CSRelocationControlButtonManager)owner).OnRightRotateBtnClick)),
+            ["CSResultPanelManager.viewPresenter"] = Custom(owner => Engine.MakePlaceholder(owner, "viewPresenter", true, false, typeof(CSResultPanelViewPresenter)).GetComponent<CSResultPanelViewPresenter>()),
+            ["CSResultPanelViewPresenter.viewSolutionObj"] = Custom(owner =>
+            {
+                // The solution dialog stands beside the result panel, which hides while it shows; its buttons lead back to the panel's handlers.
+                CSResultPanelManager panel = owner.GetComponentInParent<CSResultPanelManager>();
+                GameObject dialog = new GameObject("viewSolutionObj");
+                dialog.SetActive(false);
+                foreach ((string name, UnityEngine.Events.UnityAction onClick) in new (string, UnityEngine.Events.UnityAction)[] { ("viewSolutionViewBtn", panel.OnViewSolutionViewBtnClick), ("viewSolutionCloseBtn", panel.OnViewSolutionCloseBtnClick) })
+                    Engine.MakePlaceholder(dialog.transform, name, true, false, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onClick);
+                return dialog;
+            }),
+            ["CSResultPanelViewPresenter.viewSolutionTitleText"] = Custom(owner => DialogText(owner, "viewSolutionTitleText")),
+            ["CSResultPanelViewPresenter.viewSolutionDescriptionText"] = Custom(owner => DialogText(owner, "viewSolutionDescriptionText")),
+            ["CSResultPanelViewPresenter.viewBtnText"] = Custom(owner => DialogText(owner, "viewBtnText")),
             ["ClassroomSelectLevelManager.quesitonDetailPanelManager"] = Scene(typeof(CreativeSpaceQuestionDetailPanelManager)),
-            ["ClassroomSelectLevelManager.questionScrollViewPrefab"] = Prefab(typeof(SelectCreativeLevelScrollManager)),
-            ["SelectCreativeLevelScrollManager.selectLevelBtnPrefab"] = Prefab(typeof(SelectCreativeLevelInfo)),
+            ["ClassroomSelectLevelManager.questionScrollViewPrefab"] = Custom(owner =>
+            {
+                // A list's scroll view: its rows inside the scroll rect that the tabs show and hide; reaching the bottom pages on, a pull past the top refreshes.
+                GameObject view = Engine.MakePlaceholder(owner, "questionScrollViewPrefab", true, true, typeof(SelectCreativeLevelScrollManager), typeof(SelectCreativeLevelScrollUIManager));
+                SelectCreativeLevelScrollManager manager = view.GetComponent<SelectCreativeLevelScrollManager>();
+                manager.uIManager = view.GetComponent<SelectCreativeLevelScrollUIManager>();
+                UnityEngine.UI.ScrollRect scroll = Engine.MakePlaceholder(view.transform, "quesitonScrollRect", true, false, typeof(UnityEngine.UI.ScrollRect), typeof(UnityEngine.EventSystems.EventTrigger)).GetComponent<UnityEngine.UI.ScrollRect>();
+                manager.uIManager.quesitonScrollRect = scroll;
+                manager.selectLevelParent = Engine.MakePlaceholder(scroll.transform, "selectLevelParent", true, false).transform;
+                scroll.onValueChanged.AddListener(manager.OnQuestionListScrollRectValueChanged);
+                UnityEngine.EventSystems.EventTrigger.Entry endDrag = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.EndDrag };
+                endDrag.callback.AddListener(manager.OnScrollRectEndDrag);
+                scroll.GetComponent<UnityEngine.EventSystems.EventTrigger>().triggers.Add(endDrag);
+                return view;
+            }),
+            ["SelectCreativeLevelScrollManager.selectLevelBtnPrefab"] = Custom(owner =>
+            {
+                // A row: its own texts, and a tap that selects its mission.
+                GameObject row = Engine.MakePlaceholder(owner, "selectLevelBtnPrefab", true, true, typeof(SelectCreativeLevelInfo), typeof(SelectCreativeLevelInfoUI), typeof(UnityEngine.UI.Button));
+                SelectCreativeLevelInfo info = row.GetComponent<SelectCreativeLevelInfo>();
+                info.uiManager = row.GetComponent<SelectCreativeLevelInfoUI>();
+                row.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(info.OnSelectLevelBtnClick);
+                return row;
+            }),
             ["SingleModeCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
             ["CollaborationCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
             ["ClassroomCodingGameManager.allCommandManagerList"] = Objects(typeof(ClassroomCommandManager), 4),

@@ -343,7 +343,7 @@ const routes = {
   },
   'POST /api/classroom/result/entireRoundAnswer': (body) => { classroomResults.push(body); return envelope({ resultId: classroomResults.length }); },
   'POST /api/classroom/creativeSpace/submitGeneratedMission': (body) => {
-    const mission = { uniqueId: crypto.randomBytes(4).toString('hex'), traps: String(body.traps), crystals: String(body.crystals), content: body.content, suggestedAnswer: body.suggestedAnswer,
+    const mission = { uniqueId: crypto.randomBytes(4).toString('hex'), traps: parseInt(body.traps, 10) || 0, crystals: parseInt(body.crystals, 10) || 0, content: body.content, suggestedAnswer: body.suggestedAnswer,
       createdBy: body.name, email: body.email, createdAtTS: Math.floor(Date.now() / 1000) };
     missions.unshift(mission);
     return envelope({ uniqueId: mission.uniqueId, traps: mission.traps, crystals: mission.crystals, createdBy: mission.createdBy, createdAtTS: mission.createdAtTS });

@@ -494,10 +494,24 @@ namespace UnityEngine
                     else if (v is IList list && f.FieldType.IsGenericType && !f.FieldType.GetGenericArguments()[0].IsValueType && IsSerialized(f))
                     {
                         IList copy = (IList)Activator.CreateInstance(f.FieldType);
-                        foreach (object e in list) copy.Add(e != null && !e.GetType().IsValueType && map.TryGetValue(e, out object m) ? m : e);
+                        foreach (object e in list) copy.Add(e != null && !e.GetType().IsValueType && map.TryGetValue(e, out object m) ? m : CopySerialized(e, map));
                         f.SetValue(c, copy);
                     }
                 }
+        }
+
+        /// <summary>A serialized plain object in a list is the copy's own, its events and references pointed at the copy.</summary>
+        static object CopySerialized(object e, Dictionary<object, object> map)
+        {
+            if (e == null || e is Object || e.GetType().IsValueType || !e.GetType().IsDefined(typeof(SerializableAttribute))) return e;
+            object copy = MemberwiseCopy(e);
+            foreach (FieldInfo f in e.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                object v = f.GetValue(copy);
+                if (v is UnityEngine.Events.UnityEventBase ev) f.SetValue(copy, ev.CopyFor(map));
+                else if (v != null && !f.FieldType.IsValueType && map.TryGetValue(v, out object mapped)) f.SetValue(copy, mapped);
+            }
+            return copy;
         }
 
         // ---- filling unassigned references ----

@@ -50,8 +50,27 @@ namespace Game.Tests
             Assert.Contains("CreativeSpaceQuestionDetailPanelManager [shown]", screen);
             using HttpClient client = new HttpClient();
             JsonElement mission = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("missions")[0];
-            Assert.Equal("1", mission.GetProperty("traps").GetString());
+            Assert.Equal(1, mission.GetProperty("traps").GetInt32());
             Assert.Contains("playLinkUrlTxt: https://creativespace.example/?qid=" + mission.GetProperty("uniqueId").GetString(), screen);
+        }
+
+        [Fact]
+        public void ThePullDownRefreshesTheLatestListAndItsBottomLoadsTheNextPage()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url, configSet: "Classroom Production");
+            const string row = "quesitonScrollRect/selectLevelParent/selectLevelBtnPrefab(Clone)/uniqueIdTxt";
+            Assert.Single(run.Do("click ClassroomManager.OnCreativeSpaceBtnClick").Do("sec 3").Screen().Split('\n'), l => l.Contains(row));
+
+            using HttpClient client = new HttpClient();
+            for (int i = 0; i < 10; i++)
+                client.PostAsync(server.Url + "/api/classroom/creativeSpace/submitGeneratedMission", new StringContent(
+                    "{\"traps\":0,\"crystals\":0,\"content\":{},\"suggestedAnswer\":{\"answer\":[]},\"name\":\"M" + i + "\",\"email\":\"\"}", System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            string screen = run.Do("down quesitonScrollRect 500 300").Do("drag quesitonScrollRect 500 290").Do("up quesitonScrollRect 500 290").Do("sec 3").Screen();
+            Assert.Equal(10, screen.Split('\n').Count(l => l.Contains(row)));
+
+            screen = run.Do("down quesitonScrollRect 500 300").Do("drag quesitonScrollRect 500 450").Do("up quesitonScrollRect 500 450").Do("sec 3").Screen();
+            Assert.Equal(11, screen.Split('\n').Count(l => l.Contains(row)));
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Game.Tests
             using Player.GameServerProcess server = PlayerRun.ServerWithPrograms("student", FullVersionAndExplorer);
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
             string screen = LogIn(run).Do("click VerifyAppData.OnExplorerProgramBtnClick").Do("sec 1").Screen();
-            Assert.Contains("missionPanelPrefab_Collaboration(Clone)/lowertext: Explorer program collaboration mission name", screen);
+            Assert.Contains("missionPanelPrefab_Collaboration(Clone)/lowertext: Team mission 2", screen);
 
             Assert.Contains("LearningCenterLevelUIManager/collaborationPanel [shown]", run.Do("click SelectQuestionPanel_Collaboration.OnSelectBtnClick").Screen());
             Assert.DoesNotContain("collaborationPanel [shown]", run.Do("click LearningCenterLevelManager.OnCloseCollaborationPanelBtnClick").Screen());

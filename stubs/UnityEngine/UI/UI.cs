@@ -337,13 +337,27 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition { get => normalized.x; set => normalizedPosition = new Vector2(value, normalized.y); }
         public float verticalNormalizedPosition { get => normalized.y; set => normalizedPosition = new Vector2(normalized.x, value); }
 
+        bool dragging;
+
         public void StopMovement() => velocity = Vector2.zero;
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
+        public virtual void OnBeginDrag(PointerEventData eventData) => dragging = true;
+
+        /// <summary>The content follows the finger: a drag up by the viewport's height scrolls from the top to the bottom, and a pull past an end overshoots it.</summary>
         public virtual void OnDrag(PointerEventData eventData)
         {
             if (content != null) content.anchoredPosition += new Vector2(horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0);
+            Rect view = viewport.rect;
+            normalizedPosition = new Vector2(normalized.x - (horizontal ? eventData.delta.x / view.width : 0), normalized.y - (vertical ? eventData.delta.y / view.height : 0));
         }
-        public virtual void OnEndDrag(PointerEventData eventData) { }
+
+        public virtual void OnEndDrag(PointerEventData eventData) => dragging = false;
+
+        /// <summary>After a drag, an overshoot springs back within the ends.</summary>
+        void LateUpdate()
+        {
+            if (!dragging && movementType != MovementType.Unrestricted)
+                normalizedPosition = new Vector2(Mathf.Clamp01(normalized.x), Mathf.Clamp01(normalized.y));
+        }
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
         public virtual void OnScroll(PointerEventData eventData) { }
         public virtual void Rebuild(CanvasUpdate executing) { }
