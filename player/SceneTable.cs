@@ -13,7 +13,7 @@ namespace Player
     {
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
         {
-            ["VerifyAppData"] = new Type[] { typeof(VerifyAppData), typeof(VerifyAppDataUIManager), typeof(LCLoginManager), typeof(LCLoginUIManager), typeof(DecreteSwipeImagePanelManager), typeof(UniWebViewController), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(ProgramButtonController), typeof(GeneralLoadingScreen) },
+            ["VerifyAppData"] = new Type[] { typeof(VerifyAppData), typeof(VerifyAppDataUIManager), typeof(LCLoginManager), typeof(LCLoginUIManager), typeof(DecreteSwipeImagePanelManager), typeof(UniWebViewController), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(ProgramButtonController), typeof(GeneralLoadingScreen), typeof(TeacherInvitation) },
             ["VerifyAppData_SOD"] = new Type[] {  },
             ["login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
             ["Login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },

@@ -197,6 +197,9 @@ public class LCGameSocket : Singleton<LCGameSocket>
     void OnEnable()
     {
         SceneManager.sceneLoaded += OnLevelFinishedLoading;
+        // The socket starts after its first scene has loaded; that scene's references are looked
+        // up now, as each later load does.
+        OnLevelFinishedLoading(SceneManager.GetActiveScene(), LoadSceneMode.Single);
         // Creating the socket here means listeners are in place before any scene code asks to log
         // in.
         InitManagerSocket();

@@ -151,7 +151,8 @@ public class TeacherInvitation : MonoBehaviour
 		}
 		GameDataCtx.isDeveloperMode = false;
 		GameDataCtx.isShowTutorial = false;
+		// The server answers with the round's start-game data, which takes the player back into the
+		// round's own scene (LCGameSocket.StartGameListener).
 		Singleton<LCGameSocket>.instance.ReconnectToGame ();
-		GameManager.LoadGameScene (GameDataCtx.InGameGameMode.Single);
 	}
 }

@@ -459,6 +459,12 @@ function startGame(room) {
     questionID: room.questionId, missionNum: room.missionNum };
 }
 
+// Tells a player who logs in again that a round of its room is going on, playing its result or over.
+function reconnectStatus(socket, account) {
+  const room = roomOf(account.userId);
+  if (room && room.startPayload) socket.emit('check_reconnect_status', Object.assign({}, room.invitation, { status: room.status }));
+}
+
 function roomOf(userId) {
   return [...rooms.values()].find(r => r.players.includes(userId));
 }
@@ -471,6 +477,7 @@ io.on('connection', (socket) => {
     if (account) {
       online.set(account.userId, { socket: socket, account: account });
       socket.emit('login_callback', account.userId);
+      reconnectStatus(socket, account);
       const pending = [...rooms.values()].find(r => r.invited.includes(account.username) && !r.players.includes(account.userId));
       if (pending) socket.emit('ask_for_join_room', pending.invitation);
     } else {
@@ -501,6 +508,7 @@ io.on('connection', (socket) => {
     room.ready.set(account.userId, JSON.parse(args[args.length === 3 ? 2 : 5] || '{"answer":[]}').answer || []);
     toRoom(room, 'user_ready', { playerList: [...room.ready.keys()].map(id => online.get(id) ? online.get(id).account.amsUserId : id) });
     if (room.ready.size === room.players.length) {
+      room.status = 'PLAYING_ANIMATION';
       toRoom(room, 'simulation_start', { playerCommands: [...room.ready.entries()].map(([id, answers]) => ({ amsID: online.get(id) ? online.get(id).account.amsUserId : id, answers: answers })) });
       room.ready = new Map();
     }
@@ -513,7 +521,22 @@ io.on('connection', (socket) => {
   });
   socket.on('mission_complete', () => { const room = account && roomOf(account.userId); if (room) room.status = 'ROUND_ENDED'; });
   socket.on('mission_fail', () => {});
-  socket.on('disconnect', () => { if (account && online.get(account.userId) && online.get(account.userId).socket === socket) online.delete(account.userId); });
+  socket.on('disconnect', () => {
+    if (!account || !online.get(account.userId) || online.get(account.userId).socket !== socket) return;
+    online.delete(account.userId);
+    const room = roomOf(account.userId);
+    if (room) toRoom(room, 'list_online_players', { playerList: roomPlayers(room).filter(p => online.has(p.account.userId)).map(p => p.account.amsUserId) });
+  });
+  // A player back after a restart: the round goes on from the start-game data, and the room learns that the player is online again.
+  socket.on('get_group_status', () => { if (account) reconnectStatus(socket, account); });
+  socket.on('user_reconnect_to_game', () => {
+    const room = account && roomOf(account.userId);
+    if (!room || !room.startPayload) return;
+    socket.emit('start_game', room.startPayload);
+    socket.emit('user_ready', { playerList: [...room.ready.keys()].map(id => online.get(id) ? online.get(id).account.amsUserId : id) });
+    toRoom(room, 'user_reconnect_to_game', account.displayName);
+    toRoom(room, 'list_online_players', { playerList: roomPlayers(room).filter(p => online.has(p.account.userId)).map(p => p.account.amsUserId) });
+  });
 });
 
 // The teacher's side of a room, driven by requests to the stand-in (see README).
@@ -534,7 +557,8 @@ const controls = {
   'POST /control/start': (body) => {
     const room = rooms.get(String(body.roomId));
     if (!room) return { ok: false };
-    toRoom(room, 'start_game', startGame(room));
+    room.startPayload = startGame(room);
+    toRoom(room, 'start_game', room.startPayload);
     toRoom(room, 'user_ready', { playerList: [] });
     toRoom(room, 'list_online_players', { playerList: roomPlayers(room).map(p => p.account.amsUserId) });
     return { ok: true };

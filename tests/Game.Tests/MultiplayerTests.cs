@@ -12,9 +12,9 @@ namespace Game.Tests
             client.PostAsync(server.Url + path, new StringContent(json, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
         }
 
-        static PlayerRun LogInToTheLevelMap(Player.GameServerProcess server, string username, string password)
+        static PlayerRun LogInToTheLevelMap(Player.GameServerProcess server, string username, string password, string dataDir = null)
         {
-            PlayerRun run = new PlayerRun(serverUrl: server.Url);
+            PlayerRun run = new PlayerRun(dataDir, server.Url);
             run.Do("click LCLoginManager.OnOpenLoginPanelBtnClick").Do("type usernameField " + username)
                 .Do("type passwordField " + password).Do("click LCLoginManager.OnLoginBtnClick")
                 .Do("click VerifyAppData.OnFullVersionBtnClick");
@@ -58,6 +58,26 @@ namespace Game.Tests
             // Ending the game leaves the room for the level map, which stays.
             Assert.StartsWith("== scene: LearningCenterLevel", amy.Do("click LCMultiplayerManager.EndGameButton").Do("sec 3").Screen());
             Assert.StartsWith("== scene: LearningCenterLevel", amy.Do("sec 3").Screen());
+        }
+
+        [Fact]
+        public void AStudentWhoseGameRestartsMidRoundGetsTheReconnectPanelAndRejoinsTheRound()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            string amyDir = PlayerRun.NewDataDir();
+            PlayerRun amy = LogInToTheLevelMap(server, "student", "student123", amyDir);
+            using PlayerRun ben = LogInToTheLevelMap(server, "student2", "student234");
+            Control(server, "/control/invite", "{\"questionId\":4,\"players\":2}");
+            foreach (PlayerRun run in new[] { amy, ben }) { run.WaitFor("invitePanel [shown]"); run.Do("click TeacherInvitation.JoinRoom").WaitFor("waitingRoom [shown]"); }
+            Control(server, "/control/start", "{\"roomId\":\"101\"}");
+            foreach (PlayerRun run in new[] { amy, ben }) run.WaitFor("== scene: ARGameMode_Collaboration");
+            amy.Dispose();
+            Assert.Contains("otherPlayer0/disconnectedImage [shown]", ben.WaitFor("otherPlayer0/disconnectedImage [shown]"));
+
+            using PlayerRun again = new PlayerRun(amyDir, server.Url);
+            Assert.Contains("TeacherInvitation/reconnectPanel [shown]", again.WaitFor("reconnectPanel [shown]"));
+            Assert.StartsWith("== scene: ARGameMode_Collaboration", again.Do("click TeacherInvitation.ReconnectToGame").WaitFor("== scene: ARGameMode_Collaboration"));
+            Assert.DoesNotContain("otherPlayer0/disconnectedImage [shown]", ben.Do("sec 2").Screen());
         }
     }
 }
