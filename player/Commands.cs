@@ -90,6 +90,7 @@ namespace Player
             {
                 string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
                 MonoBehaviour mb = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => IsA(m.GetType(), typeName))
+                    ?? UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(true).FirstOrDefault(m => IsA(m.GetType(), typeName))
                     ?? GameObject.Find(typeName)?.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().GetMethod(methodName) != null)
                     ?? throw new ArgumentException("No active " + typeName + " in scene " + SceneManager.GetActiveScene().name);
                 MethodInfo method = mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)

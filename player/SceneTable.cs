@@ -13,7 +13,7 @@ namespace Player
     {
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
         {
-            ["VerifyAppData"] = new Type[] { typeof(VerifyAppData), typeof(VerifyAppDataUIManager), typeof(LCLoginManager), typeof(LCLoginUIManager), typeof(DecreteSwipeImagePanelManager), typeof(UniWebViewController), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(ProgramButtonController), typeof(GeneralLoadingScreen), typeof(TeacherInvitation) },
+            ["VerifyAppData"] = new Type[] { typeof(VerifyAppData), typeof(VerifyAppDataUIManager), typeof(LCLoginManager), typeof(LCLoginUIManager), typeof(DecreteSwipeImagePanelManager), typeof(UniWebViewController), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(ProgramButtonController), typeof(GeneralLoadingScreen), typeof(TeacherInvitation), typeof(QrCodeScanningManager) },
             ["VerifyAppData_SOD"] = new Type[] {  },
             ["login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
             ["Login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
@@ -331,6 +331,7 @@ namespace Player
                 return RelocationButton(manager, "leftRotateBtn", manager.OnLeftRotateBtnClick);
             }),
             ["CSRelocationControlButtonManager.rightRotateBtnObj"] = Custom(owner => RelocationButton((CSRelocationControlButtonManager)owner, "rightRotateBtn", ((CSRelocationControlButtonManager)owner).OnRightRotateBtnClick)),
+            ["QrCodeScanningManager.qrScanner"] = Self(),
             ["CSResultPanelManager.viewPresenter"] = Custom(owner => Engine.MakePlaceholder(owner, "viewPresenter", true, false, typeof(CSResultPanelViewPresenter)).GetComponent<CSResultPanelViewPresenter>()),
             ["CSResultPanelViewPresenter.viewSolutionObj"] = Custom(owner =>
             {
@@ -577,7 +578,7 @@ namespace Player
         }
 
         /// <summary>Root panels that the scenes keep hidden until the code shows them.</summary>
-        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type> { typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager), typeof(ClassroomLoginPanelController), typeof(CRAssignmentPanelManager) };
+        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type> { typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager), typeof(ClassroomLoginPanelController), typeof(CRAssignmentPanelManager), typeof(QrCodeScanningManager) };
 
         static void Build(string sceneName)
         {

@@ -572,14 +572,25 @@ namespace UnityEngine
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
 
-        /// <summary>What the camera stand-in sees: set by the start (a picture file), else blank.</summary>
-        public static Color32[] Frame;
+        /// <summary>What the camera stand-in sees: the picture file that the setting GAME_CAMERA_PICTURE names, else blank frames.</summary>
+        Texture2D picture;
 
         public static WebCamDevice[] devices => new[] { new WebCamDevice("Camera", false) };
-        public void Play() => playing = true;
+
+        public void Play()
+        {
+            playing = true;
+            string file = Environment.GetEnvironmentVariable("GAME_CAMERA_PICTURE");
+            if (picture != null || string.IsNullOrEmpty(file) || !System.IO.File.Exists(file)) return;
+            picture = new Texture2D(2, 2);
+            picture.LoadImage(System.IO.File.ReadAllBytes(file));
+            width = picture.width;
+            height = picture.height;
+        }
+
         public void Stop() => playing = false;
         public void Pause() => playing = false;
-        public Color32[] GetPixels32() => Frame ?? new Color32[width * height];
+        public Color32[] GetPixels32() => picture != null ? picture.GetPixels32() : new Color32[width * height];
         public Color[] GetPixels() => Array.ConvertAll(GetPixels32(), c => (Color)c);
     }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -24,15 +25,21 @@ namespace Game.Tests
                 if (codes.GetArrayLength() > 0) code = codes[0].GetString();
             }
             Assert.NotNull(code);
-            string login = client.PostAsync(server.Url + "/api/user/login", new FormUrlEncodedContent(new[] {
-                new System.Collections.Generic.KeyValuePair<string, string>("username", "teacher"),
-                new System.Collections.Generic.KeyValuePair<string, string>("password", "teacher123") })).Result.Content.ReadAsStringAsync().Result;
-            string token = JsonDocument.Parse(login).RootElement.GetProperty("result").GetProperty("userToken").GetString();
-            client.PostAsync(server.Url + "/api/classroom/auth/scanCode", new StringContent(
-                JsonSerializer.Serialize(new { content = code, token = token }), Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-
-            string screen = run.WaitFor("buttonDisplayNameText: Tom Teacher");
+            // The phone: the Learning Center's QR scanner, logged in, its camera seeing the screen's code.
+            string picture = Path.Combine(Path.GetTempPath(), "qr-" + code + ".png");
+            File.WriteAllBytes(picture, GameManager.GetQRCodeTexture(code, 256, 256).EncodeToPNG());
+            using PlayerRun phone = new PlayerRun(serverUrl: server.Url, configSet: "Classroom DEV QR Scanner", cameraPicture: picture);
+            phone.Do("click LCLoginManager.OnOpenLoginPanelBtnClick").Do("type usernameField teacher").Do("type passwordField teacher123")
+                .Do("click LCLoginManager.OnLoginBtnClick").Do("click QrCodeScanningManager.OnQrScannerBtnClick");
+            // The phone's camera decodes in the background: both games run in real time until the screen shows the account.
+            string screen = "";
+            for (int i = 0; i < 40 && !screen.Contains("buttonDisplayNameText: Tom Teacher"); i++)
+            {
+                phone.Do("sec 0.5").Screen();
+                screen = run.Do("sec 0.5").Screen();
+            }
             Assert.Contains("ClassroomModeCommonUIObjectManager/buttonDisplayNameText: Tom Teacher", screen);
+            Assert.DoesNotContain("QrCodeScanningManager [shown]", phone.Do("sec 1").Screen());
         }
 
         [Fact]

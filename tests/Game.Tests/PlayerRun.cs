@@ -14,7 +14,7 @@ namespace Game.Tests
         readonly Process process;
         readonly StringBuilder log = new StringBuilder();
 
-        public PlayerRun(string dataDir = null, string serverUrl = null, string configSet = null, bool cameraAllowed = false, string googleAuthCode = null)
+        public PlayerRun(string dataDir = null, string serverUrl = null, string configSet = null, bool cameraAllowed = false, string googleAuthCode = null, string cameraPicture = null)
         {
             DataDir = dataDir ?? NewDataDir();
             string player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
@@ -29,6 +29,7 @@ namespace Game.Tests
             info.Environment["GAME_CAMERA_ALLOWED"] = cameraAllowed ? "1" : "0";
             info.Environment["GAME_SERVER_PORT"] = Player.GameServerProcess.FreePort().ToString();
             info.Environment["GAME_GOOGLE_AUTH_CODE"] = googleAuthCode ?? "";
+            info.Environment["GAME_CAMERA_PICTURE"] = cameraPicture ?? "";
             if (serverUrl != null) info.Environment["GAME_SERVER_URL"] = serverUrl;
             else info.Environment.Remove("GAME_SERVER_URL");
             process = Process.Start(info);
