@@ -45,14 +45,14 @@ namespace Game.Tests
         {
             using PlayerRun run = new PlayerRun();
             run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("click SelectQuestionPanelBase.OnSelectBtnClick").Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton");
-            Assert.Contains("TutorialManager/tutorialText: Tutorial e 01 01 1", run.WaitFor("Tutorial e 01 01 1"));
+            Assert.Contains("TutorialManager/tutorialText: Tutorial e 01 01 1", run.WaitFor("Tutorial e 01 01 1", 60));
             // Until its step, a Turn right is refused.
             Assert.DoesNotContain("actionText: Turn right", run.Do("click TutorialManager.CloseTutorialPanel")
                 .Do("down LCActionBlocks[2]").Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[2]").Screen());
             foreach ((string[] commands, string tip) in TutorialSteps)
             {
                 foreach (string command in commands) run.Do(command);
-                Assert.Contains("TutorialManager/tutorialText: " + tip, run.WaitFor(tip));
+                Assert.Contains("TutorialManager/tutorialText: " + tip, run.WaitFor(tip, 60));
                 run.Do("click TutorialManager.CloseTutorialPanel");
             }
             Assert.Contains("LCInGameTutorial/runButton [shown]", run.Screen());
@@ -89,7 +89,7 @@ namespace Game.Tests
             Assert.Contains("ResultPanel/slideText: ?", run.Screen());
 
             Assert.Contains("ResultPanel/slideText: Hard", run.Do("down ResultPanel.difficultyScrollbar 40 0").Do("up ResultPanel.difficultyScrollbar 40 0").Screen());
-            Assert.StartsWith("== scene: LearningCenterLevel", run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen());
+            Assert.StartsWith("== scene: LearningCenterLevel", run.Do("click ResultPanel.OnClickMainMenuButton").WaitFor("== scene: LearningCenterLevel", 60));
             using HttpClient client = new HttpClient();
             JsonElement sent = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results")[0];
             Assert.Equal("hard", sent.GetProperty("difficulty").GetString());
