@@ -4,7 +4,7 @@
 //   click <object>                      a click on the object's Button or Toggle
 //   down|drag|up <object> [x y]         pointer events on the object's handlers
 //   enter|exit <object> <other>         trigger enter/exit with the other object's collider
-//   type <object> <text>                text typed into the object's InputField
+//   type <object> <text>                text typed into the object's InputField (a Dropdown: the option's index)
 //   marker <object> found|lost          a Vuforia marker seen or lost
 //   vbutton <object> press|release      a Vuforia virtual button
 //   web <url>                           a tap on a link in the open web view
@@ -57,6 +57,7 @@ namespace Player
                     Trigger(verb, Find(target), Find(rest));
                     break;
                 case "type":
+                    if (Find(target).GetComponents<Dropdown>().Length > 0) { Find(target).GetComponent<Dropdown>().value = int.Parse(rest); break; }
                     Component(Find(target), typeof(InputField), "type").GetType().GetMethod("TypeText").Invoke(Find(target).GetComponent<InputField>(), new object[] { rest });
                     break;
                 case "marker":

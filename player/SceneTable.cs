@@ -19,10 +19,10 @@ namespace Player
             ["Login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
             ["LevelMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ChooseLevelManager), typeof(TutorialManager), typeof(SettingsPanel), typeof(TeacherInvitation) },
             ["StageMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(LevelMapManager), typeof(LevelMapPaging), typeof(StageDescriptionPanel), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(StageMapTutorial) },
-            ["LearningCenterLevel"] = new Type[] { typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel), typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager), typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController), typeof(ChapterPagingDragController) },
+            ["LearningCenterLevel"] = new Type[] { typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel), typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager), typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController), typeof(ChapterPagingDragController), typeof(LevelDeveloperMode) },
             ["InAppReport"] = new Type[] { typeof(IARManager), typeof(IARUIManager) },
-            ["ARGameMode_Single_ARKit"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
-            ["ARGameMode_Single_Vuforia"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
+            ["ARGameMode_Single_ARKit"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController), typeof(InGameDeveloperMode) },
+            ["ARGameMode_Single_Vuforia"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController), typeof(InGameDeveloperMode) },
             ["ARGameMode_Single_InteractiveLesson"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
             ["ARGameMode_Collaboration"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(CollaborationPauseMenu), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(GameLanguageManager) },
             ["ARGameMode_ACG"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
@@ -92,6 +92,15 @@ namespace Player
 
         /// <summary>A text of the loading screen, drawn on its canvas.</summary>
         static Part InCanvas(string name) => Custom(owner => Engine.MakePlaceholder(((GeneralLoadingScreen)owner).canvas.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
+
+        /// <summary>A filter of the developer level list: its options in the order of the list's filter values, a choice filtering the list.</summary>
+        static UnityEngine.UI.Dropdown FilterDropdown(LevelDeveloperMode owner, string name, int options)
+        {
+            UnityEngine.UI.Dropdown dropdown = Engine.MakePlaceholder(owner.allLevelsList.transform, name, true, false, typeof(UnityEngine.UI.Dropdown)).GetComponent<UnityEngine.UI.Dropdown>();
+            dropdown.AddOptions(Enumerable.Range(0, options).Select(i => i == 0 ? "All" : (name == "levelDropdown" ? i : i - 1).ToString()).ToList());
+            dropdown.onValueChanged.AddListener(_ => owner.FilterLevelList());
+            return dropdown;
+        }
 
         /// <summary>A text of the creative-space solution dialog.</summary>
         static UnityEngine.UI.Text DialogText(Component owner, string name) =>
@@ -177,6 +186,7 @@ namespace Player
                 return row;
             }),
             ["LearningCenterLevelManager.chapterPanelPrefab"] = Prefab(typeof(ChapterPanel), typeof(UnityEngine.UI.Image)),
+            ["LearningCenterLevelManager.levelSelectOverlay"] = Inactive(),
             ["LearningCenterLevelManager.levelSelectParent"] = Custom(owner => Engine.MakePlaceholder(((LearningCenterLevelManager)owner).levelSelectOverlay.transform, "levelSelectParent", true, false).transform),
             ["LearningCenterLevelUIManager.missionPanelPrefab_Single"] = Prefab(typeof(SelectQuestionPanel_Single)),
             ["LearningCenterLevelUIManager.missionPanelPrefab_Collaboration"] = Prefab(typeof(SelectQuestionPanel_Collaboration)),
@@ -332,6 +342,18 @@ namespace Player
             }),
             ["CSRelocationControlButtonManager.rightRotateBtnObj"] = Custom(owner => RelocationButton((CSRelocationControlButtonManager)owner, "rightRotateBtn", ((CSRelocationControlButtonManager)owner).OnRightRotateBtnClick)),
             ["QrCodeScanningManager.qrScanner"] = Self(),
+            ["InGameDeveloperMode.cameraValues"] = Many(2),
+            ["LevelDeveloperMode.allLevelsList"] = Inactive(),
+            ["LevelDeveloperMode.buttonParent"] = Custom(owner => Engine.MakePlaceholder(((LevelDeveloperMode)owner).allLevelsList.transform, "buttonParent", true, false)),
+            ["LevelDeveloperMode.levelButton"] = Custom(owner =>
+            {
+                // A question's button opens it in developer mode.
+                LevelDeveloperButton button = Engine.MakePlaceholder(owner, "levelButton", true, true, typeof(LevelDeveloperButton), typeof(UnityEngine.UI.Button)).GetComponent<LevelDeveloperButton>();
+                button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(button.GoToGame);
+                return button.gameObject;
+            }),
+            ["LevelDeveloperMode.levelDropdown"] = Custom(owner => FilterDropdown((LevelDeveloperMode)owner, "levelDropdown", 3)),
+            ["LevelDeveloperMode.stageDropdown"] = Custom(owner => FilterDropdown((LevelDeveloperMode)owner, "stageDropdown", 8)),
             ["CSResultPanelManager.viewPresenter"] = Custom(owner => Engine.MakePlaceholder(owner, "viewPresenter", true, false, typeof(CSResultPanelViewPresenter)).GetComponent<CSResultPanelViewPresenter>()),
             ["CSResultPanelViewPresenter.viewSolutionObj"] = Custom(owner =>
             {

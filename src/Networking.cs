@@ -2,7 +2,9 @@
  * The HTTP coroutines behind NetworkManager. A request with a body sends it as JSON; otherwise the
  * parameters go as a form (or as the query of a GET). A status below 400 reaches onSuccess with
  * the parsed envelope, anything else (or no answer) reaches onFailure. Redirects are not followed
- * here: NetworkManager decides from the status code and the redirection header.
+ * here: NetworkManager decides from the status code and the redirection header. Once a caller
+ * sets GameDataCtx.needAuthorizationHeader, requests carry the session's token as a bearer
+ * Authorization header.
  */
 using System;
 using System.Collections;
@@ -39,6 +41,10 @@ public static class Networking
             request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
         }
         request.redirectLimit = 0;
+        if (GameDataCtx.needAuthorizationHeader)
+        {
+            request.SetRequestHeader("Authorization", "Bearer " + AccountManager.instance.Token);
+        }
 
         yield return request.SendWebRequest();
 

@@ -286,7 +286,7 @@ const routes = {
     const result = room ? [{ group_id: room.id, group_unique_id: room.id, status: room.status, is_auto_start: 0, question_id: room.questionId, order: 1, filename_ref: 'question_' + room.questionId + '.json', is_overed: room.status === 'ROUND_ENDED' ? 1 : 0 }] : [];
     return { success: true, errors: [], messages: [], result: result, result_info: {} };
   },
-  'POST /api/privateUse/getAllQuestions': (body) => envelope(allQuestions()
+  'POST /api/privateUse/getAllQuestions': (body) => !accountFor(String(body.authorization || '').replace(/^Bearer /, '')) ? failure(401, 'Token expired') : envelope(allQuestions()
     .filter(x => (!body.levelId || String(x.level.id) === String(body.levelId)) && (!body.stageId || String(x.stage.id) === String(body.stageId)))
     .map(x => ({ id: x.question.id, filename_ref: x.question.fileName }))),
   'POST /api/user/question': (body) => {
@@ -422,6 +422,7 @@ const server = http.createServer((req, res) => {
       return;
     }
     res.writeHead(200, { 'Content-Type': 'application/json' });
+    body.authorization = req.headers.authorization;
     res.end(JSON.stringify(endedSessions.has(body.token) ? failure(101, 'OTHER_DEVICE_LOGGED_IN') : route(body, 'http://' + req.headers.host)));
   });
 });

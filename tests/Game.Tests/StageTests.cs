@@ -134,6 +134,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDeveloperListAsksWithTheSessionsTokenAndOpensAQuestionInDeveloperMode()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using HttpClient client = new HttpClient();
+            Assert.Contains("\"code\":401", client.PostAsync(server.Url + "/api/privateUse/getAllQuestions", new StringContent("")).Result.Content.ReadAsStringAsync().Result);
+
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url);
+            string screen = run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("click SelectQuestionPanelBase.OnSelectBtnClick")
+                .Do("click LevelDeveloperMode.LoadDeveloperMode").Do("sec 1").Screen();
+            Assert.Contains("buttonParent/levelButton(Clone)/questionName: question_201.json", screen);
+
+            screen = run.Do("click levelButton(Clone)[6]").Do("sec 5").Screen();
+            Assert.StartsWith("== scene: ARGameMode_Single_", screen);
+            Assert.Contains("SingleModeGameSceneUIManager/missionNumberText: Mission 000", screen);
+            Assert.Contains("commandsLimitText: 0/5", screen);
+        }
+
+        [Fact]
         public void ALoopIsSentWithItsCountAndChildAndAnIfWithItsCondition()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
