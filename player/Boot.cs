@@ -1,7 +1,7 @@
 // What Unity and the missing boot code do before the first scene: the scene table is installed,
 // a configuration set is applied (the production set unless one is named) with its server
 // addresses pointed at this machine, the API converter for its game mode is attached, and the
-// first scene is loaded.
+// first scene is loaded (or, as the editor plays any scene, the one named).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -11,7 +11,7 @@ namespace Player
 {
     public static class Boot
     {
-        public static void Start(string serverUrl, string configSetName = null)
+        public static void Start(string serverUrl, string configSetName = null, string sceneName = null)
         {
             SceneTable.Install();
 
@@ -27,7 +27,7 @@ namespace Player
             manager.SetRuntimeGameConfig(set);
             Singleton<APICallHandler>.instance.Init(GameConfig.GameMode);
 
-            string firstScene = GameManager.GetFirstSceneName();
+            string firstScene = sceneName ?? GameManager.GetFirstSceneName();
             Debug.Log("[start] configuration set '" + set.gameConfigSetName + "', first scene " + firstScene);
             SceneManager.LoadNow(firstScene);
         }

@@ -8,6 +8,7 @@
 //   marker <object> found|lost          a Vuforia marker seen or lost
 //   vbutton <object> press|release      a Vuforia virtual button
 //   web <url>                           a tap on a link in the open web view
+//   gui <label>                         a press on the debug GUI's button with that label
 //   wait <frames> | sec <seconds>       let time pass
 //   show                                the active scene's name, the visible texts and an open web view's page
 using System;
@@ -65,6 +66,10 @@ namespace Player
                     break;
                 case "vbutton":
                     Find(target).GetComponent<Vuforia.VirtualButtonBehaviour>().SetPressed(rest != "release");
+                    break;
+                case "gui":
+                    GUI.Pressed = (target + " " + rest).Trim();
+                    Engine.RunFrames(1);
                     break;
                 case "web":
                     UniWebView view = UnityEngine.Object.FindObjectOfType<UniWebView>() ?? throw new ArgumentException("No web view is open");
@@ -194,7 +199,7 @@ namespace Player
 
         static string Path(Transform t) => t.parent == null ? "/" + t.name : Path(t.parent) + "/" + t.name;
 
-        /// <summary>The active scene's name, then each visible text and input, and each object the scripts have shown, in hierarchy order.</summary>
+        /// <summary>The active scene's name, then each visible text and input, and each object the scripts have shown, in hierarchy order; then an open web view's page and what the debug GUI drew.</summary>
         public static string Show()
         {
             StringBuilder sb = new StringBuilder();
@@ -211,6 +216,7 @@ namespace Player
                 }
             foreach (string url in Application.OpenedURLs) sb.AppendLine("[opened] " + url);
             foreach (UniWebView view in UnityEngine.Object.FindObjectsOfType<UniWebView>().Where(v => v.Url.Length > 0)) sb.AppendLine("[web view] " + view.Url);
+            foreach (string drawn in GUI.Drawn) sb.AppendLine(drawn);
             Application.OpenedURLs.Clear();
             return sb.Append("==").ToString();
         }

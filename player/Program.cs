@@ -1,4 +1,4 @@
-// The start: `dotnet run --project player [-- --script FILE] [--set "NAME"]`. It starts the server
+// The start: `dotnet run --project player [-- --script FILE] [--set "NAME"] [--scene NAME]`. It starts the server
 // stand-in (unless GAME_SERVER_URL names a running one), boots the game, then reads typed commands
 // from standard input or the script file.
 using System;
@@ -11,11 +11,12 @@ namespace Player
     {
         public static int Main(string[] args)
         {
-            string script = null, setName = null;
+            string script = null, setName = null, sceneName = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--script" && i + 1 < args.Length) script = args[++i];
                 else if (args[i] == "--set" && i + 1 < args.Length) setName = args[++i];
+                else if (args[i] == "--scene" && i + 1 < args.Length) sceneName = args[++i];
             }
 
             string serverUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
@@ -29,7 +30,7 @@ namespace Player
 
             try
             {
-                Boot.Start(serverUrl, setName);
+                Boot.Start(serverUrl, setName, sceneName);
                 Commands.Settle();
                 TextReader input = script != null ? new StreamReader(script) : Console.In;
                 string line;

@@ -1,5 +1,5 @@
 // Stand-in for the Google Analytics v4 plug-in: an analytics service is not rebuilt. It records
-// each hit it is sent in Hits, and sends nothing.
+// each hit it is sent in Hits and prints it as a line "[GA] ...", and sends nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,14 +24,20 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 
     public readonly List<string> Hits = new List<string>();
 
-    public void StartSession() => Hits.Add("session start");
+    public void StartSession() => Hit("session start");
 
-    public void StopSession() => Hits.Add("session stop");
+    public void StopSession() => Hit("session stop");
 
-    public void LogScreen(string title) => Hits.Add("screen " + title);
+    public void LogScreen(string title) => Hit("screen " + title);
 
     public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value) =>
-        Hits.Add("event " + eventCategory + "/" + eventAction + "/" + eventLabel + "/" + value);
+        Hit("event " + eventCategory + "/" + eventAction + "/" + eventLabel + "/" + value);
+
+    void Hit(string hit)
+    {
+        Hits.Add(hit);
+        System.Console.WriteLine("[GA] " + hit);
+    }
 
     public void DispatchHits() { }
 }

@@ -58,12 +58,25 @@ namespace UnityEngine
         public Color textColor { get; set; }
     }
 
-    /// <summary>The immediate-mode debug GUI: nothing is drawn, and no button is ever pressed.</summary>
+    /// <summary>The immediate-mode debug GUI: what each frame's OnGUI draws is kept as text, and a button is pressed by its label.</summary>
     public static class GUI
     {
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
-        public static bool Button(Rect position, string text) => false;
+        /// <summary>The labels and buttons drawn in the last frame.</summary>
+        public static List<string> Drawn = new List<string>();
+        internal static List<string> drawing = new List<string>();
+        /// <summary>The label of the button that the next frame's OnGUI finds pressed.</summary>
+        public static string Pressed;
+
+        public static void Label(Rect position, string text) => drawing.Add("[gui label] " + text);
+        public static void Label(Rect position, string text, GUIStyle style) => Label(position, text);
+
+        public static bool Button(Rect position, string text)
+        {
+            drawing.Add("[gui button] " + text);
+            if (Pressed != text) return false;
+            Pressed = null;
+            return true;
+        }
     }
 
     public class MeshFilter : Component

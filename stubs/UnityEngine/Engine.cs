@@ -219,6 +219,9 @@ namespace UnityEngine
             StepCoroutines(false);
             foreach (Component c in LiveBehaviours()) if (started.Contains(c) && IsRunning(c)) Message(c, "LateUpdate");
             StepCoroutines(true);
+            GUI.drawing = new List<string>();
+            foreach (Component c in LiveBehaviours()) if (started.Contains(c) && IsRunning(c)) Message(c, "OnGUI");
+            GUI.Drawn = GUI.drawing;
             FlushDestroy();
             SceneManager.ProcessPending();
         }
