@@ -14,6 +14,7 @@ namespace Player
         public static void Start(string serverUrl, string configSetName = null, string sceneName = null)
         {
             SceneTable.Install();
+            UnityEngine.Networking.UnityWebRequest.LocalServer = serverUrl;
 
             GameConfigSetManager manager = new GameConfigSetManager();
             GameConfigSet set = configSetName == null

@@ -1,6 +1,6 @@
 /*
  * Test screen with two buttons in the top-left corner. One sets up logging with a batch size of 10
- * and a development URL; the other logs a touch-up event through PLLogManager.
+ * and a development URL; the other logs a touch-up event through PLLog.
  */
 using UnityEngine;
 
@@ -28,9 +28,7 @@ public class PLLogDemoManager : MonoBehaviour
 
         if(GUI.Button(new Rect(100, 0, 100, 100), "Pixel Log"))
         {
-            // PLLogManager.logEvent reports only to Google Analytics, so this button adds no rows
-            // to the local database.
-            PLLogManager.instance.logEvent("log event", PLLog.TouchEventType.TouchEventTypeTouchUp, "test category", "test label");
+            Singleton<PLLog>.instance.logEvent("log event", PLLog.TouchEventType.TouchEventTypeTouchUp, "test category", "test label");
         }
 
     }

@@ -118,11 +118,25 @@ namespace UnityEngine.Networking
 
         internal Task Completion;
 
+        /// <summary>The server stand-in's address, which the start sets.</summary>
+        public static string LocalServer;
+
+        /// <summary>A request to a host that the setting GAME_REDIRECT_HOSTS lists (host[:port], comma-separated) goes to the server stand-in instead.</summary>
+        static string Local(string address)
+        {
+            string hosts = Environment.GetEnvironmentVariable("GAME_REDIRECT_HOSTS");
+            if (string.IsNullOrEmpty(hosts) || LocalServer == null || !Uri.TryCreate(address, UriKind.Absolute, out Uri u)) return address;
+            foreach (string host in hosts.Split(',', StringSplitOptions.RemoveEmptyEntries))
+                if (string.Equals(host.Trim(), u.IsDefaultPort ? u.Host : u.Authority, StringComparison.OrdinalIgnoreCase))
+                    return LocalServer.TrimEnd('/') + u.PathAndQuery;
+            return address;
+        }
+
         async Task<(long, string, byte[], Dictionary<string, string>)> Run()
         {
             try
             {
-                string target = url;
+                string target = Local(url);
                 for (int hop = 0; ; hop++)
                 {
                     using HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(method), target);
