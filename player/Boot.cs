@@ -25,6 +25,8 @@ namespace Player
             set.plLogURL = serverUrl;
             set.codingGalaxyWebBaseURL = serverUrl + "/web";
             set.socketURL = serverUrl + "/socket.io/";
+            GameDataConstant.GetAllLevelURL = serverUrl + "/arcoding/editor/GetAllLevels.php";
+            GameDataConstant.GetLevelURL = serverUrl + "/arcoding/editor/GetLevel.php?level=";
             manager.SetRuntimeGameConfig(set);
             Singleton<APICallHandler>.instance.Init(GameConfig.GameMode);
 

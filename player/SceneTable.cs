@@ -35,6 +35,8 @@ namespace Player
             ["PLLogDemo"] = new Type[] { typeof(PLLogDemoManager), typeof(FPSDisplay), typeof(MobileUtilsScript) },
             ["CreativeSpace"] = new Type[] { typeof(CreativeSpaceSceneManager), typeof(CreativeSpaceMapCreationManager), typeof(CSMapEditingSceneUIManager), typeof(CSRelocationControlButtonManager), typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
             ["InteractiveLessons"] = new Type[] { typeof(InteractiveLessonsManager), typeof(TextbookCanvasController), typeof(InteractiveLessonsUIManager), typeof(TextbookDownloadManager), typeof(TextbookEditModeController), typeof(StageDescriptionPanel) },
+            // The older level list; only the start's --scene opens it.
+            ["LevelMapOld"] = new Type[] { typeof(LevelMapManagerOld) },
             ["ARMode"] = new Type[] { typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult), typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager) },
             ["AR_GameScene01"] = new Type[] { typeof(CharacterMove) },
             ["ARBoard_VumarkQuestion"] = new Type[] { typeof(SwitchScene) },
@@ -344,6 +346,13 @@ namespace Player
             }),
             ["CSRelocationControlButtonManager.rightRotateBtnObj"] = Custom(owner => RelocationButton((CSRelocationControlButtonManager)owner, "rightRotateBtn", ((CSRelocationControlButtonManager)owner).OnRightRotateBtnClick)),
             ["QrCodeScanningManager.qrScanner"] = Self(),
+            ["LevelMapManagerOld.buttonPrefab"] = Custom(owner =>
+            {
+                // A planet's button plays it.
+                LevelMapButton button = Engine.MakePlaceholder(owner, "buttonPrefab", true, true, typeof(LevelMapButton), typeof(UnityEngine.UI.Button)).GetComponent<LevelMapButton>();
+                button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(button.GoToGame);
+                return button.gameObject;
+            }),
             ["InGameDeveloperMode.cameraValues"] = Many(2),
             ["LevelDeveloperMode.allLevelsList"] = Inactive(),
             ["LevelDeveloperMode.buttonParent"] = Custom(owner => Engine.MakePlaceholder(((LevelDeveloperMode)owner).allLevelsList.transform, "buttonParent", true, false)),
