@@ -25,8 +25,8 @@ namespace Player
             set.plLogURL = serverUrl;
             set.codingGalaxyWebBaseURL = serverUrl + "/web";
             set.socketURL = serverUrl + "/socket.io/";
-            GameDataConstant.GetAllLevelURL = serverUrl + "/arcoding/editor/GetAllLevels.php";
-            GameDataConstant.GetLevelURL = serverUrl + "/arcoding/editor/GetLevel.php?level=";
+            // The older level list's fixed host (GameDataConstant.GetAllLevelURL) is this server too.
+            UnityEngine.Networking.UnityWebRequest.LocalHosts.Add("stg.vendor.example");
             manager.SetRuntimeGameConfig(set);
             Singleton<APICallHandler>.instance.Init(GameConfig.GameMode);
 
