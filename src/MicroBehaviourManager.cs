@@ -1422,6 +1422,16 @@ public class MicroBehaviourManager : PLLogAnalyticsBase<MicroBehaviourManager>
     /// </summary>
     private void AddLog(LogType logType, bool isLogToAnalytics, bool isNeedInGameDetailsLog, params object[] additionalInfo)
     {
+        // The older in-game stack logs its own answer and command types; the builders read them as
+        // their CommandManagerDetails and CommandDetails equivalents.
+        for (int i = 0; i < additionalInfo.Length; i++)
+        {
+            if (additionalInfo[i] is CommandManager.EntireAnswerJSON olderAnswer)
+                additionalInfo[i] = JsonUtility.FromJson<CommandManagerDetails.EntireAnswerJSON>(JsonUtility.ToJson(olderAnswer));
+            else if (additionalInfo[i] is CommandManager.CommandActions olderAction)
+                additionalInfo[i] = (CommandDetails.CommandActions)(int)olderAction;
+        }
+
         // Checked first, so when analytics is disabled no node is built and no arguments are cast.
         if (GameConfig.AnalyticsType == GameConfigEnum.AnalyticsType.None)
         {
