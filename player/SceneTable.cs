@@ -97,11 +97,19 @@ namespace Player
         /// <summary>A text of the loading screen, drawn on its canvas.</summary>
         static Part InCanvas(string name) => Custom(owner => Engine.MakePlaceholder(((GeneralLoadingScreen)owner).canvas.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
 
+        /// <summary>A prefab that is a button: this component on it, and a click that calls the handler onClick picks.</summary>
+        static T ButtonPrefab<T>(Component owner, string name, Func<T, UnityEngine.Events.UnityAction> onClick, params Type[] more) where T : Component
+        {
+            T component = Engine.MakePlaceholder(owner, name, true, true, new[] { typeof(T), typeof(UnityEngine.UI.Button) }.Concat(more).ToArray()).GetComponent<T>();
+            component.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onClick(component));
+            return component;
+        }
+
         /// <summary>A filter of the developer level list: its options in the order of the list's filter values, a choice filtering the list.</summary>
-        static UnityEngine.UI.Dropdown FilterDropdown(LevelDeveloperMode owner, string name, int options)
+        static UnityEngine.UI.Dropdown FilterDropdown(LevelDeveloperMode owner, string name, params string[] options)
         {
             UnityEngine.UI.Dropdown dropdown = Engine.MakePlaceholder(owner.allLevelsList.transform, name, true, false, typeof(UnityEngine.UI.Dropdown)).GetComponent<UnityEngine.UI.Dropdown>();
-            dropdown.AddOptions(Enumerable.Range(0, options).Select(i => i == 0 ? "All" : (name == "levelDropdown" ? i : i - 1).ToString()).ToList());
+            dropdown.AddOptions(options.ToList());
             dropdown.onValueChanged.AddListener(_ => owner.FilterLevelList());
             return dropdown;
         }
@@ -182,13 +190,7 @@ namespace Player
             ["GeneralLoadingScreen.loadingText"] = InCanvas("loadingText"),
             ["GeneralLoadingScreen.textBookEditionText"] = InCanvas("textBookEditionText"),
             ["GeneralLoadingScreen.versionNumText"] = InCanvas("versionNumText"),
-            ["LearningCenterLevelManager.levelSelectPrefab"] = Custom(owner =>
-            {
-                // A level's row is a button that chooses it.
-                GameObject row = Engine.MakePlaceholder(owner, "levelSelectPrefab", true, true, typeof(LevelSelect), typeof(UnityEngine.UI.Button));
-                row.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(row.GetComponent<LevelSelect>().ChooseLevel);
-                return row;
-            }),
+            ["LearningCenterLevelManager.levelSelectPrefab"] = Custom(owner => ButtonPrefab<LevelSelect>(owner, "levelSelectPrefab", row => row.ChooseLevel).gameObject),
             ["LearningCenterLevelManager.chapterPanelPrefab"] = Prefab(typeof(ChapterPanel), typeof(UnityEngine.UI.Image)),
             ["LearningCenterLevelManager.levelSelectOverlay"] = Inactive(),
             ["LearningCenterLevelManager.levelSelectParent"] = Custom(owner => Engine.MakePlaceholder(((LearningCenterLevelManager)owner).levelSelectOverlay.transform, "levelSelectParent", true, false).transform),
@@ -265,10 +267,8 @@ namespace Player
             ["TextbookEditModeController.thumbnailPrefab"] = Prefab(typeof(TextbookThumbnail)),
             ["TextbookEditModeController.missionPrefab"] = Custom(owner =>
             {
-                // A mission's button plays it.
-                MissionButtonController mission = Engine.MakePlaceholder(owner, "missionPrefab", true, true, typeof(MissionButtonController), typeof(UnityEngine.UI.Button)).GetComponent<MissionButtonController>();
+                MissionButtonController mission = ButtonPrefab<MissionButtonController>(owner, "missionPrefab", m => m.OnMissionBtnClick);
                 mission.missionBtn = mission.GetComponent<UnityEngine.UI.Button>();
-                mission.missionBtn.onClick.AddListener(mission.OnMissionBtnClick);
                 return mission.gameObject;
             }),
             ["CreativeSpaceMapCreationManager.mapCamera"] = Custom(owner =>
@@ -346,25 +346,13 @@ namespace Player
             }),
             ["CSRelocationControlButtonManager.rightRotateBtnObj"] = Custom(owner => RelocationButton((CSRelocationControlButtonManager)owner, "rightRotateBtn", ((CSRelocationControlButtonManager)owner).OnRightRotateBtnClick)),
             ["QrCodeScanningManager.qrScanner"] = Self(),
-            ["LevelMapManagerOld.buttonPrefab"] = Custom(owner =>
-            {
-                // A planet's button plays it.
-                LevelMapButton button = Engine.MakePlaceholder(owner, "buttonPrefab", true, true, typeof(LevelMapButton), typeof(UnityEngine.UI.Button)).GetComponent<LevelMapButton>();
-                button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(button.GoToGame);
-                return button.gameObject;
-            }),
+            ["LevelMapManagerOld.buttonPrefab"] = Custom(owner => ButtonPrefab<LevelMapButton>(owner, "buttonPrefab", planet => planet.GoToGame).gameObject),
             ["InGameDeveloperMode.cameraValues"] = Many(2),
             ["LevelDeveloperMode.allLevelsList"] = Inactive(),
             ["LevelDeveloperMode.buttonParent"] = Custom(owner => Engine.MakePlaceholder(((LevelDeveloperMode)owner).allLevelsList.transform, "buttonParent", true, false)),
-            ["LevelDeveloperMode.levelButton"] = Custom(owner =>
-            {
-                // A question's button opens it in developer mode.
-                LevelDeveloperButton button = Engine.MakePlaceholder(owner, "levelButton", true, true, typeof(LevelDeveloperButton), typeof(UnityEngine.UI.Button)).GetComponent<LevelDeveloperButton>();
-                button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(button.GoToGame);
-                return button.gameObject;
-            }),
-            ["LevelDeveloperMode.levelDropdown"] = Custom(owner => FilterDropdown((LevelDeveloperMode)owner, "levelDropdown", 3)),
-            ["LevelDeveloperMode.stageDropdown"] = Custom(owner => FilterDropdown((LevelDeveloperMode)owner, "stageDropdown", 8)),
+            ["LevelDeveloperMode.levelButton"] = Custom(owner => ButtonPrefab<LevelDeveloperButton>(owner, "levelButton", question => question.GoToGame).gameObject),
+            ["LevelDeveloperMode.levelDropdown"] = Custom(owner => FilterDropdown((LevelDeveloperMode)owner, "levelDropdown", "All", "1", "2")),
+            ["LevelDeveloperMode.stageDropdown"] = Custom(owner => FilterDropdown((LevelDeveloperMode)owner, "stageDropdown", "All", "0", "1", "2", "3", "4", "5", "6")),
             ["CSResultPanelManager.viewPresenter"] = Custom(owner => Engine.MakePlaceholder(owner, "viewPresenter", true, false, typeof(CSResultPanelViewPresenter)).GetComponent<CSResultPanelViewPresenter>()),
             ["CSResultPanelViewPresenter.viewSolutionObj"] = Custom(owner =>
             {
@@ -397,12 +385,10 @@ namespace Player
             }),
             ["SelectCreativeLevelScrollManager.selectLevelBtnPrefab"] = Custom(owner =>
             {
-                // A row: its own texts, and a tap that selects its mission.
-                GameObject row = Engine.MakePlaceholder(owner, "selectLevelBtnPrefab", true, true, typeof(SelectCreativeLevelInfo), typeof(SelectCreativeLevelInfoUI), typeof(UnityEngine.UI.Button));
-                SelectCreativeLevelInfo info = row.GetComponent<SelectCreativeLevelInfo>();
-                info.uiManager = row.GetComponent<SelectCreativeLevelInfoUI>();
-                row.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(info.OnSelectLevelBtnClick);
-                return row;
+                // A row has its own texts.
+                SelectCreativeLevelInfo row = ButtonPrefab<SelectCreativeLevelInfo>(owner, "selectLevelBtnPrefab", info => info.OnSelectLevelBtnClick, typeof(SelectCreativeLevelInfoUI));
+                row.uiManager = row.GetComponent<SelectCreativeLevelInfoUI>();
+                return row.gameObject;
             }),
             ["SingleModeCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),
             ["CollaborationCodingGameManager.allCommandManagerList"] = Objects(typeof(LCCommandManager), 1),

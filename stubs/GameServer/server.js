@@ -472,6 +472,15 @@ function reconnectStatus(socket, account) {
   if (room && room.startPayload) socket.emit('check_reconnect_status', Object.assign({}, room.invitation, { status: room.status }));
 }
 
+// The room's players who are ready, and those online, as the game reads them.
+function readyPlayers(room) {
+  return { playerList: [...room.ready.keys()].map(id => online.get(id) ? online.get(id).account.amsUserId : id) };
+}
+
+function onlinePlayers(room) {
+  return { playerList: roomPlayers(room).filter(p => online.has(p.account.userId)).map(p => p.account.amsUserId) };
+}
+
 function roomOf(userId) {
   return [...rooms.values()].find(r => r.players.includes(userId));
 }
@@ -513,7 +522,7 @@ io.on('connection', (socket) => {
     const room = account && roomOf(account.userId);
     if (!room) return;
     room.ready.set(account.userId, JSON.parse(args[args.length === 3 ? 2 : 5] || '{"answer":[]}').answer || []);
-    toRoom(room, 'user_ready', { playerList: [...room.ready.keys()].map(id => online.get(id) ? online.get(id).account.amsUserId : id) });
+    toRoom(room, 'user_ready', readyPlayers(room));
     if (room.ready.size === room.players.length) {
       room.status = 'PLAYING_ANIMATION';
       toRoom(room, 'simulation_start', { playerCommands: [...room.ready.entries()].map(([id, answers]) => ({ amsID: online.get(id) ? online.get(id).account.amsUserId : id, answers: answers })) });
@@ -532,7 +541,7 @@ io.on('connection', (socket) => {
     if (!account || !online.get(account.userId) || online.get(account.userId).socket !== socket) return;
     online.delete(account.userId);
     const room = roomOf(account.userId);
-    if (room) toRoom(room, 'list_online_players', { playerList: roomPlayers(room).filter(p => online.has(p.account.userId)).map(p => p.account.amsUserId) });
+    if (room) toRoom(room, 'list_online_players', onlinePlayers(room));
   });
   // A player back after a restart: the round goes on from the start-game data, and the room learns that the player is online again.
   socket.on('get_group_status', () => { if (account) reconnectStatus(socket, account); });
@@ -540,9 +549,9 @@ io.on('connection', (socket) => {
     const room = account && roomOf(account.userId);
     if (!room || !room.startPayload) return;
     socket.emit('start_game', room.startPayload);
-    socket.emit('user_ready', { playerList: [...room.ready.keys()].map(id => online.get(id) ? online.get(id).account.amsUserId : id) });
+    socket.emit('user_ready', readyPlayers(room));
     toRoom(room, 'user_reconnect_to_game', account.displayName);
-    toRoom(room, 'list_online_players', { playerList: roomPlayers(room).filter(p => online.has(p.account.userId)).map(p => p.account.amsUserId) });
+    toRoom(room, 'list_online_players', onlinePlayers(room));
   });
 });
 

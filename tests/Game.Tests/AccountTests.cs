@@ -6,7 +6,7 @@ namespace Game.Tests
 {
     public class AccountTests
     {
-        static PlayerRun LogIn(PlayerRun run, string password)
+        internal static PlayerRun LogIn(PlayerRun run, string password)
         {
             return run.Do("click LCLoginManager.OnOpenLoginPanelBtnClick")
                 .Do("type usernameField student")

@@ -6,15 +6,12 @@ namespace Game.Tests
     {
         const string FullVersionAndExplorer = "[{\"type\":\"explorer-program\",\"remainingSecond\":86400},{\"type\":\"learning-centre\"}]";
 
-        static PlayerRun LogIn(PlayerRun run) =>
-            run.Do("click LCLoginManager.OnOpenLoginPanelBtnClick").Do("type usernameField student").Do("type passwordField student123").Do("click LCLoginManager.OnLoginBtnClick");
-
         [Fact]
         public void BehindTheLicenceTheFirstRunTipsGatePlayWithFriendsAndTheLevelPickerSwitchesTheLevel()
         {
             using Player.GameServerProcess server = PlayerRun.ServerWithPrograms("student", FullVersionAndExplorer);
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
-            string screen = LogIn(run).Do("click VerifyAppData.OnFullVersionBtnClick").Do("click TutorialManager.CloseTutorialPanel").Screen();
+            string screen = AccountTests.LogIn(run, "student123").Do("click VerifyAppData.OnFullVersionBtnClick").Do("click TutorialManager.CloseTutorialPanel").Screen();
             Assert.Contains("TutorialManager/tutorialText: Learning center tutorial1", screen);
             Assert.DoesNotContain("playgroundPanel [shown]", run.Do("click LearningCenterLevelManager.OnClickPlayWithFriendsButton").Screen());
 
@@ -36,7 +33,7 @@ namespace Game.Tests
         {
             using Player.GameServerProcess server = PlayerRun.ServerWithPrograms("student", FullVersionAndExplorer);
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
-            string screen = LogIn(run).Do("click VerifyAppData.OnExplorerProgramBtnClick").Do("sec 1").Screen();
+            string screen = AccountTests.LogIn(run, "student123").Do("click VerifyAppData.OnExplorerProgramBtnClick").Do("sec 1").Screen();
             Assert.Contains("missionPanelPrefab_Collaboration(Clone)/lowertext: Team mission 2", screen);
 
             Assert.Contains("LearningCenterLevelUIManager/collaborationPanel [shown]", run.Do("click SelectQuestionPanel_Collaboration.OnSelectBtnClick").Screen());
