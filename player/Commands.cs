@@ -58,8 +58,9 @@ namespace Player
                     Trigger(verb, Find(target), Find(rest));
                     break;
                 case "type":
-                    if (Find(target).GetComponents<Dropdown>().Length > 0) { Find(target).GetComponent<Dropdown>().value = int.Parse(rest); break; }
-                    Component(Find(target), typeof(InputField), "type").GetType().GetMethod("TypeText").Invoke(Find(target).GetComponent<InputField>(), new object[] { rest });
+                    GameObject typed = Find(target);
+                    if (typed.GetComponents<Dropdown>().Length > 0) { typed.GetComponent<Dropdown>().value = int.Parse(rest); break; }
+                    Component(typed, typeof(InputField), "type").GetType().GetMethod("TypeText").Invoke(typed.GetComponent<InputField>(), new object[] { rest });
                     break;
                 case "marker":
                     Find(target).GetComponent<Vuforia.TrackableBehaviour>().SetStatus(rest == "lost" ? Vuforia.TrackableBehaviour.Status.NO_POSE : Vuforia.TrackableBehaviour.Status.TRACKED);
