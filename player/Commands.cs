@@ -6,6 +6,7 @@
 //   enter|exit <object> <other>         trigger enter/exit with the other object's collider
 //   type <object> <text>                text typed into the object's InputField (a Dropdown: the option's index)
 //   marker <object> found|lost          a Vuforia marker seen or lost
+//   card <object> <x> <y> [facing]      a card laid on a cell of the board in play, facing up/right/down/left, seen by the camera
 //   vbutton <object> press|release      a Vuforia virtual button
 //   web <url>                           a tap on a link in the open web view
 //   gui <label>                         a press on the debug GUI's button with that label
@@ -65,6 +66,9 @@ namespace Player
                 case "marker":
                     Find(target).GetComponent<Vuforia.TrackableBehaviour>().SetStatus(rest == "lost" ? Vuforia.TrackableBehaviour.Status.NO_POSE : Vuforia.TrackableBehaviour.Status.TRACKED);
                     break;
+                case "card":
+                    LayCard(Find(target), rest.Split(' '));
+                    break;
                 case "vbutton":
                     Find(target).GetComponent<Vuforia.VirtualButtonBehaviour>().SetPressed(rest != "release");
                     break;
@@ -88,6 +92,16 @@ namespace Player
         {
             Engine.RunUntilIdle();
             Input.EndFrame();
+        }
+
+        /// <summary>Moves the card onto the middle of the cell (as the game finds that cell), turned to the facing on the board, and lets the camera see it.</summary>
+        static void LayCard(GameObject card, string[] cell)
+        {
+            ARBoardCoreGameManagerBase board = ImageTargetManager.instance.GetCoreGameManagerBase();
+            card.transform.position = board.GetChildRefTransform(new Position(int.Parse(cell[0]), int.Parse(cell[1]))).position;
+            int facing = cell.Length > 2 ? Array.IndexOf(new[] { "up", "right", "down", "left" }, cell[2]) : 0;
+            card.transform.rotation = board.boardCorner_LowerLeft.rotation * Quaternion.Euler(0f, 90f * facing, 0f);
+            card.GetComponent<Vuforia.TrackableBehaviour>().SetStatus(Vuforia.TrackableBehaviour.Status.TRACKED);
         }
 
         static void Click(string target, string arg)

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 
 namespace Player
 {
-    public static class SceneTable
+    public static partial class SceneTable
     {
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
         {
@@ -28,7 +28,7 @@ namespace Player
             ["ARGameMode_ACG"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
             ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCStarConditionManager), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
             ["ARGameMode_CreativeSpace"] = new Type[] { typeof(GameSceneAssetRef), typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager), typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager), typeof(LCStarConditionManager), typeof(CSCameraSlideControl) },
-            ["ARBoardGame_Game1Only"] = new Type[] { typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(EndGamePanelUIManager), typeof(ARBoardGameVFXManager), typeof(SpaceWalkCoreGameUIManager), typeof(SpeedMatchCoreGameUIManager), typeof(SpeedMatchEndGameUIManager), typeof(ThunderGoCoreGameUIManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(ARBoardGameModeObjectManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
+            ["ARBoardGame_Game1Only"] = new Type[] { typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(EndGamePanelUIManager), typeof(ARBoardGameVFXManager), typeof(SpaceWalkCoreGameUIManager), typeof(SpeedMatchCoreGameUIManager), typeof(SpeedMatchEndGameUIManager), typeof(ThunderGoCoreGameUIManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(LCCommandManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
             ["Classroom"] = new Type[] { typeof(ClassroomManager), typeof(ClassroomSceneUIManager), typeof(ClassroomModeCommonUIObjectManager), typeof(ClassroomLoginPanelController), typeof(ClassroomGeneralBottomBarManager), typeof(ClassroomCollabQuestionSelectionPanelManager), typeof(CRAssignmentPanelManager) },
             ["ClassroomSelectLevel"] = new Type[] { typeof(ClassroomSelectLevelManager), typeof(ClassroomSelectLevelUIManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
             // The logging library's test screen, with the frame-rate overlays; only the start's --scene opens it.
@@ -114,9 +114,19 @@ namespace Player
             return dropdown;
         }
 
-        /// <summary>A text of the creative-space solution dialog.</summary>
-        static UnityEngine.UI.Text DialogText(Component owner, string name) =>
-            Engine.MakePlaceholder(((CSResultPanelViewPresenter)owner).viewSolutionObj.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        /// <summary>A result panel's solution dialog: it stands beside the panel, which hides while it shows; its buttons lead back to the panel's handlers.</summary>
+        static GameObject SolutionDialog(UnityEngine.Events.UnityAction onView, UnityEngine.Events.UnityAction onClose)
+        {
+            GameObject dialog = new GameObject("viewSolutionObj");
+            dialog.SetActive(false);
+            foreach ((string name, UnityEngine.Events.UnityAction onClick) in new[] { ("viewSolutionViewBtn", onView), ("viewSolutionCloseBtn", onClose) })
+                Engine.MakePlaceholder(dialog.transform, name, true, false, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onClick);
+            return dialog;
+        }
+
+        /// <summary>A text of a solution dialog.</summary>
+        static UnityEngine.UI.Text DialogText(GameObject dialog, string name) =>
+            Engine.MakePlaceholder(dialog.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
 
         /// <summary>The other players' status objects of a multiplayer scene.</summary>
         static Transform OtherPlayers(Component owner)
@@ -228,6 +238,7 @@ namespace Player
             ["GameSceneAssetRef.commandUIMappingList"] = Custom(owner => Enum.GetValues(typeof(CommandDetails.CommandActions)).Cast<CommandDetails.CommandActions>()
                 .Select(action => new CommandUIMapping { commandAction = action, actionBlockButtonSprite = new Sprite(), iconSprite = new Sprite() }).ToList()),
             ["LCCommandManager.cSGameResult"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<CSGameResult>(true) ?? Engine.LeaveEmpty),
+            ["LCCommandManager.stageResult"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageResult>(true) ?? Engine.LeaveEmpty),
             ["LCStageResult.stageMapManager"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageMapManager>(true) ?? Engine.LeaveEmpty),
             ["LCStageMapManager.endObjectPrefab"] = Custom(owner =>
             {
@@ -242,13 +253,6 @@ namespace Player
             ["LCCommandUIManager.functionOne"] = AnswerPanel("functionOne"),
             ["LCCommandUIManager.functionTwo"] = AnswerPanel("functionTwo"),
             ["LCCommandUIManager.runButton_Single"] = With(typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)),
-            ["ARBoardGameModeObjectManager.view"] = Custom(owner =>
-            {
-                owner.transform.root.gameObject.AddComponent<UnityEngine.UI.CanvasScaler>();
-                return Engine.MakePlaceholder(owner, "view", true, false, typeof(ARBoardGameModeObjectView)).GetComponent<ARBoardGameModeObjectView>();
-            }),
-            ["ARBoardGameModeObjectManager.swiper"] = With(typeof(UnityEngine.UI.ScrollRect), typeof(ARBoardGameModeObjectSwiper)),
-            ["ARBoardGameModeObjectSwiper.stageObjectContainerTransform"] = Custom(owner => UnityEngine.Object.FindObjectOfType<ARBoardGameModeObjectManager>().transform),
             ["ClassroomCollabQuestionSelectionPanelManager.playModeBtnList"] = Custom(owner => new[] { ClassroomCollabQuestionSelectionPanelManager.PlayMode.TwoPlayers, ClassroomCollabQuestionSelectionPanelManager.PlayMode.FourPlayers }
                 .Select(mode =>
                 {
@@ -356,17 +360,12 @@ namespace Player
             ["CSResultPanelManager.viewPresenter"] = Custom(owner => Engine.MakePlaceholder(owner, "viewPresenter", true, false, typeof(CSResultPanelViewPresenter)).GetComponent<CSResultPanelViewPresenter>()),
             ["CSResultPanelViewPresenter.viewSolutionObj"] = Custom(owner =>
             {
-                // The solution dialog stands beside the result panel, which hides while it shows; its buttons lead back to the panel's handlers.
                 CSResultPanelManager panel = owner.GetComponentInParent<CSResultPanelManager>();
-                GameObject dialog = new GameObject("viewSolutionObj");
-                dialog.SetActive(false);
-                foreach ((string name, UnityEngine.Events.UnityAction onClick) in new (string, UnityEngine.Events.UnityAction)[] { ("viewSolutionViewBtn", panel.OnViewSolutionViewBtnClick), ("viewSolutionCloseBtn", panel.OnViewSolutionCloseBtnClick) })
-                    Engine.MakePlaceholder(dialog.transform, name, true, false, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onClick);
-                return dialog;
+                return SolutionDialog(panel.OnViewSolutionViewBtnClick, panel.OnViewSolutionCloseBtnClick);
             }),
-            ["CSResultPanelViewPresenter.viewSolutionTitleText"] = Custom(owner => DialogText(owner, "viewSolutionTitleText")),
-            ["CSResultPanelViewPresenter.viewSolutionDescriptionText"] = Custom(owner => DialogText(owner, "viewSolutionDescriptionText")),
-            ["CSResultPanelViewPresenter.viewBtnText"] = Custom(owner => DialogText(owner, "viewBtnText")),
+            ["CSResultPanelViewPresenter.viewSolutionTitleText"] = Custom(owner => DialogText(((CSResultPanelViewPresenter)owner).viewSolutionObj, "viewSolutionTitleText")),
+            ["CSResultPanelViewPresenter.viewSolutionDescriptionText"] = Custom(owner => DialogText(((CSResultPanelViewPresenter)owner).viewSolutionObj, "viewSolutionDescriptionText")),
+            ["CSResultPanelViewPresenter.viewBtnText"] = Custom(owner => DialogText(((CSResultPanelViewPresenter)owner).viewSolutionObj, "viewBtnText")),
             ["ClassroomSelectLevelManager.quesitonDetailPanelManager"] = Scene(typeof(CreativeSpaceQuestionDetailPanelManager)),
             ["ClassroomSelectLevelManager.questionScrollViewPrefab"] = Custom(owner =>
             {
@@ -594,6 +593,7 @@ namespace Player
             SceneManager.SceneBuilder = Build;
             Resources.PrefabBuilder = BuildPrefab;
             Engine.FieldOverride = FillField;
+            foreach (KeyValuePair<string, Part> field in BoardFields) Fields[field.Key] = field.Value;
         }
 
         /// <summary>Root panels that the scenes keep hidden until the code shows them.</summary>
@@ -612,6 +612,7 @@ namespace Player
                 if (HiddenRoots.Contains(t)) root.SetActive(false);
                 root.AddComponent(t);
             }
+            if (sceneName == "ARBoardGame_Game1Only") BoardCards();
         }
 
         static GameObject BuildPrefab(string name)

@@ -290,7 +290,7 @@ public class SolutionSet
         int width = tileDict.Keys.Max((Position pos) => pos.x) + 1;
         // Width and height are one more than the largest x and y among the tiles, so a largest
         // tile at (5,3) gives a 6-by-4 grid. GridMap builds a walkable cell for every position in
-        // that box, even one with no tile entry.
+        // that box, so the positions with no tile entry are passed on as obstacles.
         int height = tileDict.Keys.Max((Position pos) => pos.y) + 1;
 
         // get the player static position and direction
@@ -301,6 +301,9 @@ public class SolutionSet
 
         // get list of obstacle
         List<Position> obstaclesList = new List<Position>(tileDict.Where(pair => pair.Value == GameMapGeneralInfo.TileTypeV2.Obstacle).Select(pair => pair.Key));
+        for (int x = 0; x < width; x++)
+            for (int y = 0; y < height; y++)
+                if (!tileDict.ContainsKey(new Position(x, y))) obstaclesList.Add(new Position(x, y));
 
         // check whether the width or height is invalid
         if (height < 1 || width < 1)

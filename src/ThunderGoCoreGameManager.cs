@@ -729,12 +729,13 @@ public class ThunderGoCoreGameManager : ARBoardCoreGameManagerBase
         List<LCMapDataInfo.MapInfoPlayer> mapInfoPlayers = new List<LCMapDataInfo.MapInfoPlayer>();
         mapInfoPlayers.Add(new LCMapDataInfo.MapInfoPlayer(new GameMapGeneralInfo.PlayerPositionAndDirection(startPos, playerStartDir), endPos));
 
-        // Only the tile map and the player list are supplied; the other four inputs are null.
+        // Only the tile map and the player list are supplied; the board has no collectables, and
+        // the other three inputs are null.
         LCMapDataInfo mapDataInfo = new LCMapDataInfo(dictMap,
                                                         mapInfoPlayers,
                                                         null,
                                                         null,
-                                                        null,
+                                                        new Dictionary<Position, GameMapGeneralInfo.CollectableType>(),
                                                         null);
         return mapDataInfo;
     }

@@ -596,7 +596,7 @@ const controls = {
     if (entry) entry.socket.emit('game_status');
     return { ok: !!entry };
   },
-  'GET /control/results': () => ({ results: results, classroomResults: classroomResults, missions: missions, plays: plays, logs: logs, gameStatuses: gameStatuses, qrCodes: [...qrWaiting.keys()] })
+  'GET /control/results': () => ({ results: results, classroomResults: classroomResults, missions: missions, plays: plays, logs: logs, gameStatuses: gameStatuses, qrCodes: [...qrWaiting.keys()], arbgQuestions: arbgQuestions })
 };
 Object.assign(routes, controls);
 

@@ -42,6 +42,18 @@ namespace Vuforia
 
     public class ImageTargetBehaviour : TrackableBehaviour { }
 
+    /// <summary>A VuMark: a marker printed with a number, which it reads and reports each frame while it is tracked.</summary>
+    public class VuMarkBehaviour : TrackableBehaviour
+    {
+        public long NumericValue;
+        public event Action VuMarkTracked;
+
+        void Update()
+        {
+            if (CurrentStatus == Status.TRACKED) VuMarkTracked?.Invoke();
+        }
+    }
+
     public class VirtualButtonBehaviour : MonoBehaviour
     {
         readonly List<IVirtualButtonEventHandler> handlers = new List<IVirtualButtonEventHandler>();

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
 using Xunit;
 
 namespace Game.Tests
@@ -18,6 +21,52 @@ namespace Game.Tests
             string shown = run.Do("click VerifyAppData.OnARBoardGameProgramBtnClick").Do("sec 3").Screen();
             Assert.StartsWith("== scene: ARBoardGame_Game1Only", shown);
             Assert.Contains("ARBoardGameUIManager/welcomingMessagePanelObj [shown]", shown);
+        }
+
+        /// <summary>Opens a board game from the main panel, past its guide, with the board in view.</summary>
+        static PlayerRun OpenBoard(PlayerRun run, string game, string board)
+        {
+            run.Do("click VerifyAppData.OnARBoardGameProgramBtnClick").Do("sec 3")
+                .Do("click ARBoardGameManager.OnWelcomingMessageOkBtnClick").Do("click ARBoardGameManager.On" + game + "BtnClick");
+            if (game != "SpeedMatch") run.Do("click ARBoardGamePrepareBoardPanelManager.OnNextArrowBtnClick").Do("click ARBoardGamePrepareBoardPanelManager.OnScanNowBtnClick");
+            return run.Do("marker " + board + " found");
+        }
+
+        /// <summary>Drops palette blocks into a main panel holding this many; each lands first, so the program reads them backwards.</summary>
+        static void DropBlocks(PlayerRun run, int placed, params int[] paletteIndexes)
+        {
+            foreach (int index in paletteIndexes)
+                run.Do("down LCActionBlocks[" + index + "]").Do("enter LCActionBlocksAnswer[" + placed++ + "] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[" + index + "]");
+        }
+
+        [Fact]
+        public void ThunderGoRefusesABoardWalledInSolvesTheRealOneAndUploadsItsTrials()
+        {
+            int port = Player.GameServerProcess.FreePort();
+            using Player.GameServerProcess server = new Player.GameServerProcess(port);
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url, cameraAllowed: true);
+            AccountTests.LogIn(run, "student123");
+            OpenBoard(run, "ThunderGo", "ThunderGoCoreGameManager/boardTracker")
+                .Do("card Starting_v2 0 0").Do("card Goal 0 2").Do("card Obstacle_00 0 1").Do("card Obstacle_01 1 0").Do("sec 2");
+            // The start is walled into its corner: no route on the board.
+            Assert.Contains("invalidSetupDialogueObj [shown]", run.Do("click ARBoardGameManager.OnConfirmBtnClick").Do("sec 3").Screen());
+
+            run.Do("click ThunderGoCoreGameManager.OnInvalidSetupScanBtnClick").Do("marker Obstacle_01 lost").Do("sec 2")
+                .Do("click ARBoardGameManager.OnConfirmBtnClick").Do("sec 8")
+                .Do("click ThunderGoCoreGameManager.OnPreGameObserveConfirmBtnClick").Do("sec 1")
+                .Do("click ARBoardGameManager.OnMissionDescriptionPanelStartBtnClick").Do("sec 3");
+            DropBlocks(run, 0, 0);
+            run.Do("click ThunderGoCoreGameManager.OnCoreGameRunBtnClick").Do("sec 10").Do("click ThunderGoCoreGameManager.OnCoreGameStopBtnClick").Do("sec 5");
+            // Forward into the obstacle, then around it: right, forward, left, forward, forward, left, forward.
+            DropBlocks(run, 1, 1, 0, 0, 1, 0, 2);
+            string screen = run.Do("click ThunderGoCoreGameManager.OnCoreGameRunBtnClick").Do("sec 20").Screen();
+            Assert.Contains("solutionTypeText: Arboardgame endgamepanel perfect", screen);
+            Assert.Contains("commandCountText: Commands used: <color=#FED90C>7</color>", screen);
+
+            run.Do("click ARBoardGameResultPanelManager.OnHomeBtnClick").Do("sec 3").Screen();
+            using HttpClient client = new HttpClient();
+            JsonElement question = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("arbgQuestions").EnumerateArray().Single();
+            Assert.Equal(2, question.GetProperty("question").GetProperty("answer_trials")[0].GetProperty("trialsList").GetArrayLength());
         }
     }
 }
