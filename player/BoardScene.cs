@@ -62,13 +62,13 @@ namespace Player
             ["ARBoardGameVFXManager.speedMatchCharacterLeftModel"] = Custom(owner => Character(owner, "speedMatchCharacterLeftModel")),
             ["ARBoardGameVFXManager.speedMatchCharacterRightModel"] = Custom(owner => Character(owner, "speedMatchCharacterRightModel")),
             ["ARBoardGameVFXManager.thunderGoCharacterModel"] = Custom(owner => Character(owner, "thunderGoCharacterModel")),
-            ["ARBoardGameVFXManager.spaceWalkSpacemanPostion"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).spaceWalkCharacterModel).gameObject),
+            ["ARBoardGameVFXManager.spaceWalkSpacemanPostion"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).spaceWalkCharacterModel).characterTransform.gameObject),
             ["ARBoardGameVFXManager.spaceWalkSpacemanAnimator"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).spaceWalkCharacterModel).characterAnimator),
-            ["ARBoardGameVFXManager.speedMatchSpacemanLeftPostion"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).speedMatchCharacterLeftModel).gameObject),
+            ["ARBoardGameVFXManager.speedMatchSpacemanLeftPostion"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).speedMatchCharacterLeftModel).characterTransform.gameObject),
             ["ARBoardGameVFXManager.speedMatchSpacemanLeftAnimator"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).speedMatchCharacterLeftModel).characterAnimator),
-            ["ARBoardGameVFXManager.speedMatchSpacemanRightPostion"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).speedMatchCharacterRightModel).gameObject),
+            ["ARBoardGameVFXManager.speedMatchSpacemanRightPostion"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).speedMatchCharacterRightModel).characterTransform.gameObject),
             ["ARBoardGameVFXManager.speedMatchSpacemanRightAnimator"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).speedMatchCharacterRightModel).characterAnimator),
-            ["ARBoardGameVFXManager.thunderGoSpacemanPosition"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).thunderGoCharacterModel).gameObject),
+            ["ARBoardGameVFXManager.thunderGoSpacemanPosition"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).thunderGoCharacterModel).characterTransform.gameObject),
             ["ARBoardGameVFXManager.thunderGoSpacemanAnimatoer"] = Custom(owner => CharacterPart(((ARBoardGameVFXManager)owner).thunderGoCharacterModel).characterAnimator),
             ["ARBoardGameVFXManager.indicatorList"] = Custom(owner => Enum.GetValues(typeof(ARBoardGameVFXManager.TrackerModelType)).Cast<ARBoardGameVFXManager.TrackerModelType>().Select(type =>
             {
@@ -95,6 +95,14 @@ namespace Player
             ["ARBoardGameResultPanelViewPresenter.viewSolutionTitleText"] = Custom(owner => DialogText(((ARBoardGameResultPanelViewPresenter)owner).viewSolutionObj, "viewSolutionTitleText")),
             ["ARBoardGameResultPanelViewPresenter.viewSolutionDescriptionText"] = Custom(owner => DialogText(((ARBoardGameResultPanelViewPresenter)owner).viewSolutionObj, "viewSolutionDescriptionText")),
             ["ARBoardGameResultPanelViewPresenter.viewBtnText"] = Custom(owner => DialogText(((ARBoardGameResultPanelViewPresenter)owner).viewSolutionObj, "viewBtnText")),
+            ["SpeedMatchCoreGameManager.virtualButtonPositions"] = Custom(owner => ARBoardVariable.SPEEMATCH_STARTPOS_POSITION_DICT
+                .Select(corner => corner.Key.ToString().StartsWith("Right") ? new Position(corner.Value.x + 5, corner.Value.y) : corner.Value).ToArray()),
+            ["SpeedMatchCoreGameUIManager.preGameErrorDialogTxt"] = Custom(owner => Engine.MakePlaceholder(((SpeedMatchCoreGameUIManager)owner).preGameErrorDialog.transform, "preGameErrorDialogTxt", true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>()),
+            ["SpeedMatchCoreGameUIManager.collectedAnswerPanel"] = Custom(owner => HiddenIcons(owner, "collectedAnswerPanel")),
+            ["SpeedMatchCoreGameUIManager.leftPlayerQuestionHolder"] = Custom(owner => HiddenIcons(owner, "leftPlayerQuestionHolder")),
+            ["SpeedMatchCoreGameUIManager.rightPlayerQuestionHolder"] = Custom(owner => HiddenIcons(owner, "rightPlayerQuestionHolder")),
+            ["SpeedMatchCoreGameUIManager.clearAnswer"] = Custom(owner => HiddenIcons(owner, "clearAnswer")),
+            ["SpeedMatchCoreGameUIManager.clearQuestion"] = Custom(owner => HiddenIcons(owner, "clearQuestion")),
             ["VirtualButtonController.startPosVirtualButtons"] = Custom(owner => Enum.GetValues(typeof(StartPos)).Cast<StartPos>().Select(start => new VirtualButtonController.StartPosVirtualButton
             {
                 startPos = start,
@@ -157,6 +165,14 @@ namespace Player
             controller.characterTransform = Engine.MakePlaceholder(model.transform, "spaceman", true, false, typeof(Animator)).transform;
             controller.characterAnimator = controller.characterTransform.GetComponent<Animator>();
             return model;
+        }
+
+        /// <summary>A holder of eight card icons, one a card of a colour, shown as the cards are collected or cleared.</summary>
+        static GameObject HiddenIcons(Component owner, string name)
+        {
+            GameObject holder = Engine.MakePlaceholder(owner, name, true, false);
+            for (int i = 0; i < 8; i++) Engine.MakePlaceholder(holder.transform, name + i, false, false);
+            return holder;
         }
 
         static ARBGPlayerController CharacterPart(GameObject model) => model.GetComponent<ARBGPlayerController>();

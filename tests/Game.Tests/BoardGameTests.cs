@@ -68,5 +68,46 @@ namespace Game.Tests
             JsonElement question = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("arbgQuestions").EnumerateArray().Single();
             Assert.Equal(2, question.GetProperty("question").GetProperty("answer_trials")[0].GetProperty("trialsList").GetArrayLength());
         }
+
+        [Fact]
+        public void SpaceWalkStopsOnAFootprintTurnedAwayAndWalksTheMendedPathToTheGoal()
+        {
+            using PlayerRun run = new PlayerRun(cameraAllowed: true);
+            OpenBoard(run, "SpaceWalk", "SpaceWalkCoreGameManager/boardTracker")
+                .Do("card Starting_v2 0 0 up").Do("card FootPrint_00 0 1 up").Do("card FootPrint_01 0 2 left").Do("card Goal 1 2").Do("sec 2");
+            string Play() => run.Do("click ARBoardGameManager.OnConfirmBtnClick").Do("sec 1").Do("click ARBoardGameManager.OnMissionDescriptionPanelStartBtnClick").Do("sec 8")
+                .Do("click SpaceWalkCoreGameManager.OnCoreGameRunBtnClick").Do("sec 15").Screen();
+            string stuck = Play();
+            Assert.Contains("EndGamePanelUIManager/dialogBox [shown]", stuck);
+            Assert.DoesNotContain("ARBoardGameResultPanelManager [shown]", stuck);
+
+            run.Do("click EndGamePanelManager.OnDialogFullScreenBtnClick").Do("click SpaceWalkCoreGameManager.OnCoreGameRetryBtnClick").Do("card FootPrint_01 0 2 right").Do("sec 2");
+            string screen = Play();
+            Assert.Contains("stepCountText: Steps used: <color=#FED90C>2</color>", screen);
+            Assert.Contains("animObj_Perfect [shown]", screen);
+        }
+
+        [Fact]
+        public void SpeedMatchWantsBothStartCornersThenClearsEveryQuestionInTurns()
+        {
+            using PlayerRun run = new PlayerRun(cameraAllowed: true);
+            OpenBoard(run, "SpeedMatch", "SpeedMatchCoreGameManager/boardTracker");
+            // Red answers and blue questions on the left half, blue answers and red questions on the right.
+            foreach (string card in new[] { "00 0 1", "01 1 1", "12 2 2", "13 3 2", "02 1 3", "03 2 4", "04 8 0", "05 7 1", "08 6 1", "09 6 3", "06 5 2", "07 7 4" })
+                run.Do("card VuMark_" + card);
+            Assert.Contains("preGameErrorDialogTxt: Players are not set up properly.", run.Do("sec 2").Do("click ARBoardGameManager.OnConfirmBtnClick").Screen());
+
+            run.Do("vbutton Left_BottomLeft press").Do("vbutton Right_BottomRight press").Do("sec 1")
+                .Do("click SpeedMatchCoreGameManager.OnRightCharacterRotateLeftBtnClick").Do("sec 2")
+                .Do("click ARBoardGameManager.OnConfirmBtnClick").Do("click SpeedMatchCoreGameManager.OnInGameUISuggestedTurnPanelReadyBtnClick");
+            string[] left = { "Forward", "RotateRight", "Forward", "Forward", "RotateLeft", "Forward", "RotateRight", "Forward", "RotateLeft" };
+            string[] right = { "Forward", "Forward", "RotateRight", "Forward", "RotateLeft", "Forward", "RotateRight", "Forward", "Forward" };
+            for (int turn = 0; turn < left.Length; turn++)
+                run.Do("click SpeedMatchCoreGameManager.OnLeftCharacterPlayGame" + left[turn] + "BtnClick").Do("click SpeedMatchCoreGameManager.OnRightCharacterPlayGame" + right[turn] + "BtnClick")
+                    .Do("click SpeedMatchCoreGameManager.OnCoreGameRunBtnClick").Do("sec 5");
+            string screen = run.Screen();
+            Assert.Contains("SpeedMatchEndGameUIManager/endGamePanelBG [shown]", screen);
+            Assert.Contains("solutionTurnNumTxt: Turn 9", screen);
+        }
     }
 }
