@@ -37,7 +37,7 @@ namespace Player
             ["InteractiveLessons"] = new Type[] { typeof(InteractiveLessonsManager), typeof(TextbookCanvasController), typeof(InteractiveLessonsUIManager), typeof(TextbookDownloadManager), typeof(TextbookEditModeController), typeof(StageDescriptionPanel) },
             // The older level list; only the start's --scene opens it.
             ["LevelMapOld"] = new Type[] { typeof(LevelMapManagerOld) },
-            ["ARMode"] = new Type[] { typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult), typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager) },
+            ["ARMode"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult), typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager) },
             ["AR_GameScene01"] = new Type[] { typeof(CharacterMove) },
             ["ARBoard_VumarkQuestion"] = new Type[] { typeof(SwitchScene) },
             ["ARBoard_Footprint"] = new Type[] { typeof(SwitchScene) },
@@ -127,6 +127,15 @@ namespace Player
         /// <summary>A text of a solution dialog.</summary>
         static UnityEngine.UI.Text DialogText(GameObject dialog, string name) =>
             Engine.MakePlaceholder(dialog.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+
+        /// <summary>The older stage's four astronauts, one scene object each that the stage, its commands and its result share; each walks into triggers.</summary>
+        static PlayerController[] ScenePlayers(Component owner)
+        {
+            PlayerController[] players = UnityEngine.Object.FindObjectsOfType<PlayerController>(true);
+            if (players.Length > 0) return players;
+            GameObject holder = Engine.MakePlaceholder(owner, "players", true, false);
+            return Enumerable.Range(0, 4).Select(i => Engine.MakePlaceholder(holder.transform, "player" + i, true, false, typeof(PlayerController), typeof(BoxCollider), typeof(Rigidbody)).GetComponent<PlayerController>()).ToArray();
+        }
 
         /// <summary>The other players' status objects of a multiplayer scene.</summary>
         static Transform OtherPlayers(Component owner)
@@ -403,7 +412,7 @@ namespace Player
             ["CommandManager.functionImages"] = Many(6),
             ["CommandManager.functionOneImages"] = Many(2),
             ["CommandManager.functionTwoImages"] = Many(2),
-            ["CommandManager.playerControllers"] = Many(1),
+            ["CommandManager.playerControllers"] = Custom(ScenePlayers),
             ["EntireStageObject.routeProgressImages"] = Many(2),
             ["GameLanguageManager.localizedLabels"] = Many(50),
             ["GeneralErrorLanguageManager.localizedLabels"] = Many(5),
@@ -462,7 +471,8 @@ namespace Player
             ["StageMapManager.cameraPosition"] = Many(5),
             ["StageMapManager.cameraRotation"] = Many(5),
             ["StageMapManager.tileTypes"] = Many(2),
-            ["StageResult.playerControllers"] = Many(1),
+            ["StageResult.playerControllers"] = Custom(ScenePlayers),
+            ["StageMapManager.playerControllers"] = Custom(ScenePlayers),
             ["StageResult.resultPanels"] = Many(2),
             ["StageResult.starsInResultPanel"] = Many(3),
             ["SelectQuestionPanel_Single.stars"] = Many(3),
