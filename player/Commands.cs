@@ -144,6 +144,14 @@ namespace Player
 
         static Vector2 pressPosition, lastPosition;
 
+        /// <summary>The collider object pressed by the mouse: Unity sends it OnMouseDown, OnMouseDrag each frame while held, and OnMouseUp.</summary>
+        static GameObject mouseTarget;
+
+        static Commands()
+        {
+            Engine.BeforeFrame += () => { if (mouseTarget != null) mouseTarget.SendMessage("OnMouseDrag"); };
+        }
+
         /// <summary>Where an object is on screen: a world object with a collider (a map tile) as the main camera sees it, any other at its position.</summary>
         static Vector2 ScreenPoint(GameObject go) =>
             go.GetComponents<Collider>().Length > 0 && go.GetComponents<Graphic>().Length == 0 && Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(go.transform.position) : (Vector2)go.transform.position;
@@ -161,6 +169,7 @@ namespace Player
                 case "down":
                     Input.SetKey(KeyCode.Mouse0, true);
                     ExecuteEvents.Execute(go, e, ExecuteEvents.pointerDownHandler);
+                    if (go.GetComponent<Collider>() != null) { mouseTarget = go; go.SendMessage("OnMouseDown"); }
                     break;
                 case "drag":
                     e.dragging = true;
@@ -171,6 +180,8 @@ namespace Player
                     Input.SetKey(KeyCode.Mouse0, false);
                     ExecuteEvents.Execute(go, e, ExecuteEvents.endDragHandler);
                     ExecuteEvents.Execute(go, e, ExecuteEvents.pointerUpHandler);
+                    if (mouseTarget != null) mouseTarget.SendMessage("OnMouseUp");
+                    mouseTarget = null;
                     break;
             }
         }

@@ -37,7 +37,7 @@ namespace Player
             ["InteractiveLessons"] = new Type[] { typeof(InteractiveLessonsManager), typeof(TextbookCanvasController), typeof(InteractiveLessonsUIManager), typeof(TextbookDownloadManager), typeof(TextbookEditModeController), typeof(StageDescriptionPanel) },
             // The older level list; only the start's --scene opens it.
             ["LevelMapOld"] = new Type[] { typeof(LevelMapManagerOld) },
-            ["ARMode"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult), typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager) },
+            ["ARMode"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult), typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager), typeof(StarConditionManager) },
             ["AR_GameScene01"] = new Type[] { typeof(CharacterMove) },
             ["ARBoard_VumarkQuestion"] = new Type[] { typeof(SwitchScene) },
             ["ARBoard_Footprint"] = new Type[] { typeof(SwitchScene) },
@@ -249,12 +249,8 @@ namespace Player
             ["LCCommandManager.cSGameResult"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<CSGameResult>(true) ?? Engine.LeaveEmpty),
             ["LCCommandManager.stageResult"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageResult>(true) ?? Engine.LeaveEmpty),
             ["LCStageResult.stageMapManager"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageMapManager>(true) ?? Engine.LeaveEmpty),
-            ["LCStageMapManager.endObjectPrefab"] = Custom(owner =>
-            {
-                GameObject end = Engine.MakePlaceholder(owner, "endObjectPrefab", true, true);
-                Engine.MakePlaceholder(end.transform, "endPoint", true, false, typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
-                return end;
-            }),
+            ["LCStageMapManager.endObjectPrefab"] = Custom(owner => EndPrefab(owner, "endObjectPrefab")),
+            ["StageMapManager.endObjectPrefab"] = Custom(owner => Enumerable.Range(0, 5).Select(i => EndPrefab(owner, "endObjectPrefab" + i)).ToArray()),
             ["LCStageMapManager.starPrefab"] = Custom(owner => CrystalPrefab(owner, "starPrefab", "collectable", GameMapGeneralInfo.CollectableType.GoodCrystal)),
             ["LCStageMapManager.badCrystalPrefab"] = Custom(owner => CrystalPrefab(owner, "badCrystalPrefab", "badCrystal", GameMapGeneralInfo.CollectableType.BadCrystal)),
             ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController), typeof(BoxCollider), typeof(Rigidbody)),
@@ -409,6 +405,21 @@ namespace Player
             ["CRCollabPlayerController.genderSpaceman"] = Many(2),
             ["CSGameMapManager.tileTypes"] = Many(3),
             ["CSPlayerController.sfxes"] = Many(2),
+            ["CommandManager.mainPanel"] = Named("MainCommandsParent", 8),
+            ["CommandManager.buttonsContainer"] = Custom(owner =>
+            {
+                // The palette: one hidden block a command, shown with its count when the stage offers it; a press makes a copy to drag.
+                GameObject container = Engine.MakePlaceholder(owner, "buttonsContainer", true, false, typeof(UnityEngine.UI.GridLayoutGroup));
+                foreach (CommandManager.CommandActions action in Enum.GetValues(typeof(CommandManager.CommandActions)))
+                {
+                    ActionBlocks block = Engine.MakePlaceholder(container.transform, action + "Block", false, false, typeof(ActionBlocks), typeof(BoxCollider)).GetComponent<ActionBlocks>();
+                    block.commandAction = action;
+                    GameObject answer = Engine.MakePlaceholder(block, action + "AnswerBlock", true, true, typeof(RectTransform), typeof(ActionBlocksAnswer), typeof(BoxCollider));
+                    answer.GetComponent<ActionBlocksAnswer>().commandAction = action;
+                    block.dragBlockPrefab = answer;
+                }
+                return container;
+            }),
             ["CommandManager.functionImages"] = Many(6),
             ["CommandManager.functionOneImages"] = Many(2),
             ["CommandManager.functionTwoImages"] = Many(2),
@@ -559,6 +570,14 @@ namespace Player
             GameObject block = Engine.MakePlaceholder(owner, name, true, true, components);
             block.layer = 9;
             return block;
+        }
+
+        /// <summary>A goal prefab: its trigger collider on a child named as the astronaut tells it.</summary>
+        static GameObject EndPrefab(Component owner, string name)
+        {
+            GameObject end = Engine.MakePlaceholder(owner, name, true, true);
+            Engine.MakePlaceholder(end.transform, "endPoint", true, false, typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
+            return end;
         }
 
         /// <summary>A crystal prefab: its CollectableItem of that type, and its trigger collider on a child named as the astronaut tells it.</summary>

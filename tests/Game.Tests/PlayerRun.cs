@@ -14,11 +14,11 @@ namespace Game.Tests
         readonly Process process;
         readonly StringBuilder log = new StringBuilder();
 
-        public PlayerRun(string dataDir = null, string serverUrl = null, string configSet = null, bool cameraAllowed = false, string googleAuthCode = null, string cameraPicture = null)
+        public PlayerRun(string dataDir = null, string serverUrl = null, string configSet = null, bool cameraAllowed = false, string googleAuthCode = null, string cameraPicture = null, string scene = null)
         {
             DataDir = dataDir ?? NewDataDir();
             string player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
-            ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + player + "\"" + (configSet != null ? " --set \"" + configSet + "\"" : ""))
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + player + "\"" + (configSet != null ? " --set \"" + configSet + "\"" : "") + (scene != null ? " --scene " + scene : ""))
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,

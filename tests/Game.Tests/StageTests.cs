@@ -203,5 +203,29 @@ namespace Game.Tests
             JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results").EnumerateArray().Single();
             Assert.Equal("incomplete", result.GetProperty("status").GetString());
         }
+
+        [Fact]
+        public void TheOlderStagePlaysTheMissionLastChosenAndSendsItsTrialsOnLeaving()
+        {
+            int port = Player.GameServerProcess.FreePort();
+            using Player.GameServerProcess server = new Player.GameServerProcess(port);
+            string dataDir = PlayerRun.NewDataDir();
+            using (PlayerRun run = new PlayerRun(dataDir, server.Url))
+                AccountTests.LogIn(run, "student123").Do("sec 3").Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("sec 2").Do("click SelectQuestionPanelBase.OnSelectBtnClick").Screen();
+
+            using PlayerRun older = new PlayerRun(dataDir, server.Url, scene: "LevelMapOld");
+            older.Do("click LevelMapManagerOld.GoToARScene").Do("sec 3");
+            for (int i = 0; i < 2; i++)
+                older.Do("down ForwardBlock").Do("enter ActionBlocksAnswer[0] CommandManager.mainPanel").Do("up ForwardBlock");
+            string screen = older.Do("click CommandManager.RunCommands").Do("sec 20").Screen();
+            Assert.StartsWith("== scene: ARMode", screen);
+            Assert.Contains("ResultPanel/stars2 [shown]", screen);
+
+            older.Do("click StageResult.LeaveGameButton").Do("sec 3").Screen();
+            using HttpClient client = new HttpClient();
+            JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results").EnumerateArray().Single();
+            Assert.Equal(289, result.GetProperty("questionId").GetInt32());
+            Assert.Equal("complete", result.GetProperty("status").GetString());
+        }
     }
 }
