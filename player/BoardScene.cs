@@ -96,7 +96,7 @@ namespace Player
             ["ARBoardGameResultPanelViewPresenter.viewSolutionDescriptionText"] = Custom(owner => DialogText(((ARBoardGameResultPanelViewPresenter)owner).viewSolutionObj, "viewSolutionDescriptionText")),
             ["ARBoardGameResultPanelViewPresenter.viewBtnText"] = Custom(owner => DialogText(((ARBoardGameResultPanelViewPresenter)owner).viewSolutionObj, "viewBtnText")),
             ["SpeedMatchCoreGameManager.virtualButtonPositions"] = Custom(owner => ARBoardVariable.SPEEMATCH_STARTPOS_POSITION_DICT
-                .Select(corner => corner.Key.ToString().StartsWith("Right") ? new Position(corner.Value.x + 5, corner.Value.y) : corner.Value).ToArray()),
+                .Select(corner => corner.Key.ToString().StartsWith("Right") ? new Position(corner.Value.x + ARBoardVariable.GAME2_EACH_SIDE_WIDTH_HEIGHT, corner.Value.y) : corner.Value).ToArray()),
             ["SpeedMatchCoreGameUIManager.preGameErrorDialogTxt"] = Custom(owner => Engine.MakePlaceholder(((SpeedMatchCoreGameUIManager)owner).preGameErrorDialog.transform, "preGameErrorDialogTxt", true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>()),
             ["SpeedMatchCoreGameUIManager.collectedAnswerPanel"] = Custom(owner => HiddenIcons(owner, "collectedAnswerPanel")),
             ["SpeedMatchCoreGameUIManager.leftPlayerQuestionHolder"] = Custom(owner => HiddenIcons(owner, "leftPlayerQuestionHolder")),
@@ -115,8 +115,9 @@ namespace Player
         /// on the ground plane (x to the right, z upward on the screen), the gap between its halves, and the
         /// cells that the game looks up by position, one child a cell in rows from the lower left.
         /// </summary>
-        static GameObject Board(Component owner, ARBoardVariable.BoardMode mode, int columns, int rows, float cell, float gap, params string[] cellHolders)
+        static GameObject Board(Component owner, ARBoardVariable.BoardMode mode, float cell, float gap, params string[] cellHolders)
         {
+            int columns = ((ARBoardCoreGameManagerBase)owner).GetNoOfGridInWidth(), rows = ((ARBoardCoreGameManagerBase)owner).GetNoOfGridInHeight();
             GameObject board = Engine.MakePlaceholder(owner, "boardTracker", true, false, typeof(ImageTargetBehaviour), typeof(ARBoardTrackableEventHandler));
             board.GetComponent<ARBoardTrackableEventHandler>().boardMode = mode;
             float width = columns * cell + gap, height = rows * cell;
@@ -148,9 +149,9 @@ namespace Player
             if (made != null) return made.gameObject;
             switch (owner)
             {
-                case SpaceWalkCoreGameManager _: return Board(owner, ARBoardVariable.BoardMode.SpaceWalk, 4, 4, ARBoardVariable.SpaceWalkTileDistance, 0f, "baseBlocks");
-                case SpeedMatchCoreGameManager _: return Board(owner, ARBoardVariable.BoardMode.SpeedMatch, 10, 5, 1.4f, 1f, "baseBlocksLeft", "baseBlocksRight");
-                default: return Board(owner, ARBoardVariable.BoardMode.ThunderGo, 7, 7, ARBoardVariable.ThunderGoTileDistance, 0f, "tilePosHolder");
+                case SpaceWalkCoreGameManager _: return Board(owner, ARBoardVariable.BoardMode.SpaceWalk, ARBoardVariable.SpaceWalkTileDistance, 0f, "baseBlocks");
+                case SpeedMatchCoreGameManager _: return Board(owner, ARBoardVariable.BoardMode.SpeedMatch, 1.4f, 1f, "baseBlocksLeft", "baseBlocksRight");
+                default: return Board(owner, ARBoardVariable.BoardMode.ThunderGo, ARBoardVariable.ThunderGoTileDistance, 0f, "tilePosHolder");
             }
         }
 

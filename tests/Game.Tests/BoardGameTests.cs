@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json;
 using Xunit;
 
@@ -64,8 +63,7 @@ namespace Game.Tests
             Assert.Contains("commandCountText: Commands used: <color=#FED90C>7</color>", screen);
 
             run.Do("click ARBoardGameResultPanelManager.OnHomeBtnClick").Do("sec 3").Screen();
-            using HttpClient client = new HttpClient();
-            JsonElement question = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("arbgQuestions").EnumerateArray().Single();
+            JsonElement question = PlayerRun.Sent(server, "arbgQuestions").EnumerateArray().Single();
             Assert.Equal(2, question.GetProperty("question").GetProperty("answer_trials")[0].GetProperty("trialsList").GetArrayLength());
         }
 

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using Xunit;
@@ -16,12 +15,11 @@ namespace Game.Tests
             Assert.StartsWith("== scene: Classroom", run.Screen());
             run.Do("click ClassroomModeCommonUIObjectManager.OnPairAccountBtnClick");
 
-            using HttpClient client = new HttpClient();
             string code = null;
             for (int i = 0; i < 100 && code == null; i++)
             {
                 run.Do("sec 0.2").Screen();
-                JsonElement codes = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("qrCodes");
+                JsonElement codes = PlayerRun.Sent(server, "qrCodes");
                 if (codes.GetArrayLength() > 0) code = codes[0].GetString();
             }
             Assert.NotNull(code);
@@ -61,8 +59,7 @@ namespace Game.Tests
             string screen = run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 5").Screen();
             Assert.StartsWith("== scene: InteractiveLessons", screen);
             Assert.Contains("pageControllerSlideNumTxt: Il slide 2 / 3", screen);
-            using HttpClient client = new HttpClient();
-            JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("classroomResults")[0];
+            JsonElement result = PlayerRun.Sent(server, "classroomResults")[0];
             Assert.Equal("mq-1", result.GetProperty("questionId").GetString());
             Assert.Equal("complete", result.GetProperty("status").GetString());
         }
@@ -104,8 +101,7 @@ namespace Game.Tests
             Assert.Contains("ClassroomCollaborationResultPanelBehaviour/missionSuccessTitleText: Mission success", run.Screen());
 
             Assert.StartsWith("== scene: Classroom", run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen());
-            using HttpClient client = new HttpClient();
-            JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("classroomResults")[0];
+            JsonElement result = PlayerRun.Sent(server, "classroomResults")[0];
             Assert.Equal("complete", result.GetProperty("status").GetString());
             Assert.Equal(2, result.GetProperty("trialsList").GetArrayLength());
         }

@@ -23,8 +23,7 @@ namespace Game.Tests
             Assert.StartsWith("== scene: ARGameMode_CreativeSpace", screen);
             Assert.Contains("missionCompletedTitleText: Mission completed", screen);
 
-            using HttpClient client = new HttpClient();
-            JsonElement play = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("plays").EnumerateArray().Single();
+            JsonElement play = PlayerRun.Sent(server, "plays").EnumerateArray().Single();
             Assert.Equal("complete", play.GetProperty("status").GetString());
             Assert.Equal(2, play.GetProperty("trialsList")[0].GetProperty("answer").GetArrayLength());
         }
@@ -48,8 +47,7 @@ namespace Game.Tests
                 .Do("click CreativeSpaceMapCreationManager.OnCreateFinishBtnClick").Do("sec 4");
             screen = run.Do("type nameInputField Amy").Do("click CSMapCreatorInfoInputPanelManager.OnCreateBtnClick").Do("sec 6").Screen();
             Assert.Contains("CreativeSpaceQuestionDetailPanelManager [shown]", screen);
-            using HttpClient client = new HttpClient();
-            JsonElement mission = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("missions")[0];
+            JsonElement mission = PlayerRun.Sent(server, "missions")[0];
             Assert.Equal(1, mission.GetProperty("traps").GetInt32());
             Assert.Contains("playLinkUrlTxt: https://creativespace.example/?qid=" + mission.GetProperty("uniqueId").GetString(), screen);
         }

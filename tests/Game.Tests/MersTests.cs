@@ -57,7 +57,7 @@ namespace Game.Tests
             Assert.StartsWith("== scene: StageMap", screen);
             Assert.Contains("StageDescriptionPanel/stageNumText: Mission 2", screen);
             Assert.Contains("stage1/stars2 [shown]", screen);
-            JsonElement sent = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results")[0];
+            JsonElement sent = PlayerRun.Sent(server, "results")[0];
             Assert.Equal("complete", sent.GetProperty("status").GetString());
         }
     }

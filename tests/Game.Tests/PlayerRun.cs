@@ -57,6 +57,13 @@ namespace Game.Tests
             return new Player.GameServerProcess(Player.GameServerProcess.FreePort(), Path.Combine(folder, "server.js"));
         }
 
+        /// <summary>What the server stand-in lists under that name in `GET /control/results` (what the game has sent).</summary>
+        public static System.Text.Json.JsonElement Sent(Player.GameServerProcess server, string list)
+        {
+            using System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
+            return System.Text.Json.JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty(list).Clone();
+        }
+
         public static string NewDataDir() => Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
         /// <summary>Types one command (see README).</summary>

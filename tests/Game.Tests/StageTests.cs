@@ -90,8 +90,7 @@ namespace Game.Tests
 
             Assert.Contains("ResultPanel/slideText: Hard", run.Do("down ResultPanel.difficultyScrollbar 40 0").Do("up ResultPanel.difficultyScrollbar 40 0").Screen());
             Assert.StartsWith("== scene: LearningCenterLevel", run.Do("click ResultPanel.OnClickMainMenuButton").WaitFor("== scene: LearningCenterLevel", 60));
-            using HttpClient client = new HttpClient();
-            JsonElement sent = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results")[0];
+            JsonElement sent = PlayerRun.Sent(server, "results")[0];
             Assert.Equal("hard", sent.GetProperty("difficulty").GetString());
         }
 
@@ -176,8 +175,7 @@ namespace Game.Tests
             run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30")
                 .Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3").Screen();
 
-            using HttpClient client = new HttpClient();
-            JsonElement results = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results");
+            JsonElement results = PlayerRun.Sent(server, "results");
             JsonElement[] answer = results.EnumerateArray().Single(r => r.GetProperty("questionId").GetInt32() == 202)
                 .GetProperty("trialsList")[0].GetProperty("answer").EnumerateArray().ToArray();
             JsonElement loop = answer.Single(a => a.GetProperty("actionId").GetInt32() == 10);
@@ -199,8 +197,7 @@ namespace Game.Tests
             Assert.StartsWith("== scene: LearningCenterLevel", screen);
             Assert.DoesNotContain("missionPanelPrefab_Single(Clone)/stars0 [shown]", screen);
 
-            using HttpClient client = new HttpClient();
-            JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results").EnumerateArray().Single();
+            JsonElement result = PlayerRun.Sent(server, "results").EnumerateArray().Single();
             Assert.Equal("incomplete", result.GetProperty("status").GetString());
         }
 
@@ -222,8 +219,7 @@ namespace Game.Tests
             Assert.Contains("ResultPanel/stars2 [shown]", screen);
 
             older.Do("click StageResult.LeaveGameButton").Do("sec 3").Screen();
-            using HttpClient client = new HttpClient();
-            JsonElement result = JsonDocument.Parse(client.GetStringAsync(server.Url + "/control/results").Result).RootElement.GetProperty("results").EnumerateArray().Single();
+            JsonElement result = PlayerRun.Sent(server, "results").EnumerateArray().Single();
             Assert.Equal(289, result.GetProperty("questionId").GetInt32());
             Assert.Equal("complete", result.GetProperty("status").GetString());
         }
