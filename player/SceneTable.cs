@@ -17,7 +17,7 @@ namespace Player
             ["VerifyAppData_SOD"] = new Type[] {  },
             ["login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
             ["Login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
-            ["LevelMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ChooseLevelManager), typeof(TutorialManager), typeof(SettingsPanel), typeof(TeacherInvitation) },
+            ["LevelMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ChooseLevelManager), typeof(TutorialManager), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(LevelMapManagerOld) },
             ["StageMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(LevelMapManager), typeof(LevelMapPaging), typeof(StageDescriptionPanel), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(StageMapTutorial) },
             ["LearningCenterLevel"] = new Type[] { typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel), typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager), typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController), typeof(ChapterPagingDragController), typeof(LevelDeveloperMode) },
             ["InAppReport"] = new Type[] { typeof(IARManager), typeof(IARUIManager) },
@@ -35,8 +35,6 @@ namespace Player
             ["PLLogDemo"] = new Type[] { typeof(PLLogDemoManager), typeof(FPSDisplay), typeof(MobileUtilsScript) },
             ["CreativeSpace"] = new Type[] { typeof(CreativeSpaceSceneManager), typeof(CreativeSpaceMapCreationManager), typeof(CSMapEditingSceneUIManager), typeof(CSRelocationControlButtonManager), typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
             ["InteractiveLessons"] = new Type[] { typeof(InteractiveLessonsManager), typeof(TextbookCanvasController), typeof(InteractiveLessonsUIManager), typeof(TextbookDownloadManager), typeof(TextbookEditModeController), typeof(StageDescriptionPanel) },
-            // The older level list; only the start's --scene opens it.
-            ["LevelMapOld"] = new Type[] { typeof(LevelMapManagerOld) },
             ["ARMode"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult), typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager), typeof(StarConditionManager) },
             ["AR_GameScene01"] = new Type[] { typeof(CharacterMove) },
             ["ARBoard_VumarkQuestion"] = new Type[] { typeof(SwitchScene) },
@@ -355,6 +353,16 @@ namespace Player
             }),
             ["CSRelocationControlButtonManager.rightRotateBtnObj"] = Custom(owner => RelocationButton((CSRelocationControlButtonManager)owner, "rightRotateBtn", ((CSRelocationControlButtonManager)owner).OnRightRotateBtnClick)),
             ["QrCodeScanningManager.qrScanner"] = Self(),
+            ["LevelMapManagerOld.waitingRoom"] = Inactive(),
+            ["LevelMapManagerOld.playerList"] = Children(4, typeof(PlayerInfo)),
+            ["LevelMapManagerOld.startGameButton"] = Custom(owner =>
+            {
+                // The waiting room's start button: the host's, once the room is full.
+                UnityEngine.UI.Button button = Engine.MakePlaceholder(((LevelMapManagerOld)owner).waitingRoom.transform, "startGameButton", true, false, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>();
+                button.interactable = false;
+                button.onClick.AddListener(((LevelMapManagerOld)owner).StartGameButton);
+                return button;
+            }),
             ["LevelMapManagerOld.buttonPrefab"] = Custom(owner => ButtonPrefab<LevelMapButton>(owner, "buttonPrefab", planet => planet.GoToGame).gameObject),
             ["InGameDeveloperMode.cameraValues"] = Many(2),
             ["LevelDeveloperMode.allLevelsList"] = Inactive(),

@@ -31,6 +31,7 @@ public class LCGameSocket : Singleton<LCGameSocket>
 
     //Invite Panel
     private TeacherInvitation teacherInvitation;
+    private LevelMapManagerOld levelMapManagerOld;
 
     //single mode command managers
     private SingleModeCodingGameManager singleModeCodingGameManager;
@@ -137,6 +138,7 @@ public class LCGameSocket : Singleton<LCGameSocket>
 
             //find invite panel
             teacherInvitation = FindObjectOfType<TeacherInvitation>();
+            levelMapManagerOld = FindObjectOfType<LevelMapManagerOld>();
         }
     }
     #endregion //end of LifeCycle Events
@@ -658,6 +660,10 @@ public class LCGameSocket : Singleton<LCGameSocket>
 
             //disable and enable ui of each user
             teacherInvitation.SetUsersInRoom();
+            if (levelMapManagerOld != null)
+            {
+                levelMapManagerOld.AddAllUser(true);
+            }
         }
     }
 
@@ -729,7 +735,12 @@ public class LCGameSocket : Singleton<LCGameSocket>
                 // it was before the UI refresh.
                 if (getIndexLeaveUser > -1)
                 {
+                    UserJSON leftUser = savedUserJsonList[getIndexLeaveUser];
                     savedUserJsonList.RemoveAt(getIndexLeaveUser);
+                    if (levelMapManagerOld != null)
+                    {
+                        levelMapManagerOld.RemoveUserById(leftUser);
+                    }
                 }
 
                 print("user count:::" + savedUserJsonList.Count);

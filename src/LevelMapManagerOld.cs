@@ -124,12 +124,12 @@ public class LevelMapManagerOld : MonoBehaviour
         // Empties every slot before joining, so players from an earlier room are not shown.
         RemoveAllUser();
 
-        GameSocket.instance.EnterRoom();
+        LCGameSocket.instance.EnterRoom();
     }
 
     public void LeaveRoom()
     {
-        GameSocket.instance.LeaveRoom();
+        LCGameSocket.instance.LeaveRoom();
 
         singleModeButton.SetActive(true);
         collabModeButton.SetActive(true);
@@ -142,7 +142,7 @@ public class LevelMapManagerOld : MonoBehaviour
 
     public void StartGameButton()
     {
-        GameSocket.instance.StartGame();
+        LCGameSocket.instance.StartGame();
     }
 
     /// <summary>
@@ -171,9 +171,9 @@ public class LevelMapManagerOld : MonoBehaviour
     /// Assumes the new user is already in the saved list: the newest user fills slot count minus
     /// one, so a third user lands in child 2.
     /// </summary>
-    public void AddNewUser(GameSocket.UserJSON user)
+    public void AddNewUser(LCGameSocket.UserJSON user)
     {
-        int userCount = GameSocket.instance.GetSavedUserJsonList().Count;
+        int userCount = LCGameSocket.instance.GetSavedUserJsonList().Count;
 
         PlayerInfo playerInfo = playerList.transform.GetChild(userCount - 1).GetComponent<PlayerInfo>();
 
@@ -184,10 +184,10 @@ public class LevelMapManagerOld : MonoBehaviour
 
     public void AddAllUser(bool showWaitingRoom)
     {
-        List<GameSocket.UserJSON> users = GameSocket.instance.GetSavedUserJsonList();
+        List<LCGameSocket.UserJSON> users = LCGameSocket.instance.GetSavedUserJsonList();
 
         int childIndex = 0;
-        foreach (GameSocket.UserJSON user in users)
+        foreach (LCGameSocket.UserJSON user in users)
         {
             PlayerInfo playerInfo = playerList.transform.GetChild(childIndex).GetComponent<PlayerInfo>();
             playerInfo.SetInfo(user.id, user.name, user.isHost, true);
@@ -211,7 +211,7 @@ public class LevelMapManagerOld : MonoBehaviour
     /// Rebuilds every slot from the saved list, closing the gap left by the departing user; the
     /// start button is disabled afterwards, overriding anything AddAllUser enabled.
     /// </summary>
-    public void RemoveUserById(GameSocket.UserJSON user)
+    public void RemoveUserById(LCGameSocket.UserJSON user)
     {
 
         print(user.name + " left the room");
@@ -225,7 +225,7 @@ public class LevelMapManagerOld : MonoBehaviour
 
     public void AddStartGameButtonToHost()
     {
-        List<GameSocket.UserJSON> users = GameSocket.instance.GetSavedUserJsonList();
+        List<LCGameSocket.UserJSON> users = LCGameSocket.instance.GetSavedUserJsonList();
 
         print("user count:::" + users.Count);
         print("room space:::" + GameDataConstant.numberOfPlayers[AccountManager.instance.ChosenLevelKey - 1]);
@@ -234,7 +234,7 @@ public class LevelMapManagerOld : MonoBehaviour
         // user is the host; this method never disables the button.
         if (users.Count == GameDataConstant.numberOfPlayers[AccountManager.instance.ChosenLevelKey - 1])
         {
-            foreach (GameSocket.UserJSON user in users)
+            foreach (LCGameSocket.UserJSON user in users)
             {
                 if (AccountManager.instance.UserId == user.id && user.isHost)
                 {

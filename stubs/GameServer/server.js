@@ -455,15 +455,19 @@ function toRoom(room, event, payload) {
 
 function usersInRoom(room) {
   return { total: room.players.length, question_id: room.questionId,
-    userList: roomPlayers(room).map(p => ({ id: p.account.amsUserId, name: p.account.displayName, isHost: p.index === 0, playerNum: p.index })) };
+    userList: roomPlayers(room).map(p => ({ id: p.account.userId, name: p.account.displayName, isHost: p.index === 0, playerNum: p.index })) };
 }
 
+// The round begins for the room's players: the start-game data, no one ready, everyone online.
 function startGame(room) {
   room.status = 'IN_GAME';
   room.ready = new Map();
-  return { roomID: room.id, roomInfo: { map: room.map, level: room.levelKey }, roomStatus: 'IN_GAME', roomNum: 1,
+  room.startPayload = { roomID: room.id, roomInfo: { map: room.map, level: room.levelKey }, roomStatus: 'IN_GAME', roomNum: 1,
     playerList: roomPlayers(room).map(p => ({ amsID: p.account.amsUserId, name: p.account.displayName, gender: p.account.gender, online: 'true', role: 'player' + (p.index + 1) })),
     questionID: room.questionId, missionNum: room.missionNum };
+  toRoom(room, 'start_game', room.startPayload);
+  toRoom(room, 'user_ready', { playerList: [] });
+  toRoom(room, 'list_online_players', { playerList: roomPlayers(room).map(p => p.account.amsUserId) });
 }
 
 // Tells a player who logs in again that a round of its room is going on, playing its result or over.
@@ -529,6 +533,8 @@ io.on('connection', (socket) => {
       room.ready = new Map();
     }
   });
+  // The host of an older-list room starts it once the room is full.
+  socket.on('start_game', () => { const room = account && roomOf(account.userId); if (room) startGame(room); });
   socket.on('cancel_cmd', () => {
     const room = account && roomOf(account.userId);
     if (!room) return;
@@ -573,10 +579,7 @@ const controls = {
   'POST /control/start': (body) => {
     const room = rooms.get(String(body.roomId));
     if (!room) return { ok: false };
-    room.startPayload = startGame(room);
-    toRoom(room, 'start_game', room.startPayload);
-    toRoom(room, 'user_ready', { playerList: [] });
-    toRoom(room, 'list_online_players', { playerList: roomPlayers(room).map(p => p.account.amsUserId) });
+    startGame(room);
     return { ok: true };
   },
   'POST /control/pause': (body) => { const room = rooms.get(String(body.roomId)); if (room) toRoom(room, 'pause_room'); return { ok: !!room }; },

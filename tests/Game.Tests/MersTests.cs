@@ -10,6 +10,19 @@ namespace Game.Tests
     {
         const string Mers = "Modern Publisher Production";
 
+        // The licence is passed by the test alone: a session of an account logged in on the stand-in, kept where the game keeps its token.
+        static string LoggedIn(Player.GameServerProcess server, string username, string password)
+        {
+            using HttpClient client = new HttpClient();
+            string login = client.PostAsync(server.Url + "/api/user/login", new FormUrlEncodedContent(new Dictionary<string, string>
+                { ["username"] = username, ["password"] = password, ["loginType"] = "cmpass" })).Result.Content.ReadAsStringAsync().Result;
+            string dataDir = PlayerRun.NewDataDir();
+            Directory.CreateDirectory(dataDir);
+            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), JsonSerializer.Serialize(new Dictionary<string, object>
+                { ["USER_TOKEN"] = new { Key = "string", Value = JsonDocument.Parse(login).RootElement.GetProperty("result").GetProperty("userToken").GetString() } }));
+            return dataDir;
+        }
+
         [Fact]
         public void AMersLoginWithTheRightPasswordIsRefusedForWantOfMersAccess()
         {
@@ -27,16 +40,7 @@ namespace Game.Tests
         public void BehindTheLicenceAPlanetsStageIsPlayedToItsResultAndNextOpensTheFollowingStage()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
-            using HttpClient client = new HttpClient();
-            // The licence is passed by the test alone: a session of an account logged in on the stand-in, kept where the game keeps its token.
-            string login = client.PostAsync(server.Url + "/api/user/login", new FormUrlEncodedContent(new Dictionary<string, string>
-                { ["username"] = "student", ["password"] = "student123", ["loginType"] = "cmpass" })).Result.Content.ReadAsStringAsync().Result;
-            string dataDir = PlayerRun.NewDataDir();
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), JsonSerializer.Serialize(new Dictionary<string, object>
-                { ["USER_TOKEN"] = new { Key = "string", Value = JsonDocument.Parse(login).RootElement.GetProperty("result").GetProperty("userToken").GetString() } }));
-
-            using PlayerRun run = new PlayerRun(dataDir, server.Url, Mers);
+            using PlayerRun run = new PlayerRun(LoggedIn(server, "student", "student123"), server.Url, Mers);
             string screen = run.Screen();
             Assert.StartsWith("== scene: LevelMap", screen);
             Assert.Contains("levelPrefab(Clone)/levelName: Planet One", screen);
@@ -59,6 +63,28 @@ namespace Game.Tests
             Assert.Contains("stage1/stars2 [shown]", screen);
             JsonElement sent = PlayerRun.Sent(server, "results")[0];
             Assert.Equal("complete", sent.GetProperty("status").GetString());
+        }
+
+        [Fact]
+        public void TheOlderListsRoomFillsFromTheSocketAndOnlyItsHostStartsTheRoundOnceItIsFull()
+        {
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            MultiplayerTests.Control(server, "/control/invite", "{\"questionId\":4,\"players\":2}");
+            using PlayerRun amy = new PlayerRun(LoggedIn(server, "student", "student123"), server.Url, Mers);
+            using PlayerRun ben = new PlayerRun(LoggedIn(server, "student2", "student234"), server.Url, Mers);
+            foreach (PlayerRun run in new[] { amy, ben }) run.WaitFor("invitePanel [shown]");
+
+            amy.Do("click LevelMapManagerOld.ChooseCollaborationPlanets").Do("click LevelMapManagerOld.EnterRoom 1").WaitFor("LevelMapManagerOld/waitingRoom [shown]");
+            Assert.StartsWith("== scene: LevelMap", amy.Do("click startGameButton").WaitFor("== scene: ARGameMode", 3));
+            ben.Do("click LevelMapManagerOld.ChooseCollaborationPlanets").Do("click LevelMapManagerOld.EnterRoom 1");
+            string screen = amy.WaitFor("playerList1/playerName: Ben Student");
+            Assert.Contains("LevelMapManagerOld/playerList/playerList0/playerName: Amy Student", screen);
+            Assert.Contains("LevelMapManagerOld/playerList/playerList1/playerName: Ben Student", screen);
+            Assert.StartsWith("== scene: LevelMap", ben.Do("click startGameButton").WaitFor("== scene: ARGameMode", 3));
+
+            amy.Do("click startGameButton");
+            foreach (PlayerRun run in new[] { amy, ben })
+                Assert.Contains("LCMultiplayerManager/resultPlayerNames1: Ben Student", run.WaitFor("== scene: ARGameMode_Collaboration"));
         }
     }
 }

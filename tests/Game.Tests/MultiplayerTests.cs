@@ -6,7 +6,7 @@ namespace Game.Tests
 {
     public class MultiplayerTests
     {
-        static void Control(Player.GameServerProcess server, string path, string json)
+        internal static void Control(Player.GameServerProcess server, string path, string json)
         {
             using HttpClient client = new HttpClient();
             client.PostAsync(server.Url + path, new StringContent(json, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();

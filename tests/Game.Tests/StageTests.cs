@@ -210,7 +210,7 @@ namespace Game.Tests
             using (PlayerRun run = new PlayerRun(dataDir, server.Url))
                 AccountTests.LogIn(run, "student123").Do("sec 3").Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("sec 2").Do("click SelectQuestionPanelBase.OnSelectBtnClick").Screen();
 
-            using PlayerRun older = new PlayerRun(dataDir, server.Url, scene: "LevelMapOld");
+            using PlayerRun older = new PlayerRun(dataDir, server.Url, scene: "LevelMap");
             older.Do("click LevelMapManagerOld.GoToARScene").Do("sec 3");
             for (int i = 0; i < 2; i++)
                 older.Do("down ForwardBlock").Do("enter ActionBlocksAnswer[0] CommandManager.mainPanel").Do("up ForwardBlock");
