@@ -21,12 +21,14 @@ namespace Player
                 ? manager.GetProductionConfigSet()
                 : manager.GetAllConfigSets().FirstOrDefault(s => s.gameConfigSetName == configSetName)
                   ?? throw new ArgumentException("No configuration set named '" + configSetName + "'");
-            set.baseURL = serverUrl;
+            // The MERS sets have a server of their own: the stand-in answers it under its own base address.
+            set.baseURL = set.gameMode == GameConfigEnum.GameMode.MERS ? serverUrl + "/mers" : serverUrl;
             set.plLogURL = serverUrl;
             set.codingGalaxyWebBaseURL = serverUrl + "/web";
             set.socketURL = serverUrl + "/socket.io/";
-            // The older level list's fixed host (GameDataConstant.GetAllLevelURL) is this server too.
-            UnityEngine.Networking.UnityWebRequest.LocalHosts.Add("stg.vendor.example");
+            // The older level list's fixed host (GameDataConstant.GetAllLevelURL) is this server too, unless the setting names others.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_REDIRECT_HOSTS")))
+                Environment.SetEnvironmentVariable("GAME_REDIRECT_HOSTS", "stg.vendor.example");
             manager.SetRuntimeGameConfig(set);
             Singleton<APICallHandler>.instance.Init(GameConfig.GameMode);
 

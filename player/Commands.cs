@@ -60,7 +60,11 @@ namespace Player
                     break;
                 case "type":
                     GameObject typed = Find(target);
-                    if (typed.GetComponents<Dropdown>().Length > 0) { typed.GetComponent<Dropdown>().value = int.Parse(rest); break; }
+                    if (typed.GetComponents<Dropdown>().Length > 0)
+                    {
+                        typed.GetComponent<Dropdown>().value = int.Parse(rest);
+                        break;
+                    }
                     Component(typed, typeof(InputField), "type").GetType().GetMethod("TypeText").Invoke(typed.GetComponent<InputField>(), new object[] { rest });
                     break;
                 case "marker":
@@ -91,7 +95,6 @@ namespace Player
         public static void Settle()
         {
             Engine.RunUntilIdle();
-            Input.EndFrame();
         }
 
         /// <summary>Moves the card onto the middle of the cell (as the game finds that cell), turned to the facing on the board, and lets the camera see it.</summary>
@@ -115,7 +118,7 @@ namespace Player
                     ?? GameObject.Find(typeName)?.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().GetMethod(methodName) != null)
                     ?? throw new ArgumentException("No active " + typeName + " in scene " + SceneManager.GetActiveScene().name);
                 MethodInfo method = mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(m => m.Name == methodName && m.GetParameters().Length <= (arg.Length > 0 ? 1 : 0))
+                    .Where(m => m.Name == methodName && !m.IsSpecialName && m.GetParameters().Length <= (arg.Length > 0 ? 1 : 0))
                     .OrderByDescending(m => m.GetParameters().Length).FirstOrDefault()
                     ?? throw new ArgumentException(typeName + " has no handler " + methodName);
                 object[] args = method.GetParameters().Select(p => Convert(arg, p.ParameterType)).ToArray();

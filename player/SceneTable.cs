@@ -13,29 +13,116 @@ namespace Player
     {
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
         {
-            ["VerifyAppData"] = new Type[] { typeof(VerifyAppData), typeof(VerifyAppDataUIManager), typeof(LCLoginManager), typeof(LCLoginUIManager), typeof(DecreteSwipeImagePanelManager), typeof(UniWebViewController), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(ProgramButtonController), typeof(GeneralLoadingScreen), typeof(TeacherInvitation), typeof(QrCodeScanningManager) },
+            ["VerifyAppData"] = new Type[]
+            {
+                typeof(VerifyAppData), typeof(VerifyAppDataUIManager), typeof(LCLoginManager), typeof(LCLoginUIManager),
+                typeof(DecreteSwipeImagePanelManager), typeof(UniWebViewController), typeof(SettingsPanelModel), typeof(LCSettingsPanelView),
+                typeof(ProgramButtonController), typeof(GeneralLoadingScreen), typeof(TeacherInvitation), typeof(QrCodeScanningManager)
+            },
             ["VerifyAppData_SOD"] = new Type[] {  },
             ["login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
             ["Login"] = new Type[] { typeof(LoginManager), typeof(LoginLanguageManager), typeof(GeneralErrorLanguageManager) },
-            ["LevelMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ChooseLevelManager), typeof(TutorialManager), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(LevelMapManagerOld) },
-            ["StageMap"] = new Type[] { typeof(GeneralLoadingScreen), typeof(LevelMapManager), typeof(LevelMapPaging), typeof(StageDescriptionPanel), typeof(SettingsPanel), typeof(TeacherInvitation), typeof(StageMapTutorial) },
-            ["LearningCenterLevel"] = new Type[] { typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel), typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager), typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView), typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController), typeof(ChapterPagingDragController), typeof(LevelDeveloperMode) },
+            ["LevelMap"] = new Type[]
+            {
+                typeof(GeneralLoadingScreen), typeof(ChooseLevelManager), typeof(TutorialManager), typeof(SettingsPanel), typeof(TeacherInvitation),
+                typeof(LevelMapManagerOld)
+            },
+            ["StageMap"] = new Type[]
+            {
+                typeof(GeneralLoadingScreen), typeof(LevelMapManager), typeof(LevelMapPaging), typeof(StageDescriptionPanel), typeof(SettingsPanel),
+                typeof(TeacherInvitation), typeof(StageMapTutorial)
+            },
+            ["LearningCenterLevel"] = new Type[]
+            {
+                typeof(LearningCenterLevelManager), typeof(LearningCenterLevelUIManager), typeof(StageDescriptionPanel),
+                typeof(LearningCenterLoginManager), typeof(LearningCenterTutorialManager), typeof(TutorialManager),
+                typeof(DecreteSwipeImagePanelManager), typeof(SettingsPanelModel), typeof(LCSettingsPanelView),
+                typeof(LearningCenterLanguageManager), typeof(TeacherInvitation), typeof(UniWebViewController), typeof(ChapterPagingDragController),
+                typeof(LevelDeveloperMode)
+            },
             ["InAppReport"] = new Type[] { typeof(IARManager), typeof(IARUIManager) },
-            ["ARGameMode_Single_ARKit"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController), typeof(InGameDeveloperMode) },
-            ["ARGameMode_Single_Vuforia"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController), typeof(InGameDeveloperMode) },
-            ["ARGameMode_Single_InteractiveLesson"] = new Type[] { typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager), typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial), typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController) },
-            ["ARGameMode_Collaboration"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(CollaborationPauseMenu), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(GameLanguageManager) },
-            ["ARGameMode_ACG"] = new Type[] { typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager), typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager) },
-            ["ARGameMode_ClassroomCollab"] = new Type[] { typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager), typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCStarConditionManager), typeof(LCMultiplayerManager), typeof(GameLanguageManager) },
-            ["ARGameMode_CreativeSpace"] = new Type[] { typeof(GameSceneAssetRef), typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager), typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager), typeof(LCStarConditionManager), typeof(CSCameraSlideControl) },
-            ["ARBoardGame_Game1Only"] = new Type[] { typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager), typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager), typeof(EndGamePanelUIManager), typeof(ARBoardGameVFXManager), typeof(SpaceWalkCoreGameUIManager), typeof(SpeedMatchCoreGameUIManager), typeof(SpeedMatchEndGameUIManager), typeof(ThunderGoCoreGameUIManager), typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager), typeof(LCCommandManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager), typeof(VirtualButtonController), typeof(CustomVuforiaManager) },
-            ["Classroom"] = new Type[] { typeof(ClassroomManager), typeof(ClassroomSceneUIManager), typeof(ClassroomModeCommonUIObjectManager), typeof(ClassroomLoginPanelController), typeof(ClassroomGeneralBottomBarManager), typeof(ClassroomCollabQuestionSelectionPanelManager), typeof(CRAssignmentPanelManager) },
+            ["ARGameMode_Single_ARKit"] = new Type[]
+            {
+                typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager),
+                typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager),
+                typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial),
+                typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController),
+                typeof(InGameDeveloperMode)
+            },
+            ["ARGameMode_Single_Vuforia"] = new Type[]
+            {
+                typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager),
+                typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager),
+                typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial),
+                typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController),
+                typeof(InGameDeveloperMode)
+            },
+            ["ARGameMode_Single_InteractiveLesson"] = new Type[]
+            {
+                typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager),
+                typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager),
+                typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial),
+                typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController)
+            },
+            ["ARGameMode_Collaboration"] = new Type[]
+            {
+                typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager),
+                typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(CollaborationPauseMenu), typeof(LCStageMapManager),
+                typeof(LCCommandManager), typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager),
+                typeof(GameLanguageManager)
+            },
+            ["ARGameMode_ACG"] = new Type[]
+            {
+                typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager),
+                typeof(CollaborationGameSceneUIManager), typeof(LCMultiplayerManager), typeof(LCStageMapManager), typeof(LCCommandManager),
+                typeof(LCCommandUIManager), typeof(LCStageResult), typeof(ResultPanel), typeof(GameLanguageManager)
+            },
+            ["ARGameMode_ClassroomCollab"] = new Type[]
+            {
+                typeof(GameSceneAssetRef), typeof(ClassroomGameSceneManager), typeof(ClassroomCodingGameManager),
+                typeof(ClassroomGameSceneUIManager), typeof(LCStageMapManager), typeof(LCStageResult), typeof(LCStarConditionManager),
+                typeof(LCMultiplayerManager), typeof(GameLanguageManager)
+            },
+            ["ARGameMode_CreativeSpace"] = new Type[]
+            {
+                typeof(GameSceneAssetRef), typeof(CSGameSceneManager), typeof(CSCodingGameManager), typeof(CSGameSceneUIManager),
+                typeof(CSGameMapManager), typeof(CSCommandUIManager), typeof(CSGameResult), typeof(CSResultPanelManager),
+                typeof(LCStarConditionManager), typeof(CSCameraSlideControl)
+            },
+            ["ARBoardGame_Game1Only"] = new Type[]
+            {
+                typeof(GameSceneAssetRef), typeof(ARBoardGameManager), typeof(ARBoardGameUIManager), typeof(ImageTargetManager),
+                typeof(SpaceWalkCoreGameManager), typeof(SpeedMatchCoreGameManager), typeof(ThunderGoCoreGameManager), typeof(EndGamePanelManager),
+                typeof(EndGamePanelUIManager), typeof(ARBoardGameVFXManager), typeof(SpaceWalkCoreGameUIManager),
+                typeof(SpeedMatchCoreGameUIManager), typeof(SpeedMatchEndGameUIManager), typeof(ThunderGoCoreGameUIManager),
+                typeof(ARBoardGameResultPanelManager), typeof(ARBGCodingGameManager), typeof(ARBGCommandManager), typeof(ARBGCommandUIManager),
+                typeof(LCCommandManager), typeof(ARBoardGamePrepareBoardPanelManager), typeof(ARBGInstructionCanvasManager),
+                typeof(VirtualButtonController), typeof(CustomVuforiaManager)
+            },
+            ["Classroom"] = new Type[]
+            {
+                typeof(ClassroomManager), typeof(ClassroomSceneUIManager), typeof(ClassroomModeCommonUIObjectManager),
+                typeof(ClassroomLoginPanelController), typeof(ClassroomGeneralBottomBarManager),
+                typeof(ClassroomCollabQuestionSelectionPanelManager), typeof(CRAssignmentPanelManager)
+            },
             ["ClassroomSelectLevel"] = new Type[] { typeof(ClassroomSelectLevelManager), typeof(ClassroomSelectLevelUIManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
             // The logging library's test screen, with the frame-rate overlays; only the start's --scene opens it.
             ["PLLogDemo"] = new Type[] { typeof(PLLogDemoManager), typeof(FPSDisplay), typeof(MobileUtilsScript) },
-            ["CreativeSpace"] = new Type[] { typeof(CreativeSpaceSceneManager), typeof(CreativeSpaceMapCreationManager), typeof(CSMapEditingSceneUIManager), typeof(CSRelocationControlButtonManager), typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager) },
-            ["InteractiveLessons"] = new Type[] { typeof(InteractiveLessonsManager), typeof(TextbookCanvasController), typeof(InteractiveLessonsUIManager), typeof(TextbookDownloadManager), typeof(TextbookEditModeController), typeof(StageDescriptionPanel) },
-            ["ARMode"] = new Type[] { typeof(GeneralLoadingScreen), typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult), typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager), typeof(StarConditionManager) },
+            ["CreativeSpace"] = new Type[]
+            {
+                typeof(CreativeSpaceSceneManager), typeof(CreativeSpaceMapCreationManager), typeof(CSMapEditingSceneUIManager),
+                typeof(CSRelocationControlButtonManager), typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager)
+            },
+            ["InteractiveLessons"] = new Type[]
+            {
+                typeof(InteractiveLessonsManager), typeof(TextbookCanvasController), typeof(InteractiveLessonsUIManager),
+                typeof(TextbookDownloadManager), typeof(TextbookEditModeController), typeof(StageDescriptionPanel)
+            },
+            ["ARMode"] = new Type[]
+            {
+                typeof(GeneralLoadingScreen), typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult),
+                typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager), typeof(StarConditionManager)
+            },
             ["AR_GameScene01"] = new Type[] { typeof(CharacterMove) },
             ["ARBoard_VumarkQuestion"] = new Type[] { typeof(SwitchScene) },
             ["ARBoard_Footprint"] = new Type[] { typeof(SwitchScene) },

@@ -10,6 +10,7 @@
  */
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using Dallatix.Core;
 using Google;
@@ -402,7 +403,7 @@ public class LCLoginManager : MonoBehaviour
                     afterAction();
                 }
 
-        }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
+        }, TaskScheduler.FromCurrentSynchronizationContext());
 	}
 
 	//--------------------------------------------
@@ -502,7 +503,7 @@ public class LCLoginManager : MonoBehaviour
 		// GoogleLogin's callbacks.
 		uiManager.ShowLoginInProgress();
 
-        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
+        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
 	}
 
 	#endregion

@@ -1427,9 +1427,13 @@ public class MicroBehaviourManager : PLLogAnalyticsBase<MicroBehaviourManager>
         for (int i = 0; i < additionalInfo.Length; i++)
         {
             if (additionalInfo[i] is CommandManager.EntireAnswerJSON olderAnswer)
+            {
                 additionalInfo[i] = JsonUtility.FromJson<CommandManagerDetails.EntireAnswerJSON>(JsonUtility.ToJson(olderAnswer));
+            }
             else if (additionalInfo[i] is CommandManager.CommandActions olderAction)
+            {
                 additionalInfo[i] = (CommandDetails.CommandActions)(int)olderAction;
+            }
         }
 
         // Checked first, so when analytics is disabled no node is built and no arguments are cast.

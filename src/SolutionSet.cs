@@ -302,8 +302,15 @@ public class SolutionSet
         // get list of obstacle
         List<Position> obstaclesList = new List<Position>(tileDict.Where(pair => pair.Value == GameMapGeneralInfo.TileTypeV2.Obstacle).Select(pair => pair.Key));
         for (int x = 0; x < width; x++)
+        {
             for (int y = 0; y < height; y++)
-                if (!tileDict.ContainsKey(new Position(x, y))) obstaclesList.Add(new Position(x, y));
+            {
+                if (!tileDict.ContainsKey(new Position(x, y)))
+                {
+                    obstaclesList.Add(new Position(x, y));
+                }
+            }
+        }
 
         // check whether the width or height is invalid
         if (height < 1 || width < 1)

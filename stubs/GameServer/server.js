@@ -14,6 +14,7 @@ const data = JSON.parse(fs.readFileSync(path.join(__dirname, 'data.json'), 'utf8
 
 const sessions = new Map();   // token -> account (a guest is an account too)
 const endedSessions = new Set(); // tokens of sessions ended by the same account's login elsewhere
+const mersSessions = new Set();  // tokens of sessions opened at the MERS sets' address (/mers) by a merspass login
 const results = [];           // every trial list sent: {userId, questionId, status, difficulty, trialsList}
 const logs = { pixel: [], analytics: [], pllog: [] };
 const gameStatuses = []; // what students' games answered to the teacher's game_status
@@ -174,11 +175,23 @@ function recordResults(account, list) {
   }
 }
 
-function login(account) {
+function login(account, mers) {
   for (const [old, other] of sessions) if (other === account) { sessions.delete(old); endedSessions.add(old); }
   const token = newToken();
   sessions.set(token, account);
+  if (mers) mersSessions.add(token);
   return envelope(userResult(account, token));
+}
+
+// Whether the session may have a question's map: Hour of Code's are every session's, the others
+// belong to the program that holds them (MERS sessions play the Full Version's), or to a room playing it.
+function holdsQuestion(token, found) {
+  const account = accountFor(token);
+  if (!account) return false;
+  const programs = (account.programList || []).map(p => p.type);
+  const room = roomOf(account.userId);
+  return found.product === 'lc-hour-of-code' || (found.product === 'lc' && (programs.includes('learning-centre') || mersSessions.has(token)))
+    || (found.product === 'lc-explorer-program' && programs.includes('explorer-program')) || (!!room && String(room.questionId) === String(found.question.id));
 }
 
 const routes = {
@@ -192,11 +205,13 @@ const routes = {
     externalLogin: { edmodo: data.edmodo },
     content: { level: levelContent(base), question: [] }
   }),
-  'POST /api/user/login': (body) => {
+  'POST /api/user/login': (body, base, mers) => {
     const account = data.accounts.find(a => a.username === body.username);
     if (!account || account.password !== body.password) return failure(400, 'INCORRECT_LOGIN');
-    if (body.loginType === 'merspass') return failure(403, 'NO_MERS_ACCESS'); // MERS access is paid: no account holds it
-    return login(account);
+    // MERS access is paid: no account of the shipped data holds it, and the MERS server knows no other login.
+    if (mers !== (body.loginType === 'merspass')) return failure(400, 'INCORRECT_LOGIN');
+    if (mers && !account.mersAccess) return failure(403, 'NO_MERS_ACCESS');
+    return login(account, mers);
   },
   'POST /api/user/login/guest': () => {
     const id = nextGuestId++;
@@ -279,7 +294,8 @@ const routes = {
   },
   'POST /api/question/detail': (body) => {
     const found = allQuestions().find(x => String(x.question.id) === String(body.questionId));
-    return found ? envelope(map(found.question.fileName)) : failure(404, 'No such question');
+    if (!found) return failure(404, 'No such question');
+    return holdsQuestion(body.token, found) ? envelope(map(found.question.fileName)) : failure(403, 'NO_ACCESS');
   },
   'POST /api/collaboration/getGroupDetails': (body) => {
     const room = rooms.get(body.groupUniqueId);
@@ -408,6 +424,9 @@ const server = http.createServer((req, res) => {
   req.on('data', c => chunks.push(c));
   req.on('end', () => {
     const url = new URL(req.url, 'http://127.0.0.1');
+    // The MERS sets' server: only its own logins and the sessions they opened mean something there.
+    const mers = url.pathname.startsWith('/mers/');
+    if (mers) url.pathname = url.pathname.slice(5);
     const body = Object.assign(Object.fromEntries(url.searchParams), parseBody(req, Buffer.concat(chunks).toString('utf8')));
     console.log(req.method + ' ' + url.pathname);
     if (req.method === 'GET' && /^\/(images|web)\//.test(url.pathname)) {
@@ -429,7 +448,8 @@ const server = http.createServer((req, res) => {
     }
     res.writeHead(200, { 'Content-Type': 'application/json' });
     body.authorization = req.headers.authorization;
-    res.end(JSON.stringify(endedSessions.has(body.token) ? failure(101, 'OTHER_DEVICE_LOGGED_IN') : route(body, 'http://' + req.headers.host)));
+    const foreign = mers && body.token && !mersSessions.has(body.token);
+    res.end(JSON.stringify(endedSessions.has(body.token) ? failure(101, 'OTHER_DEVICE_LOGGED_IN') : foreign ? failure(401, 'Token expired') : route(body, 'http://' + req.headers.host, mers)));
   });
 });
 

@@ -1,6 +1,5 @@
-// Stand-in for the Google Analytics v4 plug-in: an analytics service is not rebuilt. It records
-// each hit it is sent in Hits and prints it as a line "[GA] ...", and sends nothing.
-using System.Collections.Generic;
+// Stand-in for the Google Analytics v4 plug-in: an analytics service is not rebuilt. It
+// prints each hit it is sent as a line "[GA] ...", and sends nothing.
 using UnityEngine;
 
 public class GoogleAnalyticsV4 : MonoBehaviour
@@ -22,8 +21,6 @@ public class GoogleAnalyticsV4 : MonoBehaviour
     public bool dryRun;
     public int sessionTimeout;
 
-    public readonly List<string> Hits = new List<string>();
-
     public void StartSession() => Hit("session start");
 
     public void StopSession() => Hit("session stop");
@@ -35,7 +32,6 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 
     void Hit(string hit)
     {
-        Hits.Add(hit);
         System.Console.WriteLine("[GA] " + hit);
     }
 

@@ -40,8 +40,6 @@ public class SqliteDatabase
         }
     }
 
-    public string DatabasePath => path;
-
     SqliteConnection Open()
     {
         SqliteConnection c = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());

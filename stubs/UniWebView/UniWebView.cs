@@ -58,7 +58,6 @@ public class UniWebView : MonoBehaviour
     public Rect Frame { get; set; }
     public bool Visible { get; private set; }
     public string Url => current >= 0 ? history[current] : "";
-    public string PageText { get; private set; } = "";
     public bool CanGoBack => current > 0;
     public bool CanGoForward => current >= 0 && current < history.Count - 1;
 
@@ -103,12 +102,6 @@ public class UniWebView : MonoBehaviour
         return true;
     }
 
-    /// <summary>The back button or the close gesture.</summary>
-    public void RequestClose()
-    {
-        if (OnShouldClose == null || OnShouldClose(this)) Destroy(this);
-    }
-
     void Fetch(string url)
     {
         OnPageStarted?.Invoke(this, url);
@@ -122,12 +115,10 @@ public class UniWebView : MonoBehaviour
         yield return request.SendWebRequest();
         if (request.result == UnityWebRequest.Result.ConnectionError)
         {
-            PageText = "";
             Debug.Log("[UniWebView] " + url + ": " + request.error);
             OnPageErrorReceived?.Invoke(this, -1, request.error);
             yield break;
         }
-        PageText = request.downloadHandler.text;
         Debug.Log("[UniWebView] loaded " + url + " (" + request.responseCode + ")");
         OnPageFinished?.Invoke(this, (int)request.responseCode, url);
     }

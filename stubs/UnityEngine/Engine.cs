@@ -38,14 +38,6 @@ namespace UnityEngine
         /// <summary>Pending work that real time must finish (web requests); the loop waits for it.</summary>
         public static int PendingIO;
 
-        public static void Reset()
-        {
-            foreach (GameObject g in objects.ToArray()) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
-            objects.Clear(); awoken.Clear(); started.Clear(); enabledCalled.Clear(); coroutines.Clear();
-            timers.Clear(); invokes.Clear(); toDestroy.Clear(); pendingAwake.Clear(); building = 0;
-            Time.Reset();
-        }
-
         internal static void Register(GameObject g) => objects.Add(g);
 
         public static IEnumerable<GameObject> AllObjects() => objects.Where(g => !g.destroyed).ToList();
@@ -224,6 +216,7 @@ namespace UnityEngine
             GUI.Drawn = GUI.drawing;
             FlushDestroy();
             SceneManager.ProcessPending();
+            Input.EndFrame();
         }
 
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) Frame(); }
@@ -454,7 +447,7 @@ namespace UnityEngine
             foreach (Component c in source.components)
             {
                 if (c is Transform || c.destroyed) continue;
-                Component cc = (Component)MemberwiseCopy(c);
+                Component cc = IsEngineType(c.GetType()) ? (Component)MemberwiseCopy(c) : NewCopy(c);
                 cc.destroyed = false;
                 cc.AttachTo(copy);
                 copy.components.Add(cc);
@@ -476,6 +469,16 @@ namespace UnityEngine
         static object MemberwiseCopy(object o) => memberwise.Invoke(o, null);
 
         static object CloneMember(object o) => MemberwiseCopy(o);
+
+        /// <summary>A project component's copy, as Unity makes one: a new object (its field initializers run) given what the engine serializes and the engine's own state.</summary>
+        static Component NewCopy(Component c)
+        {
+            Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+            for (Type t = c.GetType(); t != null; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && (IsEngineType(t) || IsSerialized(f))) f.SetValue(copy, f.GetValue(c));
+            return copy;
+        }
 
         static void Repoint(Component c, Dictionary<object, object> map)
         {

@@ -52,8 +52,8 @@ namespace UnityEngine
             if (pressed) { held.Add(key); down.Add(key); } else { held.Remove(key); up.Add(key); }
         }
 
-        /// <summary>Clears the one-frame flags; the start calls it after each frame.</summary>
-        public static void EndFrame() { down.Clear(); up.Clear(); touchList.Clear(); }
+        /// <summary>Clears the one-frame flags; the engine calls it after each frame.</summary>
+        internal static void EndFrame() { down.Clear(); up.Clear(); touchList.Clear(); }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);

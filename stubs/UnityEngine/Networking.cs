@@ -121,15 +121,12 @@ namespace UnityEngine.Networking
         /// <summary>The server stand-in's address, which the start sets.</summary>
         public static string LocalServer;
 
-        /// <summary>Hosts whose requests the start sends to the server stand-in.</summary>
-        public static readonly List<string> LocalHosts = new List<string>();
-
-        /// <summary>A request to a host of LocalHosts or of the setting GAME_REDIRECT_HOSTS (host[:port], comma-separated) goes to the server stand-in instead.</summary>
+        /// <summary>A request to a host of the setting GAME_REDIRECT_HOSTS (host[:port], comma-separated) goes to the server stand-in instead.</summary>
         static string Local(string address)
         {
             string hosts = Environment.GetEnvironmentVariable("GAME_REDIRECT_HOSTS") ?? "";
             if (LocalServer == null || !Uri.TryCreate(address, UriKind.Absolute, out Uri u)) return address;
-            foreach (string host in hosts.Split(',', StringSplitOptions.RemoveEmptyEntries).Concat(LocalHosts))
+            foreach (string host in hosts.Split(',', StringSplitOptions.RemoveEmptyEntries))
                 if (string.Equals(host.Trim(), u.IsDefaultPort ? u.Host : u.Authority, StringComparison.OrdinalIgnoreCase))
                     return LocalServer.TrimEnd('/') + u.PathAndQuery;
             return address;

@@ -37,8 +37,6 @@ namespace UnityEngine
         }
 
         internal static void LevelLoaded() => levelLoadedAt = now;
-
-        internal static void Reset() { now = unscaledNow = 0; frameCount = 0; timeScale = 1; deltaTime = unscaledDeltaTime = 0; }
     }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
@@ -115,7 +113,6 @@ namespace UnityEngine
                 }
                 return dataRoot;
             }
-            set { dataRoot = value; Directory.CreateDirectory(value); PlayerPrefs.Reload(); }
         }
 
         public static string SourceRoot

@@ -108,7 +108,5 @@ namespace UnityEngine.SceneManagement
             LoadNow(name);
             op?.Finish();
         }
-
-        internal static void Reset() { active = null; pending = null; pendingOp = null; }
     }
 }

@@ -65,7 +65,7 @@ namespace Game.Tests
         public void ExplorerWithoutTheProgramOffersItsSignupPage()
         {
             using PlayerRun run = new PlayerRun();
-            string screen = run.Do("click VerifyAppData.OnExplorerProgramBtnClick").Do("sec 1").Screen();
+            string screen = run.Do("click AccountManager.set_HasExplorerProgram true").Do("click VerifyAppData.OnExplorerProgramBtnClick").Do("sec 1").Screen();
             Assert.StartsWith("== scene: VerifyAppData", screen);
             Assert.Contains("DecreteSwipeImagePanelView/bottomButtonText: Join program", screen);
 

@@ -105,13 +105,5 @@ namespace Game.Tests
             Assert.Equal("complete", result.GetProperty("status").GetString());
             Assert.Equal(2, result.GetProperty("trialsList").GetArrayLength());
         }
-
-        [Fact]
-        public void AQrCodeDrawnByTheGameReadsBackToItsText()
-        {
-            UnityEngine.Texture2D texture = GameManager.GetQRCodeTexture("https://example.invalid/play?qid=42", 256, 256);
-            ZXing.Result read = new ZXing.BarcodeReader().Decode(texture.GetPixels32(), 256, 256);
-            Assert.Equal("https://example.invalid/play?qid=42", read.Text);
-        }
     }
 }

@@ -4,12 +4,12 @@ namespace Game.Tests
 {
     public class FullVersionTests
     {
-        const string FullVersionAndExplorer = "[{\"type\":\"explorer-program\",\"remainingSecond\":86400},{\"type\":\"learning-centre\"}]";
+        const string FullVersionAndExplorer = "{\"student\":{\"programList\":[{\"type\":\"explorer-program\",\"remainingSecond\":86400},{\"type\":\"learning-centre\"}]}}";
 
         [Fact]
         public void BehindTheLicenceTheFirstRunTipsGatePlayWithFriendsAndTheLevelPickerSwitchesTheLevel()
         {
-            using Player.GameServerProcess server = PlayerRun.ServerWithPrograms("student", FullVersionAndExplorer);
+            using Player.GameServerProcess server = PlayerRun.ServerWithAccounts(FullVersionAndExplorer);
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
             string screen = AccountTests.LogIn(run, "student123").Do("click VerifyAppData.OnFullVersionBtnClick").Do("click TutorialManager.CloseTutorialPanel").Screen();
             Assert.Contains("TutorialManager/tutorialText: Learning center tutorial1", screen);
@@ -31,7 +31,7 @@ namespace Game.Tests
         [Fact]
         public void TheExplorerProgramsCollaborationTileOpensAndClosesItsInfoPanel()
         {
-            using Player.GameServerProcess server = PlayerRun.ServerWithPrograms("student", FullVersionAndExplorer);
+            using Player.GameServerProcess server = PlayerRun.ServerWithAccounts(FullVersionAndExplorer);
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
             string screen = AccountTests.LogIn(run, "student123").Do("click VerifyAppData.OnExplorerProgramBtnClick").Do("sec 1").Screen();
             Assert.Contains("missionPanelPrefab_Collaboration(Clone)/lowertext: Team mission 2", screen);

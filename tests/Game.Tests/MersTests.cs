@@ -10,23 +10,22 @@ namespace Game.Tests
     {
         const string Mers = "Modern Publisher Production";
 
-        // The licence is passed by the test alone: a session of an account logged in on the stand-in, kept where the game keeps its token.
-        static string LoggedIn(Player.GameServerProcess server, string username, string password)
-        {
-            using HttpClient client = new HttpClient();
-            string login = client.PostAsync(server.Url + "/api/user/login", new FormUrlEncodedContent(new Dictionary<string, string>
-                { ["username"] = username, ["password"] = password, ["loginType"] = "cmpass" })).Result.Content.ReadAsStringAsync().Result;
-            string dataDir = PlayerRun.NewDataDir();
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), JsonSerializer.Serialize(new Dictionary<string, object>
-                { ["USER_TOKEN"] = new { Key = "string", Value = JsonDocument.Parse(login).RootElement.GetProperty("result").GetProperty("userToken").GetString() } }));
-            return dataDir;
-        }
+        // The licence is passed by the test alone: its own copy of the stand-in gives the students MERS access.
+        static Player.GameServerProcess ServerWithMersAccess(string firstStudentsFields = "{\"mersAccess\":true}") =>
+            PlayerRun.ServerWithAccounts("{\"student\":" + firstStudentsFields + ",\"student2\":{\"mersAccess\":true}}");
+
+        static PlayerRun LogIn(PlayerRun run, string username, string password) =>
+            run.Do("type usernameField " + username).Do("type passwordField " + password).Do("click LoginManager.OnLoginBtnClick");
 
         [Fact]
-        public void AMersLoginWithTheRightPasswordIsRefusedForWantOfMersAccess()
+        public void AGuestsSessionMeansNothingToMersAndAMersLoginWithTheRightPasswordIsRefusedForWantOfAccess()
         {
-            using PlayerRun run = new PlayerRun(configSet: Mers);
+            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            string dataDir = PlayerRun.NewDataDir();
+            using (PlayerRun guest = new PlayerRun(dataDir, server.Url))
+                Assert.StartsWith("== scene: LearningCenterLevel", guest.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Screen());
+            using PlayerRun run = new PlayerRun(dataDir, server.Url, Mers);
+            Assert.StartsWith("== scene: login", run.Screen());
             string screen = run.Do("type usernameField student").Do("type passwordField wrong").Do("click LoginManager.OnLoginBtnClick").Screen();
             Assert.Contains("LoginManager/incorrectLoginMessage [shown]", screen);
 
@@ -37,11 +36,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BehindTheLicenceAFirstLoginWithNoGenderAsksForGenderAndANicknameThatCannotBeBlank()
+        {
+            using Player.GameServerProcess server = ServerWithMersAccess("{\"mersAccess\":true,\"gender\":\"\"}");
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url, configSet: Mers);
+            Assert.Contains("LoginManager/chooseGenderUI [shown]", LogIn(run, "student", "student123").Screen());
+            Assert.Contains("LoginManager/errorMessage: Nickname cannot be blank", run.Do("click LoginManager.ConfirmGenderAndNickname").Screen());
+
+            string screen = run.Do("click LoginManager.ChooseFemale").Do("type nicknameField Amelia").Do("click LoginManager.ConfirmGenderAndNickname").Screen();
+            Assert.StartsWith("== scene: LevelMap", screen);
+            Assert.Contains("LevelMapManagerOld/userName: Amelia", screen);
+        }
+
+        [Fact]
         public void BehindTheLicenceAPlanetsStageIsPlayedToItsResultAndNextOpensTheFollowingStage()
         {
-            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
-            using PlayerRun run = new PlayerRun(LoggedIn(server, "student", "student123"), server.Url, Mers);
-            string screen = run.Screen();
+            using Player.GameServerProcess server = ServerWithMersAccess();
+            using PlayerRun run = new PlayerRun(serverUrl: server.Url, configSet: Mers);
+            string screen = LogIn(run, "student", "student123").Screen();
             Assert.StartsWith("== scene: LevelMap", screen);
             Assert.Contains("levelPrefab(Clone)/levelName: Planet One", screen);
 
@@ -68,10 +80,10 @@ namespace Game.Tests
         [Fact]
         public void TheOlderListsRoomFillsFromTheSocketAndOnlyItsHostStartsTheRoundOnceItIsFull()
         {
-            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
+            using Player.GameServerProcess server = ServerWithMersAccess();
             MultiplayerTests.Control(server, "/control/invite", "{\"questionId\":4,\"players\":2}");
-            using PlayerRun amy = new PlayerRun(LoggedIn(server, "student", "student123"), server.Url, Mers);
-            using PlayerRun ben = new PlayerRun(LoggedIn(server, "student2", "student234"), server.Url, Mers);
+            using PlayerRun amy = LogIn(new PlayerRun(serverUrl: server.Url, configSet: Mers), "student", "student123");
+            using PlayerRun ben = LogIn(new PlayerRun(serverUrl: server.Url, configSet: Mers), "student2", "student234");
             foreach (PlayerRun run in new[] { amy, ben }) run.WaitFor("invitePanel [shown]");
 
             amy.Do("click LevelMapManagerOld.ChooseCollaborationPlanets").Do("click LevelMapManagerOld.EnterRoom 1").WaitFor("LevelMapManagerOld/waitingRoom [shown]");

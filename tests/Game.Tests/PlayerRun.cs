@@ -40,10 +40,11 @@ namespace Game.Tests
         public string DataDir { get; }
 
         /// <summary>
-        /// A copy of the server stand-in whose data gives the account these programs (JSON, as the
-        /// login answers them): the licence is passed by the test alone, never by the shipped data.
+        /// A copy of the server stand-in whose data gives accounts these fields (JSON: username to fields,
+        /// e.g. a programList as the login answers it, or mersAccess): the licence is passed by the test
+        /// alone, never by the shipped data.
         /// </summary>
-        public static Player.GameServerProcess ServerWithPrograms(string username, string programListJson)
+        public static Player.GameServerProcess ServerWithAccounts(string accountFieldsJson)
         {
             string root = NewDataDir(), folder = Path.Combine(root, "stubs", "GameServer");
             Directory.CreateDirectory(folder);
@@ -51,8 +52,10 @@ namespace Game.Tests
             Directory.CreateSymbolicLink(Path.Combine(folder, "node_modules"), Path.Combine(Player.GameServerProcess.ScriptFolder, "node_modules"));
             File.Copy(Path.Combine(Player.GameServerProcess.ScriptFolder, "server.js"), Path.Combine(folder, "server.js"));
             System.Text.Json.Nodes.JsonNode data = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Player.GameServerProcess.ScriptFolder, "data.json")));
+            System.Text.Json.Nodes.JsonObject given = System.Text.Json.Nodes.JsonNode.Parse(accountFieldsJson).AsObject();
             foreach (System.Text.Json.Nodes.JsonNode account in data["accounts"].AsArray())
-                if ((string)account["username"] == username) account["programList"] = System.Text.Json.Nodes.JsonNode.Parse(programListJson);
+                foreach (KeyValuePair<string, System.Text.Json.Nodes.JsonNode> field in given[(string)account["username"]]?.AsObject() ?? new System.Text.Json.Nodes.JsonObject())
+                    account[field.Key] = field.Value.DeepClone();
             File.WriteAllText(Path.Combine(folder, "data.json"), data.ToJsonString());
             return new Player.GameServerProcess(Player.GameServerProcess.FreePort(), Path.Combine(folder, "server.js"));
         }

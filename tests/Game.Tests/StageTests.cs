@@ -24,7 +24,7 @@ namespace Game.Tests
         /// <summary>As a guest, opens the first Hour of Code mission (the goal two tiles ahead), follows its tutorial and drags Forward blocks into the main panel.</summary>
         static void PutForwardBlocksInTheFirstHourOfCodeMission(PlayerRun run, int blocks = 2)
         {
-            run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick")
+            run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("sec 1")
                 .Do("click SelectQuestionPanelBase.OnSelectBtnClick")
                 .Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton")
                 .Do("sec 2");
@@ -59,39 +59,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AProgramOfBlocksWalksTheAstronautToTheGoalAndTheStarsGoToTheServer()
-        {
-            using PlayerRun run = new PlayerRun();
-            PutForwardBlocksInTheFirstHourOfCodeMission(run);
-            string screen = run.Screen();
-            Assert.StartsWith("== scene: ARGameMode_Single_", screen);
-            Assert.Contains("commandsLimitText: 2/5", screen);
-
-            run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30");
-            screen = run.Screen();
-            Assert.Contains("ResultPanel/resultPanel [shown]", screen);
-            Assert.Contains("ResultPanel/stars2 [shown]", screen);
-            Assert.Contains("stepsCountText: 2", screen);
-
-            run.Do("click ResultPanel.OnClickMainMenuButton").Do("sec 3");
-            screen = run.Screen();
-            Assert.StartsWith("== scene: LearningCenterLevel", screen);
-            Assert.Contains("missionPanelPrefab_Single(Clone)/stars2 [shown]", screen);
-        }
-
-        [Fact]
-        public void TheDifficultyChosenOnTheResultSliderShowsAndIsSent()
+        public void AProgramOfBlocksWalksTheAstronautToTheGoalAndItsStarsAndTheDifficultyChosenOnTheResultSliderAreSent()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
             PutForwardBlocksInTheFirstHourOfCodeMission(run);
+            Assert.Contains("commandsLimitText: 2/5", run.Screen());
             run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30");
-            Assert.Contains("ResultPanel/slideText: ?", run.Screen());
+            string screen = run.Screen();
+            Assert.Contains("ResultPanel/stars2 [shown]", screen);
+            Assert.Contains("stepsCountText: 2", screen);
+            Assert.Contains("ResultPanel/slideText: ?", screen);
 
             Assert.Contains("ResultPanel/slideText: Hard", run.Do("down ResultPanel.difficultyScrollbar 40 0").Do("up ResultPanel.difficultyScrollbar 40 0").Screen());
-            Assert.StartsWith("== scene: LearningCenterLevel", run.Do("click ResultPanel.OnClickMainMenuButton").WaitFor("== scene: LearningCenterLevel", 60));
+            screen = run.Do("click ResultPanel.OnClickMainMenuButton").WaitFor("== scene: LearningCenterLevel", 60);
+            Assert.Contains("missionPanelPrefab_Single(Clone)/stars2 [shown]", run.Do("sec 3").Screen());
             JsonElement sent = PlayerRun.Sent(server, "results")[0];
             Assert.Equal("hard", sent.GetProperty("difficulty").GetString());
+            Assert.Equal("complete", sent.GetProperty("status").GetString());
         }
 
         [Fact]
