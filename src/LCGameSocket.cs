@@ -130,9 +130,9 @@ public class LCGameSocket : Singleton<LCGameSocket>
                 singleModeCodingGameManager = FindObjectOfType<SingleModeCodingGameManager>();
             }
 
-            if (scene.name == GameManager.GetGameSceneName(GameDataCtx.InGameGameMode.Collaboration))
+            if (scene.name == GameManager.GetGameSceneName(GameDataCtx.InGameGameMode.Collaboration) || scene.name == GameManager.GetGameSceneName(GameDataCtx.InGameGameMode.ACG))
             {
-                //for collaboration mode
+                //for collaboration mode and its replay
                 collaborationCodingGameManager = FindObjectOfType<CollaborationCodingGameManager>();
             }
 

@@ -458,12 +458,14 @@ const online = new Map();    // userId -> {socket, account}
 const qrWaiting = new Map(); // QR code text -> socket of the classroom screen that shows it
 const rooms = new Map();     // room id -> {id, teacher, questionId, levelKey, map, players: [userId], ready: Map(userId -> answers), status, missionNum}
 
+// A player's account, online or not.
+function accountOf(id) {
+  const entry = online.get(id);
+  return entry ? entry.account : data.accounts.find(a => a.userId === id) || { userId: id, amsUserId: id, displayName: 'Player', gender: 'male' };
+}
+
 function roomPlayers(room) {
-  return room.players.map((id, i) => {
-    const entry = online.get(id);
-    const account = entry ? entry.account : { userId: id, amsUserId: id, displayName: 'Player ' + (i + 1), gender: 'male' };
-    return { account: account, index: i };
-  });
+  return room.players.map((id, i) => ({ account: accountOf(id), index: i }));
 }
 
 function toRoom(room, event, payload) {
@@ -498,7 +500,7 @@ function reconnectStatus(socket, account) {
 
 // The room's players who are ready, and those online, as the game reads them.
 function readyPlayers(room) {
-  return { playerList: [...room.ready.keys()].map(id => online.get(id) ? online.get(id).account.amsUserId : id) };
+  return { playerList: [...room.ready.keys()].map(id => accountOf(id).amsUserId) };
 }
 
 function onlinePlayers(room) {
@@ -532,7 +534,7 @@ io.on('connection', (socket) => {
   socket.on('join_room', (roomId) => {
     const room = rooms.get(String(roomId));
     if (!account || !room) return;
-    if (room.players.length >= room.size) { socket.emit('room_full', 'The room is full'); return; }
+    if (!room.players.includes(account.userId) && room.players.length >= room.size) { socket.emit('room_full', 'The room is full'); return; }
     if (!room.players.includes(account.userId)) room.players.push(account.userId);
     toRoom(room, 'users_in_room', usersInRoom(room));
   });
@@ -549,8 +551,9 @@ io.on('connection', (socket) => {
     toRoom(room, 'user_ready', readyPlayers(room));
     if (room.ready.size === room.players.length) {
       room.status = 'PLAYING_ANIMATION';
-      toRoom(room, 'simulation_start', { playerCommands: [...room.ready.entries()].map(([id, answers]) => ({ amsID: online.get(id) ? online.get(id).account.amsUserId : id, answers: answers })) });
+      toRoom(room, 'simulation_start', { playerCommands: [...room.ready.entries()].map(([id, answers]) => ({ amsID: accountOf(id).amsUserId, answers: answers })) });
       room.ready = new Map();
+      toRoom(room, 'user_ready', readyPlayers(room));
     }
   });
   // The host of an older-list room starts it once the room is full.
@@ -559,7 +562,7 @@ io.on('connection', (socket) => {
     const room = account && roomOf(account.userId);
     if (!room) return;
     room.ready.delete(account.userId);
-    toRoom(room, 'user_ready', { playerList: [...room.ready.keys()].map(id => online.get(id).account.amsUserId) });
+    toRoom(room, 'user_ready', readyPlayers(room));
   });
   socket.on('mission_complete', () => { const room = account && roomOf(account.userId); if (room) room.status = 'ROUND_ENDED'; });
   socket.on('mission_fail', () => {});

@@ -23,6 +23,7 @@ namespace Vuforia
         public enum Status { NO_POSE = -1, LIMITED = 0, DETECTED = 1, TRACKED = 2, EXTENDED_TRACKED = 3 }
 
         readonly List<ITrackableEventHandler> handlers = new List<ITrackableEventHandler>();
+        Status seen = Status.NO_POSE;
 
         public Status CurrentStatus { get; private set; } = Status.NO_POSE;
         public string TrackableName => name;
@@ -34,9 +35,18 @@ namespace Vuforia
         /// <summary>The marker is seen (TRACKED) or lost (NO_POSE): called by the start's typed commands.</summary>
         public void SetStatus(Status status)
         {
+            seen = status;
+            Report(true);
+        }
+
+        /// <summary>What the camera reports of the marker: nothing while the scene's AR camera is stopped.</summary>
+        internal void Report(bool always)
+        {
+            VuforiaBehaviour camera = FindObjectOfType<VuforiaBehaviour>(true);
             Status previous = CurrentStatus;
-            CurrentStatus = status;
-            foreach (ITrackableEventHandler h in handlers.ToArray()) h.OnTrackableStateChanged(previous, status);
+            CurrentStatus = camera != null && !camera.isActiveAndEnabled ? Status.NO_POSE : seen;
+            if (always || previous != CurrentStatus)
+                foreach (ITrackableEventHandler h in handlers.ToArray()) h.OnTrackableStateChanged(previous, CurrentStatus);
         }
     }
 
@@ -78,6 +88,11 @@ namespace Vuforia
     public class VuforiaBehaviour : MonoBehaviour
     {
         public static VuforiaBehaviour Instance => FindObjectOfType<VuforiaBehaviour>();
+
+        // A stopped camera sees no marker: each is lost while it is off, and seen again when it is back on.
+        void OnEnable() => ReportAll();
+        void OnDisable() => ReportAll();
+        static void ReportAll() { foreach (TrackableBehaviour t in FindObjectsOfType<TrackableBehaviour>(true)) t.Report(false); }
     }
 
     public class VuforiaRuntime
