@@ -228,7 +228,7 @@ namespace Player
 
         static string Path(Transform t) => t.parent == null ? "/" + t.name : Path(t.parent) + "/" + t.name;
 
-        /// <summary>The active scene's name, then each visible text and input, and each object the scripts have shown, in hierarchy order; then an open web view's page and what the debug GUI drew.</summary>
+        /// <summary>The active scene's name, then each visible text and input, and each object the scripts have shown, in hierarchy order; then where a moved character stands, an open web view's page and what the debug GUI drew.</summary>
         public static string Show()
         {
             StringBuilder sb = new StringBuilder();
@@ -243,6 +243,8 @@ namespace Player
                     else if (c is Transform tr && tr.gameObject.ShownByCode && tr.GetComponents<Text>().Length == 0 && tr.GetComponents<InputField>().Length == 0)
                         sb.AppendLine(Path(tr).TrimStart('/') + " [shown]");
                 }
+            foreach (CharacterMove character in UnityEngine.Object.FindObjectsOfType<CharacterMove>())
+                sb.AppendLine(Path(character.transform).TrimStart('/') + " [at] " + character.transform.position + " facing " + Mathf.Round(character.transform.eulerAngles.y) + "°");
             foreach (string url in Application.OpenedURLs) sb.AppendLine("[opened] " + url);
             foreach (UniWebView view in UnityEngine.Object.FindObjectsOfType<UniWebView>().Where(v => v.Url.Length > 0)) sb.AppendLine("[web view] " + view.Url);
             foreach (string drawn in GUI.Drawn) sb.AppendLine(drawn);

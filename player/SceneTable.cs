@@ -121,7 +121,9 @@ namespace Player
             ["ARMode"] = new Type[]
             {
                 typeof(GeneralLoadingScreen), typeof(ARModeManager), typeof(StageMapManager), typeof(CommandManager), typeof(StageResult),
-                typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager), typeof(StarConditionManager)
+                typeof(MultiplayerManager), typeof(InGameTutorial), typeof(TutorialManager), typeof(StarConditionManager),
+                // The crystals' perspective camera, which a collected crystal's message turns to.
+                typeof(LCStageMapManager)
             },
             ["AR_GameScene01"] = new Type[] { typeof(CharacterMove) },
             ["ARBoard_VumarkQuestion"] = new Type[] { typeof(SwitchScene) },
@@ -189,6 +191,14 @@ namespace Player
             component.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onClick(component));
             return component;
         }
+
+        /// <summary>A button of the scene whose click calls that handler of the scene's T.</summary>
+        static Part HandlerButton<T>(string name, Func<T, UnityEngine.Events.UnityAction> handler, params Type[] more) where T : Component => Custom(owner =>
+        {
+            GameObject button = Engine.MakePlaceholder(owner, name, true, false, new[] { typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button) }.Concat(more).ToArray());
+            button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => handler(UnityEngine.Object.FindObjectOfType<T>())());
+            return button;
+        });
 
         /// <summary>A filter of the developer level list: its options in the order of the list's filter values, a choice filtering the list.</summary>
         static UnityEngine.UI.Dropdown FilterDropdown(LevelDeveloperMode owner, string name, params string[] options)
@@ -270,7 +280,7 @@ namespace Player
             ["LCSettingsPanelView.languageButtonList"] = Custom(owner => LanguageButtons(((LCSettingsPanelView)owner).settingsLanguagePanel.transform, typeof(LCLanguageButton)).Cast<LanguageButtonBase>().ToList()),
             ["SettingsPanel.languagePanelParentTransform"] = Custom(owner => LanguageButtons(Engine.MakePlaceholder(owner, "languagePanelParentTransform", true, false).transform, typeof(LanguageButton)).First().transform.parent),
             ["SettingsPanel.languageButtonList"] = Custom(owner => ((SettingsPanel)owner).languagePanelParentTransform.GetComponentsInChildren<LanguageButton>(true).ToList()),
-            ["LoginManager.versionSkipButton"] = Inactive(),
+            ["LoginManager.versionSkipButton"] = Custom(owner => Engine.MakePlaceholder(((LoginManager)owner).versionCheckPanel.transform, "versionSkipButton", false, false)),
             ["LevelMapManager.levelOneStageContainer"] = Children(2, typeof(EntireStageObject)),
             ["LevelMapManager.levelTwoStageContainer"] = Children(2, typeof(EntireStageObject)),
             ["LevelMapManager.stageDescriptionPanel"] = Scene(typeof(StageDescriptionPanel)),
@@ -298,7 +308,7 @@ namespace Player
             ["LearningCenterLevelManager.chapterPanelPrefab"] = Prefab(typeof(ChapterPanel), typeof(UnityEngine.UI.Image)),
             ["LearningCenterLevelManager.levelSelectOverlay"] = Inactive(),
             ["LearningCenterLevelManager.levelSelectParent"] = Custom(owner => Engine.MakePlaceholder(((LearningCenterLevelManager)owner).levelSelectOverlay.transform, "levelSelectParent", true, false).transform),
-            ["LearningCenterLevelUIManager.missionPanelPrefab_Single"] = Prefab(typeof(SelectQuestionPanel_Single)),
+            ["LearningCenterLevelUIManager.missionPanelPrefab_Single"] = Custom(owner => ButtonPrefab<SelectQuestionPanel_Single>(owner, "missionPanelPrefab_Single", tile => tile.OnSelectBtnClick).gameObject),
             ["LearningCenterLevelUIManager.missionPanelPrefab_Collaboration"] = Prefab(typeof(SelectQuestionPanel_Collaboration)),
             ["LearningCenterLevelManager.chapterParent"] = Inactive(typeof(ChapterPanelPaging)),
             ["ChapterPanelPaging.chapterParent"] = Self(),
@@ -333,16 +343,27 @@ namespace Player
                 .Select(action => new CommandUIMapping { commandAction = action, actionBlockButtonSprite = new Sprite(), iconSprite = new Sprite() }).ToList()),
             ["LCCommandManager.cSGameResult"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<CSGameResult>(true) ?? Engine.LeaveEmpty),
             ["LCCommandManager.stageResult"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageResult>(true) ?? Engine.LeaveEmpty),
+            ["LCStageMapManager.stageResult"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageResult>(true) ?? Engine.LeaveEmpty),
             ["LCStageResult.stageMapManager"] = Custom(owner => (object)UnityEngine.Object.FindObjectOfType<LCStageMapManager>(true) ?? Engine.LeaveEmpty),
             ["LCStageMapManager.endObjectPrefab"] = Custom(owner => EndPrefab(owner, "endObjectPrefab")),
             ["StageMapManager.endObjectPrefab"] = Custom(owner => Enumerable.Range(0, 5).Select(i => EndPrefab(owner, "endObjectPrefab" + i)).ToArray()),
             ["LCStageMapManager.starPrefab"] = Custom(owner => CrystalPrefab(owner, "starPrefab", "collectable", GameMapGeneralInfo.CollectableType.GoodCrystal)),
             ["LCStageMapManager.badCrystalPrefab"] = Custom(owner => CrystalPrefab(owner, "badCrystalPrefab", "badCrystal", GameMapGeneralInfo.CollectableType.BadCrystal)),
+            ["CSGameMapManager.starPrefab"] = Custom(owner => CrystalPrefab(owner, "starPrefab", "collectable", GameMapGeneralInfo.CollectableType.GoodCrystal)),
+            ["CSGameMapManager.badCrystalPrefab"] = Custom(owner => CrystalPrefab(owner, "badCrystalPrefab", "badCrystal", GameMapGeneralInfo.CollectableType.BadCrystal)),
+            ["StageMapManager.starPrefab"] = Custom(owner => CrystalPrefab(owner, "starPrefab", "collectable", GameMapGeneralInfo.CollectableType.GoodCrystal)),
+            ["StageMapManager.badCrystalPrefab"] = Custom(owner => CrystalPrefab(owner, "badCrystalPrefab", "badCrystal", GameMapGeneralInfo.CollectableType.BadCrystal)),
             ["SingleModeCodingGameManager.playerCtrlTemplate"] = Prefab(typeof(LCPlayerController), typeof(BoxCollider), typeof(Rigidbody)),
             ["LCCommandUIManager.mainPanel"] = AnswerPanel("mainPanel"),
             ["LCCommandUIManager.functionOne"] = AnswerPanel("functionOne"),
             ["LCCommandUIManager.functionTwo"] = AnswerPanel("functionTwo"),
-            ["LCCommandUIManager.runButton_Single"] = With(typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)),
+            ["LCCommandUIManager.runButton_Single"] = HandlerButton<SingleModeCodingGameManager>("runButton_Single", m => m.OnRunCommandBtnClick, typeof(Animator)),
+            ["LCCommandUIManager.stopButton"] = HandlerButton<SingleModeCodingGameManager>("stopButton", m => m.OnStopCommandBtnClick),
+            // The tutorial turns the scene's own buttons on and off, and has the only reset button.
+            ["LCInGameTutorial.runButton"] = Custom(owner => UnityEngine.Object.FindObjectOfType<LCCommandUIManager>(true).runButton_Single),
+            ["LCInGameTutorial.runButtonAnimator"] = Custom(owner => UnityEngine.Object.FindObjectOfType<LCCommandUIManager>(true).runButton_Single.GetComponent<Animator>()),
+            ["LCInGameTutorial.stopButton"] = Custom(owner => UnityEngine.Object.FindObjectOfType<LCCommandUIManager>(true).stopButton.GetComponent<UnityEngine.UI.Button>()),
+            ["LCInGameTutorial.resetButton"] = HandlerButton<SingleModeGameSceneManager>("resetButton", m => m.OnResetCommandsBtnClick),
             ["ClassroomCollabQuestionSelectionPanelManager.playModeBtnList"] = Custom(owner => new[] { ClassroomCollabQuestionSelectionPanelManager.PlayMode.TwoPlayers, ClassroomCollabQuestionSelectionPanelManager.PlayMode.FourPlayers }
                 .Select(mode =>
                 {
@@ -354,9 +375,17 @@ namespace Player
             ["ClassroomCollabQuestionSelectionPanelManager.difficultyBtnList"] = Many(4),
             ["ClassroomCollabQuestionSelectionPanelManager.difficultyBtnTextList"] = Many(3),
             ["LessonButtonController.lessonIconArry"] = Many(3),
-            ["TextbookCanvasController.lessonButtonPrefab"] = Prefab(typeof(LessonButtonController)),
+            ["TextbookCanvasController.lessonButtonPrefab"] = Custom(owner =>
+            {
+                LessonButtonController lesson = ButtonPrefab<LessonButtonController>(owner, "lessonButtonPrefab", l => l.OnLessonBtnClick);
+                lesson.lessonBtn = lesson.GetComponent<UnityEngine.UI.Button>();
+                return lesson.gameObject;
+            }),
             ["TextbookCanvasController.lessonScrollRectPrefab"] = Prefab(typeof(SelectChapterScrollManager)),
             ["SelectChapterScrollManager.chapterPrefab"] = Prefab(typeof(ChapterInfo)),
+            ["SelectChapterScrollManager.chapterParent"] = Custom(owner =>
+                Engine.MakePlaceholder(((SelectChapterScrollManager)owner).chapterScrollRect.transform, "chapterParent", true, false).transform),
+            ["ChapterInfo.uiManager"] = Self(),
             ["TextbookEditModeController.bookPagePrefab"] = Prefab(typeof(ScrollPageInfo)),
             ["TextbookEditModeController.thumbnailPrefab"] = Prefab(typeof(TextbookThumbnail)),
             ["TextbookEditModeController.missionPrefab"] = Custom(owner =>
@@ -441,7 +470,12 @@ namespace Player
             ["CSRelocationControlButtonManager.rightRotateBtnObj"] = Custom(owner => RelocationButton((CSRelocationControlButtonManager)owner, "rightRotateBtn", ((CSRelocationControlButtonManager)owner).OnRightRotateBtnClick)),
             ["QrCodeScanningManager.qrScanner"] = Self(),
             ["LevelMapManagerOld.waitingRoom"] = Inactive(),
-            ["LevelMapManagerOld.playerList"] = Children(4, typeof(PlayerInfo)),
+            ["LevelMapManagerOld.playerList"] = Custom(owner =>
+            {
+                GameObject list = Engine.MakePlaceholder(((LevelMapManagerOld)owner).waitingRoom.transform, "playerList", true, false);
+                for (int i = 0; i < 4; i++) Engine.MakePlaceholder(list.transform, "playerList" + i, true, false, typeof(PlayerInfo));
+                return list;
+            }),
             ["LevelMapManagerOld.startGameButton"] = Custom(owner =>
             {
                 // The waiting room's start button: the host's, once the room is full.
@@ -500,7 +534,15 @@ namespace Player
             ["CRCollabPlayerController.genderSpaceman"] = Many(2),
             ["CSGameMapManager.tileTypes"] = Many(3),
             ["CSPlayerController.sfxes"] = Many(2),
-            ["CommandManager.mainPanel"] = Named("MainCommandsParent", 8),
+            ["CommandManager.mainPanel"] = Custom(owner =>
+            {
+                // The program panel sits in the command canvas's panel and scroll view, on layer 8.
+                Transform parent = owner.transform;
+                foreach (string name in new[] { "commandCanvas", "programPanel", "programScrollView" }) parent = Engine.MakePlaceholder(parent, name, true, false).transform;
+                GameObject panel = Engine.MakePlaceholder(parent, "MainCommandsParent", true, false);
+                panel.layer = 8;
+                return panel;
+            }),
             ["CommandManager.buttonsContainer"] = Custom(owner =>
             {
                 // The palette: one hidden block a command, shown with its count when the stage offers it; a press makes a copy to drag.
@@ -516,6 +558,8 @@ namespace Player
                 return container;
             }),
             ["CommandManager.functionImages"] = Many(6),
+            // The turn's reference stands apart from the character, which turns toward it.
+            ["CharacterMove.rotateRefrence"] = Custom(owner => new GameObject("rotateRefrence").transform),
             ["CommandManager.functionOneImages"] = Many(2),
             ["CommandManager.functionTwoImages"] = Many(2),
             ["CommandManager.playerControllers"] = Custom(ScenePlayers),
@@ -721,7 +765,8 @@ namespace Player
         }
 
         /// <summary>Root panels that the scenes keep hidden until the code shows them.</summary>
-        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type> { typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager), typeof(ClassroomLoginPanelController), typeof(CRAssignmentPanelManager), typeof(QrCodeScanningManager) };
+        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type> { typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager), typeof(ClassroomLoginPanelController), typeof(CRAssignmentPanelManager), typeof(QrCodeScanningManager),
+            typeof(StageDescriptionPanel), typeof(SettingsPanel) };
 
         static void Build(string sceneName)
         {

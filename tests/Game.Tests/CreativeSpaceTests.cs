@@ -43,13 +43,23 @@ namespace Game.Tests
             Assert.Contains("CSMapEditingSceneUIManager/invalidSetupOverlayObj [shown]", screen);
             Assert.DoesNotContain("CSMapCreatorInfoInputPanelManager [shown]", screen);
 
-            run.Do("click invalidSetupConfirmBtn").Do("click CSAdditionalObjectBehaviour[3]").Do("click removeBtn")
-                .Do("click CreativeSpaceMapCreationManager.OnCreateFinishBtnClick").Do("sec 4");
+            // Both obstacles removed, a crystal takes the first free tile (6,5), between the start and the goal (7,5).
+            run.Do("click invalidSetupConfirmBtn").Do("click CSAdditionalObjectBehaviour[3]").Do("click removeBtn").Do("click CSAdditionalObjectBehaviour[1]").Do("click removeBtn")
+                .Do("click Button_CreateCrystal").Do("click confirmBtn").Do("click CreativeSpaceMapCreationManager.OnCreateFinishBtnClick").Do("sec 4");
             screen = run.Do("type nameInputField Amy").Do("click CSMapCreatorInfoInputPanelManager.OnCreateBtnClick").Do("sec 6").Screen();
             Assert.Contains("CreativeSpaceQuestionDetailPanelManager [shown]", screen);
             JsonElement mission = PlayerRun.Sent(server, "missions")[0];
-            Assert.Equal(1, mission.GetProperty("traps").GetInt32());
+            Assert.Equal(1, mission.GetProperty("crystals").GetInt32());
             Assert.Contains("playLinkUrlTxt: https://creativespace.example/?qid=" + mission.GetProperty("uniqueId").GetString(), screen);
+
+            // Played: Turn right, Forward, Collect, Forward (a dropped block goes first, so they are dropped back to front).
+            run.Do("click CreativeSpaceQuestionDetailPanelManager.OnPlayBtnClick").Do("sec 5");
+            string[] blocks = { "LCActionBlocks[0]", "ActionsBlock(Clone)", "LCActionBlocks[0]", "LCActionBlocks[2]" };
+            for (int i = 0; i < blocks.Length; i++)
+                run.Do("down " + blocks[i]).Do("enter LCActionBlocksAnswer[" + i + "] LCCommandManager.mainPanelBaseCollider").Do("up " + blocks[i]);
+            screen = run.Do("click CSCodingGameManager.OnRunCommandBtnClick").Do("sec 20").Screen();
+            Assert.Contains("missionCompletedTitleText: Mission completed", screen);
+            Assert.Contains("collectedCrystalCountText: Collected <color=#FED90C>1</color>", screen);
         }
 
         [Fact]

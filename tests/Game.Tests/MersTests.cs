@@ -90,8 +90,8 @@ namespace Game.Tests
             Assert.StartsWith("== scene: LevelMap", amy.Do("click startGameButton").WaitFor("== scene: ARGameMode", 3));
             ben.Do("click LevelMapManagerOld.ChooseCollaborationPlanets").Do("click LevelMapManagerOld.EnterRoom 1");
             string screen = amy.WaitFor("playerList1/playerName: Ben Student");
-            Assert.Contains("LevelMapManagerOld/playerList/playerList0/playerName: Amy Student", screen);
-            Assert.Contains("LevelMapManagerOld/playerList/playerList1/playerName: Ben Student", screen);
+            Assert.Contains("LevelMapManagerOld/waitingRoom/playerList/playerList0/playerName: Amy Student", screen);
+            Assert.Contains("LevelMapManagerOld/waitingRoom/playerList/playerList1/playerName: Ben Student", screen);
             Assert.StartsWith("== scene: LevelMap", ben.Do("click startGameButton").WaitFor("== scene: ARGameMode", 3));
 
             amy.Do("click startGameButton");

@@ -12,10 +12,10 @@ namespace Game.Tests
         {
             (new[] { "down LCActionBlocks[0]", "enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider", "up LCActionBlocks[0]",
                 "down LCActionBlocks[2]", "drag LCActionBlocks[2] 960 0", "enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider", "up LCActionBlocks[2] 960 0" }, "Tutorial e 01 01 2"),
-            (new[] { "click SingleModeCodingGameManager.OnRunCommandBtnClick", "sec 10" }, "Tutorial e 01 01 3"),
-            (new[] { "click SingleModeCodingGameManager.OnStopCommandBtnClick", "sec 2" }, "Tutorial e 01 01 4"),
+            (new[] { "click runButton_Single", "sec 10" }, "Tutorial e 01 01 3"),
+            (new[] { "click stopButton", "sec 2" }, "Tutorial e 01 01 4"),
             (new[] { "down LCActionBlocksAnswer[1]", "drag LCActionBlocksAnswer[1] 100 100", "exit LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider", "up LCActionBlocksAnswer[0] 100 100" }, "Tutorial e 01 01 5"),
-            (new[] { "click SingleModeGameSceneManager.OnResetCommandsBtnClick", "sec 2" }, "Tutorial e 01 01 6"),
+            (new[] { "click resetButton", "sec 2" }, "Tutorial e 01 01 6"),
         };
 
         /// <summary>Closes the open tip (the first tap ends its typing).</summary>
@@ -55,7 +55,9 @@ namespace Game.Tests
                 Assert.Contains("TutorialManager/tutorialText: " + tip, run.WaitFor(tip, 60));
                 run.Do("click TutorialManager.CloseTutorialPanel");
             }
-            Assert.Contains("LCInGameTutorial/runButton [shown]", run.Screen());
+            // The program is free: a block dropped in offers the run button again.
+            Assert.Contains("LCCommandUIManager/runButton_Single [shown]", run.Do("down LCActionBlocks[0]")
+                .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[0]").Screen());
         }
 
         [Fact]
