@@ -577,7 +577,12 @@ namespace Player
             ["LCPlayerController.genderAnimator"] = Many(2),
             ["LCPlayerController.genderRuntimeAnimators"] = Many(2),
             ["LCPlayerController.genderSpaceman"] = Many(2),
-            ["LCStageMapManager.tileTypes"] = Many(2),
+            ["LCStageMapManager.tileTypes"] = Custom(owner => new[]
+            {
+                new TileType { name = "normal", tileVisualPrefab = Engine.MakePlaceholder(owner, "tileTypes0", true, true) },
+                new TileType { name = "broken", tileVisualPrefab = BrokenTilePrefab(owner) },
+            }),
+            ["LCStageMapManager.switchAndTargetPrefab"] = Custom(owner => new[] { SwitchAndDoorPrefab(owner) }),
             ["LearningCenterLanguageManager.localizedLabels"] = Many(8),
             ["LearningCenterLevelManager.planets"] = Many(3),
             ["LearningCenterLevelUIManager.backgroundAuraColorsDrawer"] = Many(4),
@@ -719,13 +724,36 @@ namespace Player
             return end;
         }
 
-        /// <summary>A crystal prefab: its CollectableItem of that type, and its trigger collider on a child named as the astronaut tells it.</summary>
+        /// <summary>A crystal prefab: its CollectableItem of that type, and its trigger collider on a child named as the astronaut tells it; its magic box (shown when it stands in one) is a trigger too.</summary>
         static GameObject CrystalPrefab(Component owner, string name, string colliderName, GameMapGeneralInfo.CollectableType type)
         {
             GameObject crystal = Engine.MakePlaceholder(owner, name, true, true, typeof(CollectableItem));
-            crystal.GetComponent<CollectableItem>().collectableType = type;
+            CollectableItem item = crystal.GetComponent<CollectableItem>();
+            item.collectableType = type;
             Engine.MakePlaceholder(crystal.transform, colliderName, true, false, typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
+            item.crystalBox = Engine.MakePlaceholder(crystal.transform, "magicBox", true, false, typeof(BoxCollider));
+            item.crystalBox.GetComponent<BoxCollider>().isTrigger = true;
             return crystal;
+        }
+
+        /// <summary>A floor switch and its door: the switch a trigger child of the pair, the door with its animator.</summary>
+        static GameObject SwitchAndDoorPrefab(Component owner)
+        {
+            FloorSwitchesAndDoor pair = Engine.MakePlaceholder(owner, "switchAndTargetPrefab", true, true, typeof(FloorSwitchesAndDoor)).GetComponent<FloorSwitchesAndDoor>();
+            pair.switchGameObject = Engine.MakePlaceholder(pair, "floorSwitch", true, false, typeof(BoxCollider));
+            pair.switchGameObject.GetComponent<BoxCollider>().isTrigger = true;
+            pair.TargetGameObject = Engine.MakePlaceholder(pair, "door", true, false, typeof(Animator));
+            pair.doorAnimator = pair.TargetGameObject.GetComponent<Animator>();
+            return pair.gameObject;
+        }
+
+        /// <summary>A cracked tile: its LCBrokenTile on a child of the tile, with the floor pieces that fall.</summary>
+        static GameObject BrokenTilePrefab(Component owner)
+        {
+            GameObject tile = Engine.MakePlaceholder(owner, "tileTypes1", true, true);
+            LCBrokenTile floor = Engine.MakePlaceholder(tile.transform, "brokenFloor", true, false, typeof(LCBrokenTile)).GetComponent<LCBrokenTile>();
+            floor.dangerFloors = Enumerable.Range(0, 3).Select(i => Engine.MakePlaceholder(floor, "dangerFloor" + i, true, false, typeof(Rigidbody))).ToArray();
+            return tile;
         }
 
         /// <summary>One button a language, named by it and wired to its OnButtonClick; an LC button's indicator starts hidden.</summary>

@@ -116,7 +116,8 @@ public class QrCodeScanningManager : MonoBehaviour
                 Color32[] centerPixels = camTexture.GetPixels32();
                 
                 // Decoder reads requestWidth and requestHeight from the fields, so they are set
-                // before queuing.
+                // before queuing; the flag is set here, so later frames queue no second decode.
+                isDecoding = true;
                 ThreadPool.QueueUserWorkItem(Decoder, centerPixels);
             }
             catch (Exception ex) 
@@ -153,8 +154,6 @@ public class QrCodeScanningManager : MonoBehaviour
 
     private void Decoder(object centerPixels)
     {
-        // The flag is set inside the worker, so it stays true for the length of the decode.
-        isDecoding = true;
         Color32[] centerPixelsToDecode = (Color32[])centerPixels;
         var result = barcodeReader.Decode(centerPixelsToDecode, requestWidth, requestHeight);
 

@@ -99,7 +99,7 @@ namespace Game.Tests
             Assert.StartsWith("== scene: InAppReport", screen);
             Assert.Contains("IARUIManager/userNameTxt: Amy Student", screen);
             Assert.Contains("tabNameTxt: Planet One", screen);
-            Assert.Contains("IARUIManager/missionPlayedTotalTxt:  / 3", screen);
+            Assert.Contains("IARUIManager/missionPlayedTotalTxt:  / 4", screen);
 
             Assert.Contains("IARUIManager/pageNumTxt: 2 / 4", run.Do("click IARManager.OnNextBtnClick").Do("sec 1").Screen());
             Assert.StartsWith("== scene: VerifyAppData", run.Do("click IARManager.OnBackBtnClick").Do("sec 3").Screen());

@@ -131,7 +131,7 @@ namespace Game.Tests
                 .Do("click LevelDeveloperMode.LoadDeveloperMode").Do("sec 1").Screen();
             Assert.Contains("buttonParent/levelButton(Clone)/questionName: question_201.json", screen);
 
-            screen = run.Do("click levelButton(Clone)[6]").Do("sec 5").Screen();
+            screen = run.Do("click levelButton(Clone)[7]").Do("sec 5").Screen();
             Assert.StartsWith("== scene: ARGameMode_Single_", screen);
             Assert.Contains("SingleModeGameSceneUIManager/missionNumberText: Mission 000", screen);
             Assert.Contains("commandsLimitText: 0/5", screen);
