@@ -793,8 +793,11 @@ namespace Player
         }
 
         /// <summary>Root panels that the scenes keep hidden until the code shows them.</summary>
-        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type> { typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager), typeof(ClassroomLoginPanelController), typeof(CRAssignmentPanelManager), typeof(QrCodeScanningManager),
-            typeof(StageDescriptionPanel), typeof(SettingsPanel) };
+        public static readonly HashSet<Type> HiddenRoots = new HashSet<Type>
+        {
+            typeof(CSMapCreatorInfoInputPanelManager), typeof(CreativeSpaceQuestionDetailPanelManager), typeof(ClassroomLoginPanelController),
+            typeof(CRAssignmentPanelManager), typeof(QrCodeScanningManager), typeof(StageDescriptionPanel), typeof(SettingsPanel)
+        };
 
         static void Build(string sceneName)
         {

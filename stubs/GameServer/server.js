@@ -267,8 +267,9 @@ const routes = {
     return envelope([]);
   },
   'POST /api/global/main': (body) => envelope({ lang: body.lang, product: body.product }),
-  'POST /api/question/level/list': (body) => {
+  'POST /api/question/level/list': (body, base, mers) => {
     const account = accountFor(body.token);
+    if (!mers) return failure(404, 'Not found'); // the MERS planets are the MERS server's
     if (!account) return failure(401, 'Token expired');
     const progress = progressFor(account, 'lc');
     return envelope(levelsOf('lc').map((level, i) => {
@@ -277,8 +278,9 @@ const routes = {
         totalStars: level.stages.reduce((n, st) => n + st.totalStars, 0), imagePath: '/images/planet_' + level.id + '.png' };
     }));
   },
-  'POST /api/question/stage/list': (body) => {
+  'POST /api/question/stage/list': (body, base, mers) => {
     const account = accountFor(body.token);
+    if (!mers) return failure(404, 'Not found');
     if (!account) return failure(401, 'Token expired');
     const levels = levelsOf('lc'), progress = progressFor(account, 'lc');
     const i = levels.findIndex(l => String(l.id) === String(body.levelId));
