@@ -11,6 +11,15 @@ namespace Player
 {
     public static partial class SceneTable
     {
+        /// <summary>The roots of a single game scene (declared before the table that reads it).</summary>
+        static readonly Type[] SingleGameScene =
+        {
+            typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager),
+            typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager),
+            typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial),
+            typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController)
+        };
+
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
         {
             ["VerifyAppData"] = new Type[]
@@ -41,29 +50,9 @@ namespace Player
                 typeof(LevelDeveloperMode)
             },
             ["InAppReport"] = new Type[] { typeof(IARManager), typeof(IARUIManager) },
-            ["ARGameMode_Single_ARKit"] = new Type[]
-            {
-                typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager),
-                typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager),
-                typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial),
-                typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController),
-                typeof(InGameDeveloperMode)
-            },
-            ["ARGameMode_Single_Vuforia"] = new Type[]
-            {
-                typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager),
-                typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager),
-                typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial),
-                typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController),
-                typeof(InGameDeveloperMode)
-            },
-            ["ARGameMode_Single_InteractiveLesson"] = new Type[]
-            {
-                typeof(GeneralLoadingScreen), typeof(GameSceneAssetRef), typeof(SingleModeGameSceneManager), typeof(SingleModeCodingGameManager),
-                typeof(SingleModeGameSceneUIManager), typeof(LCStageMapManager), typeof(LCCommandManager), typeof(LCCommandUIManager),
-                typeof(LCStageResult), typeof(ResultPanel), typeof(LCStarConditionManager), typeof(LCARModeManager), typeof(LCInGameTutorial),
-                typeof(TutorialManager), typeof(GameLanguageManager), typeof(InGameTutorialLanguageManager), typeof(CameraSlideController)
-            },
+            ["ARGameMode_Single_ARKit"] = SingleGameScene.Append(typeof(InGameDeveloperMode)).ToArray(),
+            ["ARGameMode_Single_Vuforia"] = SingleGameScene.Append(typeof(InGameDeveloperMode)).ToArray(),
+            ["ARGameMode_Single_InteractiveLesson"] = SingleGameScene,
             ["ARGameMode_Collaboration"] = new Type[]
             {
                 typeof(GameSceneAssetRef), typeof(CollaborationGameSceneManager), typeof(CollaborationCodingGameManager),
