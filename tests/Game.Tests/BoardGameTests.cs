@@ -35,7 +35,7 @@ namespace Game.Tests
         static void DropBlocks(PlayerRun run, int placed, params int[] paletteIndexes)
         {
             foreach (int index in paletteIndexes)
-                run.Do("down LCActionBlocks[" + index + "]").Do("enter LCActionBlocksAnswer[" + placed++ + "] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[" + index + "]");
+                run.DropBlock("LCActionBlocks[" + index + "]", placed++);
         }
 
         [Fact]

@@ -52,7 +52,7 @@ namespace Game.Tests
                 .Do("click MissionButtonController.OnMissionBtnClick").Do("sec 1")
                 .Do("click TextbookEditModeController.OnStageDescPanelStartBtnClick").Do("sec 5");
             for (int i = 0; i < 2; i++)
-                run.Do("down LCActionBlocks[0]").Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[0]");
+                run.DropBlock("LCActionBlocks[0]");
             run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30");
             Assert.StartsWith("== scene: ARGameMode_Single_InteractiveLesson", run.Screen());
 

@@ -16,9 +16,7 @@ namespace Game.Tests
                 .Do("click SelectCreativeLevelInfo.OnSelectLevelBtnClick").Do("sec 2")
                 .Do("click CreativeSpaceQuestionDetailPanelManager.OnPlayBtnClick").Do("sec 5");
             for (int i = 0; i < 2; i++)
-                run.Do("down DirectionalBlock(Clone)")
-                    .Do("enter LCActionBlocksAnswer[" + i + "] LCCommandManager.mainPanelBaseCollider")
-                    .Do("up DirectionalBlock(Clone)");
+                run.DropBlock("DirectionalBlock(Clone)", i);
             string screen = run.Do("click CSCodingGameManager.OnRunCommandBtnClick").Do("sec 20").Screen();
             Assert.StartsWith("== scene: ARGameMode_CreativeSpace", screen);
             Assert.Contains("missionCompletedTitleText: Mission completed", screen);
@@ -56,7 +54,7 @@ namespace Game.Tests
             run.Do("click CreativeSpaceQuestionDetailPanelManager.OnPlayBtnClick").Do("sec 5");
             string[] blocks = { "LCActionBlocks[0]", "ActionsBlock(Clone)", "LCActionBlocks[0]", "LCActionBlocks[2]" };
             for (int i = 0; i < blocks.Length; i++)
-                run.Do("down " + blocks[i]).Do("enter LCActionBlocksAnswer[" + i + "] LCCommandManager.mainPanelBaseCollider").Do("up " + blocks[i]);
+                run.DropBlock(blocks[i], i);
             screen = run.Do("click CSCodingGameManager.OnRunCommandBtnClick").Do("sec 20").Screen();
             Assert.Contains("missionCompletedTitleText: Mission completed", screen);
             Assert.Contains("collectedCrystalCountText: Collected <color=#FED90C>1</color>", screen);

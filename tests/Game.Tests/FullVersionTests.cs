@@ -34,14 +34,9 @@ namespace Game.Tests
             PlayerRun run = AccountTests.LogIn(new PlayerRun(serverUrl: server.Url), "student123").Do("click VerifyAppData.OnFullVersionBtnClick");
             for (int i = 0; i < 9; i++) run.Do("click TutorialManager.CloseTutorialPanel");
             run.Do("click SelectQuestionPanelBase.OnSelectBtnClick").Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton").Do("sec 3");
-            DropBlocks(run, "LCActionBlocks[0]", "LCActionBlocks[0]");
+            run.DropBlock("LCActionBlocks[0]").DropBlock("LCActionBlocks[0]");
             Assert.Contains("SingleModeGameSceneUIManager/missionNumberText: Mission 002", run.Do("click runButton_Single").Do("sec 30").Do("click ResultPanel.OnClickNextButton").Do("sec 5").Screen());
             return run;
-        }
-
-        static void DropBlocks(PlayerRun run, params string[] blocks)
-        {
-            foreach (string block in blocks) run.Do("down " + block).Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up " + block);
         }
 
         const string Forward = "LCActionBlocks[0]", TurnLeft = "LCActionBlocks[1]", Collect = "ActionsBlock(Clone)";
@@ -52,7 +47,7 @@ namespace Game.Tests
             using Player.GameServerProcess server = PlayerRun.ServerWithAccounts(FullVersionAndExplorer);
             using PlayerRun run = OpenTheSwitchMission(server);
             Assert.Contains("magicBoxParent/starPrefab(Clone)/magicBox [shown]", run.Screen());
-            DropBlocks(run, Forward, Forward, Forward, Collect, Forward, Forward);
+            foreach (string block in new[] { Forward, Forward, Forward, Collect, Forward, Forward }) run.DropBlock(block);
             string screen = run.Do("click runButton_Single").Do("sec 30").Screen();
             Assert.Contains("ResultPanel/crystalText: 1/1", screen);
             Assert.Contains("ResultPanel/stars2 [shown]", screen);
@@ -65,7 +60,7 @@ namespace Game.Tests
             using Player.GameServerProcess server = PlayerRun.ServerWithAccounts(FullVersionAndExplorer);
             using PlayerRun run = OpenTheSwitchMission(server);
             // Onto the cracked floor and back, then the way to the goal, which now starts on the broken floor.
-            DropBlocks(run, Forward, TurnLeft, TurnLeft, Forward, TurnLeft, TurnLeft, Forward, Forward, Forward, Collect, Forward, Forward);
+            foreach (string block in new[] { Forward, TurnLeft, TurnLeft, Forward, TurnLeft, TurnLeft, Forward, Forward, Forward, Collect, Forward, Forward }) run.DropBlock(block);
             string screen = run.Do("click runButton_Single").Do("sec 40").Screen();
             Assert.Contains("LCStageResult/energyBarPercentageText: 0/1", screen);
             Assert.DoesNotContain("ResultPanel/resultPanel [shown]", screen);

@@ -64,7 +64,7 @@ namespace Game.Tests
 
             run.Do("click levelOneStageContainer0/stageObjectsParent/stage1/stageImage").Do("click LevelMapManager.GoToGame");
             for (int i = 0; i < 2; i++)
-                run.Do("down LCActionBlocks[0]").Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[0]");
+                run.DropBlock("LCActionBlocks[0]");
             run.Do("click SingleModeCodingGameManager.OnRunCommandBtnClick").Do("sec 30");
             screen = run.Screen();
             Assert.Contains("ResultPanel/stars2 [shown]", screen);

@@ -43,9 +43,7 @@ namespace Game.Tests
                 Assert.StartsWith("== scene: ARGameMode_Collaboration", run.WaitFor("== scene: ARGameMode_Collaboration"));
                 run.Do("sec 2");
                 for (int i = 0; i < 2; i++)
-                    run.Do("down LCActionBlocks[0]")
-                        .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
-                        .Do("up LCActionBlocks[0]");
+                    run.DropBlock("LCActionBlocks[0]");
                 run.Do("click CollaborationCodingGameManager.OnReadyBtnClick");
                 if (run == amy) Assert.Contains("otherPlayersPanelTransform/otherPlayer0/readyCase [shown]", ben.WaitFor("readyCase [shown]"));
             }

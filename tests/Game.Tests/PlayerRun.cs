@@ -77,6 +77,10 @@ namespace Game.Tests
             return this;
         }
 
+        /// <summary>Drags a block (palette or program) onto the main panel and lets go; `dragged` is the index the dragged block has among the answer blocks (see README).</summary>
+        public PlayerRun DropBlock(string block, int dragged = 0) =>
+            Do("down " + block).Do("enter LCActionBlocksAnswer[" + dragged + "] LCCommandManager.mainPanelBaseCollider").Do("up " + block);
+
         /// <summary>What `show` prints: the scene's name, then the visible texts and shown objects.</summary>
         public string Screen()
         {

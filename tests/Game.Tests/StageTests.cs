@@ -35,9 +35,7 @@ namespace Game.Tests
                 CloseTip(run);
             }
             for (int i = 0; i < blocks; i++)
-                run.Do("down LCActionBlocks[0]")
-                    .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider")
-                    .Do("up LCActionBlocks[0]");
+                run.DropBlock("LCActionBlocks[0]");
         }
 
         [Fact]
@@ -48,7 +46,7 @@ namespace Game.Tests
             Assert.Contains("TutorialManager/tutorialText: Tutorial e 01 01 1", run.WaitFor("Tutorial e 01 01 1", 60));
             // Until its step, a Turn right is refused.
             Assert.DoesNotContain("actionText: Turn right", run.Do("click TutorialManager.CloseTutorialPanel")
-                .Do("down LCActionBlocks[2]").Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[2]").Screen());
+                .DropBlock("LCActionBlocks[2]").Screen());
             foreach ((string[] commands, string tip) in TutorialSteps)
             {
                 foreach (string command in commands) run.Do(command);
