@@ -95,6 +95,13 @@ namespace Player
             ["ARBoardGameResultPanelViewPresenter.viewSolutionTitleText"] = Custom(owner => DialogText(((ARBoardGameResultPanelViewPresenter)owner).viewSolutionObj, "viewSolutionTitleText")),
             ["ARBoardGameResultPanelViewPresenter.viewSolutionDescriptionText"] = Custom(owner => DialogText(((ARBoardGameResultPanelViewPresenter)owner).viewSolutionObj, "viewSolutionDescriptionText")),
             ["ARBoardGameResultPanelViewPresenter.viewBtnText"] = Custom(owner => DialogText(((ARBoardGameResultPanelViewPresenter)owner).viewSolutionObj, "viewBtnText")),
+            ["EndGamePanelUIManager.missionCompletedTxt"] = EndPanelText("missionCompletedTxt"),
+            ["EndGamePanelUIManager.commentTxt"] = EndPanelText("commentTxt"),
+            ["EndGamePanelUIManager.smallCommentTxt"] = EndPanelText("smallCommentTxt"),
+            ["EndGamePanelUIManager.usedFootstepTxt"] = EndPanelText("usedFootstepTxt"),
+            ["EndGamePanelUIManager.usedCommandTxt"] = EndPanelText("usedCommandTxt"),
+            ["EndGamePanelUIManager.dialogBox"] = Inactive(),
+            ["EndGamePanelUIManager.dialogTxt"] = EndPanelText("dialogTxt", inDialog: true),
             ["SpeedMatchCoreGameManager.virtualButtonPositions"] = Custom(owner => ARBoardVariable.SPEEMATCH_STARTPOS_POSITION_DICT
                 .Select(corner => corner.Key.ToString().StartsWith("Right") ? new Position(corner.Value.x + ARBoardVariable.GAME2_EACH_SIDE_WIDTH_HEIGHT, corner.Value.y) : corner.Value).ToArray()),
             ["SpeedMatchCoreGameUIManager.preGameErrorDialogTxt"] = Custom(owner => Engine.MakePlaceholder(((SpeedMatchCoreGameUIManager)owner).preGameErrorDialog.transform, "preGameErrorDialogTxt", true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>()),
@@ -175,6 +182,13 @@ namespace Player
             for (int i = 0; i < 8; i++) Engine.MakePlaceholder(holder.transform, name + i, false, false);
             return holder;
         }
+
+        /// <summary>A text of the end panel, inside its background (or its dialog box), which the panel shows and hides.</summary>
+        static Part EndPanelText(string name, bool inDialog = false) => Custom(owner =>
+        {
+            EndGamePanelUIManager panel = (EndGamePanelUIManager)owner;
+            return Engine.MakePlaceholder((inDialog ? panel.dialogBox : panel.spaceWalkBackground).transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        });
 
         static ARBGPlayerController CharacterPart(GameObject model) => model.GetComponent<ARBGPlayerController>();
 

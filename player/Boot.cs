@@ -26,7 +26,8 @@ namespace Player
             set.plLogURL = serverUrl;
             set.codingGalaxyWebBaseURL = serverUrl + "/web";
             set.socketURL = serverUrl + "/socket.io/";
-            // The older level list's fixed host (GameDataConstant.GetAllLevelURL) is this server too, unless the setting names others.
+            // The older level list's fixed host (GameDataConstant.GetAllLevelURL) is this server too,
+            // unless the setting names others.
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_REDIRECT_HOSTS")))
                 Environment.SetEnvironmentVariable("GAME_REDIRECT_HOSTS", "stg.vendor.example");
             manager.SetRuntimeGameConfig(set);

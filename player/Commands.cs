@@ -228,7 +228,11 @@ namespace Player
 
         static string Path(Transform t) => t.parent == null ? "/" + t.name : Path(t.parent) + "/" + t.name;
 
-        /// <summary>The active scene's name, then each visible text and input, and each object the scripts have shown, in hierarchy order; then where a moved character stands, an open web view's page and what the debug GUI drew.</summary>
+        /// <summary>
+        /// The active scene's name, then each visible text and input, and each object the scripts have shown,
+        /// in hierarchy order; then where a moved character stands, an open web view's page and what the debug
+        /// GUI drew.
+        /// </summary>
         public static string Show()
         {
             StringBuilder sb = new StringBuilder();

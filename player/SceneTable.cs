@@ -615,6 +615,7 @@ namespace Player
             ["StageMapManager.cameraPosition"] = Many(5),
             ["StageMapManager.cameraRotation"] = Many(5),
             ["StageMapManager.tileTypes"] = Many(2),
+            ["StageMapManager.switchAndTargetPrefab"] = Custom(owner => new[] { SwitchAndDoorPrefab(owner) }),
             ["StageResult.playerControllers"] = Custom(ScenePlayers),
             ["StageMapManager.playerControllers"] = Custom(ScenePlayers),
             ["StageResult.resultPanels"] = Many(2),

@@ -130,7 +130,8 @@ public class LCGameSocket : Singleton<LCGameSocket>
                 singleModeCodingGameManager = FindObjectOfType<SingleModeCodingGameManager>();
             }
 
-            if (scene.name == GameManager.GetGameSceneName(GameDataCtx.InGameGameMode.Collaboration) || scene.name == GameManager.GetGameSceneName(GameDataCtx.InGameGameMode.ACG))
+            if (scene.name == GameManager.GetGameSceneName(GameDataCtx.InGameGameMode.Collaboration) ||
+                scene.name == GameManager.GetGameSceneName(GameDataCtx.InGameGameMode.ACG))
             {
                 //for collaboration mode and its replay
                 collaborationCodingGameManager = FindObjectOfType<CollaborationCodingGameManager>();

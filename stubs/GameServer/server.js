@@ -304,12 +304,8 @@ const routes = {
     const result = room ? [{ group_id: room.id, group_unique_id: room.id, status: room.status, is_auto_start: 0, question_id: room.questionId, order: 1, filename_ref: 'question_' + room.questionId + '.json', is_overed: room.status === 'ROUND_ENDED' ? 1 : 0 }] : [];
     return { success: true, errors: [], messages: [], result: result, result_info: {} };
   },
-  // The older level list: the planets' names, and a planet's map.
+  // The older level list: the planets' names.
   'GET /arcoding/editor/GetAllLevels.php': () => levelsOf('lc').map(level => level.levelName.en_US),
-  'GET /arcoding/editor/GetLevel.php': (body) => {
-    const level = levelsOf('lc').find(l => l.levelName.en_US === body.level);
-    return level ? map(level.stages[0].questions[0].fileName) : failure(404, 'No such level');
-  },
   'POST /api/privateUse/getAllQuestions': (body) => !accountFor(String(body.authorization || '').replace(/^Bearer /, '')) ? failure(401, 'Token expired') : envelope(allQuestions()
     .filter(x => (!body.levelId || String(x.level.id) === String(body.levelId)) && (!body.stageId || String(x.stage.id) === String(body.stageId)))
     .map(x => ({ id: x.question.id, filename_ref: x.question.fileName }))),

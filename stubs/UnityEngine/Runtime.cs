@@ -1,6 +1,6 @@
 // Stand-in for Unity's Time, Debug, Application, PlayerPrefs, Screen, SystemInfo and Input. Time is
 // simulated (a fixed step per frame); PlayerPrefs live in a file of the data folder; the data
-// folder comes from the setting GAME_DATA_DIR and the project folder from GAME_SRC_DIR.
+// folder comes from the setting GAME_DATA_DIR; the project folder is the one holding src/Game.csproj.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -119,8 +119,6 @@ namespace UnityEngine
         {
             get
             {
-                string env = Environment.GetEnvironmentVariable("GAME_SRC_DIR");
-                if (!string.IsNullOrEmpty(env)) return env;
                 for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
                     if (File.Exists(Path.Combine(d.FullName, "src", "Game.csproj"))) return Path.Combine(d.FullName, "src");
                 return Path.Combine(Directory.GetCurrentDirectory(), "src");

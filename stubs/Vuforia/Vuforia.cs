@@ -89,7 +89,7 @@ namespace Vuforia
     {
         public static VuforiaBehaviour Instance => FindObjectOfType<VuforiaBehaviour>();
 
-        // A stopped camera sees no marker: each is lost while it is off, and seen again when it is back on.
+        /// <summary>A stopped camera sees no marker: each is lost while it is off, and seen again when it is back on.</summary>
         void OnEnable() => ReportAll();
         void OnDisable() => ReportAll();
         static void ReportAll() { foreach (TrackableBehaviour t in FindObjectsOfType<TrackableBehaviour>(true)) t.Report(false); }

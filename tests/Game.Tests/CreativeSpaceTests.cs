@@ -8,26 +8,7 @@ namespace Game.Tests
     public class CreativeSpaceTests
     {
         [Fact]
-        public void APlayedCreativeSpaceMissionEndsAtItsGoalAndTheAnswerGoesToTheServer()
-        {
-            using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
-            using PlayerRun run = new PlayerRun(serverUrl: server.Url, configSet: "Classroom Production");
-            run.Do("click ClassroomManager.OnCreativeSpaceBtnClick").Do("sec 3")
-                .Do("click SelectCreativeLevelInfo.OnSelectLevelBtnClick").Do("sec 2")
-                .Do("click CreativeSpaceQuestionDetailPanelManager.OnPlayBtnClick").Do("sec 5");
-            for (int i = 0; i < 2; i++)
-                run.DropBlock("DirectionalBlock(Clone)", i);
-            string screen = run.Do("click CSCodingGameManager.OnRunCommandBtnClick").Do("sec 20").Screen();
-            Assert.StartsWith("== scene: ARGameMode_CreativeSpace", screen);
-            Assert.Contains("missionCompletedTitleText: Mission completed", screen);
-
-            JsonElement play = PlayerRun.Sent(server, "plays").EnumerateArray().Single();
-            Assert.Equal("complete", play.GetProperty("status").GetString());
-            Assert.Equal(2, play.GetProperty("trialsList")[0].GetProperty("answer").GetArrayLength());
-        }
-
-        [Fact]
-        public void AMissionBuiltInTheEditorIsCheckedForAReachableGoalAndUploaded()
+        public void AMissionBuiltInTheEditorIsCheckedForAReachableGoalUploadedAndPlayedAndItsAnswerGoesToTheServer()
         {
             using Player.GameServerProcess server = new Player.GameServerProcess(Player.GameServerProcess.FreePort());
             using PlayerRun run = new PlayerRun(serverUrl: server.Url, configSet: "Classroom Production");
@@ -58,6 +39,9 @@ namespace Game.Tests
             screen = run.Do("click CSCodingGameManager.OnRunCommandBtnClick").Do("sec 20").Screen();
             Assert.Contains("missionCompletedTitleText: Mission completed", screen);
             Assert.Contains("collectedCrystalCountText: Collected <color=#FED90C>1</color>", screen);
+            JsonElement play = PlayerRun.Sent(server, "plays").EnumerateArray().Single();
+            Assert.Equal("complete", play.GetProperty("status").GetString());
+            Assert.Equal(4, play.GetProperty("trialsList")[0].GetProperty("answer").GetArrayLength());
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Game.Tests
             Assert.Contains("TutorialManager/tutorialText: Learning center tutorial1", screen);
             Assert.DoesNotContain("playgroundPanel [shown]", run.Do("click LearningCenterLevelManager.OnClickPlayWithFriendsButton").Screen());
 
-            for (int i = 0; i < 8; i++) run.Do("click TutorialManager.CloseTutorialPanel");
+            for (int i = 0; i < 7; i++) run.Do("click TutorialManager.CloseTutorialPanel");
             screen = run.Do("click LearningCenterLevelManager.OnClickPlayWithFriendsButton").Screen();
             Assert.Contains("LearningCenterLevelManager/playgroundPanel [shown]", screen);
             Assert.DoesNotContain("TutorialManager/overlay [shown]", screen);
@@ -28,42 +28,36 @@ namespace Game.Tests
             Assert.DoesNotContain("levelSelectOverlay [shown]", screen);
         }
 
-        /// <summary>Behind the licence, the first planet's first mission played (two Forwards) and Next: its second, with a cracked floor, a switch, a magic box and a door on the way to the goal.</summary>
-        static PlayerRun OpenTheSwitchMission(Player.GameServerProcess server)
-        {
-            PlayerRun run = AccountTests.LogIn(new PlayerRun(serverUrl: server.Url), "student123").Do("click VerifyAppData.OnFullVersionBtnClick");
-            for (int i = 0; i < 9; i++) run.Do("click TutorialManager.CloseTutorialPanel");
-            run.Do("click SelectQuestionPanelBase.OnSelectBtnClick").Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton").Do("sec 3");
-            run.DropBlock("LCActionBlocks[0]").DropBlock("LCActionBlocks[0]");
-            Assert.Contains("SingleModeGameSceneUIManager/missionNumberText: Mission 002", run.Do("click runButton_Single").Do("sec 30").Do("click ResultPanel.OnClickNextButton").Do("sec 5").Screen());
-            return run;
-        }
-
         const string Forward = "LCActionBlocks[0]", TurnLeft = "LCActionBlocks[1]", Collect = "ActionsBlock(Clone)";
 
         [Fact]
-        public void TheSwitchOpensTheDoorAndTheMagicBoxShowsTheCrystalThatCollectTakesOnTheWayToTheGoal()
+        public void TheCrackedFloorRefusesTheWayBackOnceLeftAndTheSwitchAndTheMagicBoxLeadAProgramToTheGoalAndItsCrystal()
         {
             using Player.GameServerProcess server = PlayerRun.ServerWithAccounts(FullVersionAndExplorer);
-            using PlayerRun run = OpenTheSwitchMission(server);
-            Assert.Contains("magicBoxParent/starPrefab(Clone)/magicBox [shown]", run.Screen());
+            using PlayerRun run = AccountTests.LogIn(new PlayerRun(serverUrl: server.Url), "student123").Do("click VerifyAppData.OnFullVersionBtnClick");
+            // The first-run tips (the first tap of each ends its typing), then the first mission played and Next.
+            for (int i = 0; i < 8; i++) run.Do("click TutorialManager.CloseTutorialPanel");
+            run.Do("click SelectQuestionPanelBase.OnSelectBtnClick").Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton").Do("sec 3");
+            run.DropBlock(Forward).DropBlock(Forward);
+            string screen = run.Do("click runButton_Single").Do("sec 30").Do("click ResultPanel.OnClickNextButton").Do("sec 5").Screen();
+            Assert.Contains("SingleModeGameSceneUIManager/missionNumberText: Mission 002", screen);
+
+            // Onto the cracked floor and back, then the way to the goal over it: refused, the box never reached.
+            foreach (string block in new[] { Forward, TurnLeft, TurnLeft, Forward, TurnLeft, TurnLeft, Forward, Forward, Forward, Collect, Forward, Forward })
+                run.DropBlock(block);
+            screen = run.Do("click runButton_Single").Do("sec 40").Screen();
+            Assert.Contains("LCCommandUIManager/commandsLimitText: 12/12", screen);
+            Assert.Contains("magicBoxParent/starPrefab(Clone)/magicBox [shown]", screen);
+            Assert.Contains("LCStageResult/energyBarPercentageText: 0/1", screen);
+            Assert.DoesNotContain("ResultPanel/resultPanel [shown]", screen);
+
+            // Reset mends the floor; the same way to the goal opens the door with the switch and the box with the crystal.
+            run.Do("click resetButton").Do("sec 3");
             foreach (string block in new[] { Forward, Forward, Forward, Collect, Forward, Forward }) run.DropBlock(block);
-            string screen = run.Do("click runButton_Single").Do("sec 30").Screen();
+            screen = run.Do("click runButton_Single").Do("sec 30").Screen();
             Assert.Contains("ResultPanel/crystalText: 1/1", screen);
             Assert.Contains("ResultPanel/stars2 [shown]", screen);
             Assert.DoesNotContain("magicBox [shown]", screen);
-        }
-
-        [Fact]
-        public void TheCrackedFloorBreaksOnceLeftSoAProgramThatCrossesItAgainEndsWithoutAResult()
-        {
-            using Player.GameServerProcess server = PlayerRun.ServerWithAccounts(FullVersionAndExplorer);
-            using PlayerRun run = OpenTheSwitchMission(server);
-            // Onto the cracked floor and back, then the way to the goal, which now starts on the broken floor.
-            foreach (string block in new[] { Forward, TurnLeft, TurnLeft, Forward, TurnLeft, TurnLeft, Forward, Forward, Forward, Collect, Forward, Forward }) run.DropBlock(block);
-            string screen = run.Do("click runButton_Single").Do("sec 40").Screen();
-            Assert.Contains("LCStageResult/energyBarPercentageText: 0/1", screen);
-            Assert.DoesNotContain("ResultPanel/resultPanel [shown]", screen);
         }
 
         [Fact]

@@ -77,9 +77,9 @@ namespace Game.Tests
             return this;
         }
 
-        /// <summary>Drags a block (palette or program) onto the main panel and lets go; `dragged` is the index the dragged block has among the answer blocks (see README).</summary>
+        /// <summary>Drags a block (palette or program) onto the main panel, below its last block, and lets go; `dragged` is the index the dragged block has among the answer blocks (see README).</summary>
         public PlayerRun DropBlock(string block, int dragged = 0) =>
-            Do("down " + block).Do("enter LCActionBlocksAnswer[" + dragged + "] LCCommandManager.mainPanelBaseCollider").Do("up " + block);
+            Do("down " + block).Do("drag " + block + " 960 -2000").Do("enter LCActionBlocksAnswer[" + dragged + "] LCCommandManager.mainPanelBaseCollider").Do("up " + block + " 960 -2000");
 
         /// <summary>What `show` prints: the scene's name, then the visible texts and shown objects.</summary>
         public string Screen()

@@ -42,7 +42,7 @@ namespace Game.Tests
         public void TheFirstMissionsTutorialStepsShowInTurnAndFreeTheProgramAtTheEnd()
         {
             using PlayerRun run = new PlayerRun();
-            run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("click SelectQuestionPanelBase.OnSelectBtnClick").Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton");
+            run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("sec 1").Do("click SelectQuestionPanelBase.OnSelectBtnClick").Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton");
             Assert.Contains("TutorialManager/tutorialText: Tutorial e 01 01 1", run.WaitFor("Tutorial e 01 01 1", 60));
             // Until its step, a Turn right is refused.
             Assert.DoesNotContain("actionText: Turn right", run.Do("click TutorialManager.CloseTutorialPanel")
@@ -54,8 +54,7 @@ namespace Game.Tests
                 run.Do("click TutorialManager.CloseTutorialPanel");
             }
             // The program is free: a block dropped in offers the run button again.
-            Assert.Contains("LCCommandUIManager/runButton_Single [shown]", run.Do("down LCActionBlocks[0]")
-                .Do("enter LCActionBlocksAnswer[0] LCCommandManager.mainPanelBaseCollider").Do("up LCActionBlocks[0]").Screen());
+            Assert.Contains("LCCommandUIManager/runButton_Single [shown]", run.DropBlock("LCActionBlocks[0]").Screen());
         }
 
         [Fact]
@@ -125,7 +124,7 @@ namespace Game.Tests
             Assert.Contains("\"code\":401", client.PostAsync(server.Url + "/api/privateUse/getAllQuestions", new StringContent("")).Result.Content.ReadAsStringAsync().Result);
 
             using PlayerRun run = new PlayerRun(serverUrl: server.Url);
-            string screen = run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("click SelectQuestionPanelBase.OnSelectBtnClick")
+            string screen = run.Do("click VerifyAppData.OnHourOfCodeProgramBtnClick").Do("sec 1").Do("click SelectQuestionPanelBase.OnSelectBtnClick")
                 .Do("click LevelDeveloperMode.LoadDeveloperMode").Do("sec 1").Screen();
             Assert.Contains("buttonParent/levelButton(Clone)/questionName: question_201.json", screen);
 
