@@ -11,7 +11,7 @@
 //   web <url>                           a tap on a link in the open web view
 //   gui <label>                         a press on the debug GUI's button with that label
 //   wait <frames> | sec <seconds>       let time pass
-//   show                                the active scene's name, the visible texts and an open web view's page
+//   show                                the active scene's name, the visible texts and an open web view's address
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -230,7 +230,7 @@ namespace Player
 
         /// <summary>
         /// The active scene's name, then each visible text and input, and each object the scripts have shown,
-        /// in hierarchy order; then where a moved character stands, an open web view's page and what the debug
+        /// in hierarchy order; then where a moved character stands, an open web view's address and what the debug
         /// GUI drew.
         /// </summary>
         public static string Show()
