@@ -104,7 +104,7 @@ namespace Player
             ["EndGamePanelUIManager.dialogTxt"] = EndPanelText("dialogTxt", inDialog: true),
             ["SpeedMatchCoreGameManager.virtualButtonPositions"] = Custom(owner => ARBoardVariable.SPEEMATCH_STARTPOS_POSITION_DICT
                 .Select(corner => corner.Key.ToString().StartsWith("Right") ? new Position(corner.Value.x + ARBoardVariable.GAME2_EACH_SIDE_WIDTH_HEIGHT, corner.Value.y) : corner.Value).ToArray()),
-            ["SpeedMatchCoreGameUIManager.preGameErrorDialogTxt"] = Custom(owner => Engine.MakePlaceholder(((SpeedMatchCoreGameUIManager)owner).preGameErrorDialog.transform, "preGameErrorDialogTxt", true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>()),
+            ["SpeedMatchCoreGameUIManager.preGameErrorDialogTxt"] = Custom(owner => DialogText(((SpeedMatchCoreGameUIManager)owner).preGameErrorDialog, "preGameErrorDialogTxt")),
             ["SpeedMatchCoreGameUIManager.collectedAnswerPanel"] = Custom(owner => HiddenIcons(owner, "collectedAnswerPanel")),
             ["SpeedMatchCoreGameUIManager.leftPlayerQuestionHolder"] = Custom(owner => HiddenIcons(owner, "leftPlayerQuestionHolder")),
             ["SpeedMatchCoreGameUIManager.rightPlayerQuestionHolder"] = Custom(owner => HiddenIcons(owner, "rightPlayerQuestionHolder")),
@@ -185,10 +185,7 @@ namespace Player
 
         /// <summary>A text of the end panel, inside its background (or its dialog box), which the panel shows and hides.</summary>
         static Part EndPanelText(string name, bool inDialog = false) => Custom(owner =>
-        {
-            EndGamePanelUIManager panel = (EndGamePanelUIManager)owner;
-            return Engine.MakePlaceholder((inDialog ? panel.dialogBox : panel.spaceWalkBackground).transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
-        });
+            DialogText(inDialog ? ((EndGamePanelUIManager)owner).dialogBox : ((EndGamePanelUIManager)owner).spaceWalkBackground, name));
 
         static ARBGPlayerController CharacterPart(GameObject model) => model.GetComponent<ARBGPlayerController>();
 

@@ -171,7 +171,7 @@ namespace Player
         public static Part Custom(Func<Component, object> build) => new Part { Build = build };
 
         /// <summary>A text of the loading screen, drawn on its canvas.</summary>
-        static Part InCanvas(string name) => Custom(owner => Engine.MakePlaceholder(((GeneralLoadingScreen)owner).canvas.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
+        static Part InCanvas(string name) => Custom(owner => DialogText(((GeneralLoadingScreen)owner).canvas, name));
 
         /// <summary>A prefab that is a button: this component on it, and a click that calls the handler onClick picks.</summary>
         static T ButtonPrefab<T>(Component owner, string name, Func<T, UnityEngine.Events.UnityAction> onClick, params Type[] more) where T : Component
@@ -208,7 +208,7 @@ namespace Player
             return dialog;
         }
 
-        /// <summary>A text of a solution dialog.</summary>
+        /// <summary>A text inside a dialog or panel.</summary>
         static UnityEngine.UI.Text DialogText(GameObject dialog, string name) =>
             Engine.MakePlaceholder(dialog.transform, name, true, false, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
 
