@@ -28,18 +28,22 @@ namespace Game.Tests
             Assert.DoesNotContain("levelSelectOverlay [shown]", screen);
         }
 
-        const string Forward = "LCActionBlocks[0]", TurnLeft = "LCActionBlocks[1]", Collect = "ActionsBlock(Clone)";
+        const string Forward = "LCActionBlocks[0]", TurnLeft = "LCActionBlocks[1]", TurnRight = "LCActionBlocks[2]", Collect = "ActionsBlock(Clone)";
 
         [Fact]
         public void TheCrackedFloorRefusesTheWayBackOnceLeftAndTheSwitchAndTheMagicBoxLeadAProgramToTheGoalAndItsCrystal()
         {
             using Player.GameServerProcess server = PlayerRun.ServerWithAccounts(FullVersionAndExplorer);
             using PlayerRun run = AccountTests.LogIn(new PlayerRun(serverUrl: server.Url), "student123").Do("click VerifyAppData.OnFullVersionBtnClick");
-            // The first-run tips (the first tap of each ends its typing), then the first mission played and Next.
+            // The first-run tips (the first tap of each ends its typing), then the first mission played in
+            // more commands than its two-Forward answer (one star) and Next.
             for (int i = 0; i < 8; i++) run.Do("click TutorialManager.CloseTutorialPanel");
             run.Do("click SelectQuestionPanelBase.OnSelectBtnClick").Do("click LearningCenterLevelManager.OnClickStageDescriptionPlayButton").Do("sec 3");
-            run.DropBlock(Forward).DropBlock(Forward);
-            string screen = run.Do("click runButton_Single").Do("sec 30").Do("click ResultPanel.OnClickNextButton").Do("sec 5").Screen();
+            run.DropBlock(Forward).DropBlock(TurnLeft).DropBlock(TurnRight).DropBlock(Forward);
+            string screen = run.Do("click runButton_Single").Do("sec 30").Screen();
+            Assert.Contains("ResultPanel/stars0 [shown]", screen);
+            Assert.DoesNotContain("ResultPanel/stars1 [shown]", screen);
+            screen = run.Do("click ResultPanel.OnClickNextButton").Do("sec 5").Screen();
             Assert.Contains("SingleModeGameSceneUIManager/missionNumberText: Mission 002", screen);
 
             // Onto the cracked floor and back, then the way to the goal over it: refused, the box never reached.
