@@ -101,7 +101,7 @@ namespace Player
             ["EndGamePanelUIManager.usedFootstepTxt"] = EndPanelText("usedFootstepTxt"),
             ["EndGamePanelUIManager.usedCommandTxt"] = EndPanelText("usedCommandTxt"),
             ["EndGamePanelUIManager.dialogBox"] = Inactive(),
-            ["EndGamePanelUIManager.dialogTxt"] = EndPanelText("dialogTxt", inDialog: true),
+            ["EndGamePanelUIManager.dialogTxt"] = Custom(owner => DialogText(((EndGamePanelUIManager)owner).dialogBox, "dialogTxt")),
             ["SpeedMatchCoreGameManager.virtualButtonPositions"] = Custom(owner => ARBoardVariable.SPEEMATCH_STARTPOS_POSITION_DICT
                 .Select(corner => corner.Key.ToString().StartsWith("Right") ? new Position(corner.Value.x + ARBoardVariable.GAME2_EACH_SIDE_WIDTH_HEIGHT, corner.Value.y) : corner.Value).ToArray()),
             ["SpeedMatchCoreGameUIManager.preGameErrorDialogTxt"] = Custom(owner => DialogText(((SpeedMatchCoreGameUIManager)owner).preGameErrorDialog, "preGameErrorDialogTxt")),
@@ -183,9 +183,8 @@ namespace Player
             return holder;
         }
 
-        /// <summary>A text of the end panel, inside its background (or its dialog box), which the panel shows and hides.</summary>
-        static Part EndPanelText(string name, bool inDialog = false) => Custom(owner =>
-            DialogText(inDialog ? ((EndGamePanelUIManager)owner).dialogBox : ((EndGamePanelUIManager)owner).spaceWalkBackground, name));
+        /// <summary>A text of the end panel, inside its background, which the panel shows and hides.</summary>
+        static Part EndPanelText(string name) => Custom(owner => DialogText(((EndGamePanelUIManager)owner).spaceWalkBackground, name));
 
         static ARBGPlayerController CharacterPart(GameObject model) => model.GetComponent<ARBGPlayerController>();
 
