@@ -68,6 +68,8 @@ public class ARBGCommandUIManager : CommandUIManagerBase
     /// </summary>
     private Dictionary<CommandManagerDetails.PanelType, LCActionBlocksAnswer> currentHighlightBlockDict = new Dictionary<CommandManagerDetails.PanelType, LCActionBlocksAnswer>();
 
+    private Coroutine mainPanelScrollAnim;
+
 
     void Start()
     {
@@ -384,7 +386,11 @@ public class ARBGCommandUIManager : CommandUIManagerBase
             case CommandManagerDetails.PanelType.MainPanel:
                 // Only main-panel steps start a scroll animation, but every step moves the
                 // highlight.
-                StartCoroutine(ShowMainPanelRunningCommandDisplayAnim(operationStepDetails.actionBlocksAnswer));
+                if (mainPanelScrollAnim != null)
+                {
+                    StopCoroutine(mainPanelScrollAnim);
+                }
+                mainPanelScrollAnim = StartCoroutine(ShowMainPanelRunningCommandDisplayAnim(operationStepDetails.actionBlocksAnswer));
                 break;
         }
         HighlightBlock(operationStepDetails);
