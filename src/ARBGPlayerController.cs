@@ -206,7 +206,7 @@ public class ARBGPlayerController : PlayerCtrlBase
         }
 
         this.initialRotation = characterTransform.localRotation;
-        finalRotation = Quaternion.Euler(characterTransform.localRotation.x, rotationY, characterTransform.localRotation.z);
+        finalRotation = Quaternion.Euler(characterTransform.localRotation.eulerAngles.x, rotationY, characterTransform.localRotation.eulerAngles.z);
 
         // The coroutine is not stored, so StopCharacterAllAnim is the way to cancel a turn in
         // progress.
@@ -472,6 +472,7 @@ public class ARBGPlayerController : PlayerCtrlBase
         // never calling those coroutines' onFinished callbacks; the Animator is then reset to
         // idle.
         StopAllCoroutines();
+        characterAnimator.speed = 1f;
         Singleton<GameUtil>.instance.StartSingleAnim(characterAnimator, "Spaceman_Idle");
         characterAnimator.SetBool("Walk", false);
         characterAnimator.ResetTrigger("TurnRight");
@@ -483,6 +484,7 @@ public class ARBGPlayerController : PlayerCtrlBase
         characterAnimator.SetBool("ForceIdle", true);
         if (this.signAnimatoer != null)
         {
+            signAnimatoer.speed = 1f;
             Singleton<GameUtil>.instance.StartSingleAnim(signAnimatoer, "Signoff");
         }
     }
