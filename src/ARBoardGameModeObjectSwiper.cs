@@ -289,8 +289,8 @@ public class ARBoardGameModeObjectSwiper : MonoBehaviour,
         if (!isSetScrollRectDetails)
             SetScrollRectDetails();
 
-        // Pixel displacement becomes a normalized one by dividing by the content width minus two
-        // viewport widths.
+        // Pixel displacement becomes a normalized one by dividing by the content width minus one
+        // viewport width.
         float normalizedDisplacement = totalDisplacement / totalScrollViewCountWidth;
 
         float estimatedFinalScrollValue = initialNormalizedScrollValue + normalizedDisplacement;
@@ -370,7 +370,7 @@ public class ARBoardGameModeObjectSwiper : MonoBehaviour,
     private void SetScrollRectDetails()
     {
         totalContentWidth = stageObjectScrollRect.content.GetComponent<RectTransform>().sizeDelta.x;
-        totalScrollViewCountWidth = totalContentWidth - 2 * totalViewportWidth;
+        totalScrollViewCountWidth = totalContentWidth - totalViewportWidth;
 
         isSetScrollRectDetails = true;
     }
