@@ -53,6 +53,8 @@ public class ARBoardGameResultPanelViewPresenter : MonoBehaviour
     /// </summary>
     private Dictionary<Text, string> TextAndFullStringDict = new Dictionary<Text, string>();
 
+    private bool lastIsBestSolution;
+
     /// <summary>
     /// Runs when this component or its object is disabled, so labels are never left half-typed.
     /// </summary>
@@ -154,7 +156,10 @@ public class ARBoardGameResultPanelViewPresenter : MonoBehaviour
         // ForceCompleteShowPanelAnim having cleared the record since the previous run.
         TextAndFullStringDict.Add(solutionTypeText, solutionTypeStr);
         TextAndFullStringDict.Add(solutionTypeDescriptionText, solutionTypeDescStr);
+        lastIsBestSolution = isBestSolution;
 
+        solutionTypeText.text = string.Empty;
+        solutionTypeDescriptionText.text = string.Empty;
         StartCoroutine(ShowTypingText(solutionTypeText, solutionTypeStr));
         // Polls until the label contains the full string, which ShowTypingText reaches on its last
         // step. An empty string is contained in any text, so an empty target passes at once.
@@ -207,7 +212,7 @@ public class ARBoardGameResultPanelViewPresenter : MonoBehaviour
             kvp.Key.text = kvp.Value;
         }
 
-        ShowAnimObjectByIsBestSolution(false);
+        ShowAnimObjectByIsBestSolution(lastIsBestSolution);
 
         TextAndFullStringDict.Clear();
     }
