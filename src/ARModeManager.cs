@@ -193,7 +193,7 @@ public class ARModeManager : MonoBehaviour
 
     public void UpdateCameraBlock(bool blockCameraDrag) {
         // This make unity can active or disactive camera drag
-        if (!this.blockCameraDrag) {
+        if (this.blockCameraDrag == blockCameraDrag) {
             return;
         }
 
