@@ -1240,10 +1240,10 @@ public class AccountManager : Singleton <AccountManager> {
         // Gender and role are written only when the field is non-empty and matches; otherwise the
         // previously stored value stays, since nothing here resets them.
         if (!string.IsNullOrEmpty (genderStr)) {
-			if (genderStr.Contains ("male")) {
-				Singleton<AccountManager>.instance.UserGender = Gender.Male;
-			} else if (genderStr.Contains ("female")) {
+			if (genderStr.Contains ("female")) {
 				Singleton<AccountManager>.instance.UserGender = Gender.Female;
+			} else if (genderStr.Contains ("male")) {
+				Singleton<AccountManager>.instance.UserGender = Gender.Male;
 			}
 		}
 
@@ -2370,12 +2370,10 @@ public class AccountManager : Singleton <AccountManager> {
                 levelContent.currPageStart = (rawDataNode["from"].AsInt);
                 levelContent.currPageEnd = (rawDataNode["to"].AsInt);
                 levelContent.levelDatas = csQuestionDetails;
-                // ToString on a string node gives the text in quotes, and Substring(1, length - 2)
-                // drops the first and last character. Example: "\"page2\"" becomes page2.
-                levelContent.previousPageUrl = rawDataNode["prev_page_url"].ToString();
-                levelContent.previousPageUrl = levelContent.previousPageUrl.Substring(1, levelContent.previousPageUrl.Length - 2);
-                levelContent.nextPageUrl = rawDataNode["next_page_url"].ToString();
-                levelContent.nextPageUrl = levelContent.nextPageUrl.Substring(1, levelContent.nextPageUrl.Length - 2);
+                // Value on a string node gives the text without quotes; a null or absent link
+                // becomes an empty string. Example: "\"page2\"" becomes page2.
+                levelContent.previousPageUrl = (rawDataNode["prev_page_url"] == null) ? string.Empty : rawDataNode["prev_page_url"].Value;
+                levelContent.nextPageUrl = (rawDataNode["next_page_url"] == null) ? string.Empty : rawDataNode["next_page_url"].Value;
 
 
                 // invoke success
@@ -2725,7 +2723,7 @@ public class AccountManager : Singleton <AccountManager> {
 
             if (onFailure != null)
             {
-                onFailure.Invoke(ErrorType.None);
+                onFailure.Invoke(ErrorType.NetworkError);
             }
         };
 
@@ -2774,7 +2772,7 @@ public class AccountManager : Singleton <AccountManager> {
 
             if (onFailure != null)
             {
-                onFailure.Invoke(ErrorType.None);
+                onFailure.Invoke(ErrorType.NetworkError);
             }
         };
 
