@@ -78,7 +78,7 @@ public class ActionBlocks : MonoBehaviour
     private Vector3 mouseDownPos;
     /// <summary>
     /// Why the last pick-up was refused. CheckIsDraggable writes it and MicroBehaviorLogGetCommand
-    /// reads it. Outside the tutorial, the only assignment is UsedUp at a zero limit.
+    /// reads it. Outside the tutorial, it is set to UsedUp at a zero limit and to None otherwise.
     /// </summary>
     private MicroBehaviourEnum.RejectedReason rejectedReason;
 
@@ -203,6 +203,10 @@ public class ActionBlocks : MonoBehaviour
         if (countLimit == 0)
         {
             rejectedReason = MicroBehaviourEnum.RejectedReason.UsedUp;
+        }
+        else
+        {
+            rejectedReason = MicroBehaviourEnum.RejectedReason.None;
         }
 
         // Global gates. The block is refused unless CommandManager reports areCommandsRunning as
@@ -1379,7 +1383,7 @@ public class ActionBlocks : MonoBehaviour
                     {
                         if (InGameTutorial.instance.GetTutorialState() == 3)
                         {
-                            InGameTutorial.instance.Tut_2_05_02();
+                            InGameTutorial.instance.Tut_3_04_01();
                         }
                     }
 
