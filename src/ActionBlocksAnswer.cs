@@ -545,13 +545,14 @@ public class ActionBlocksAnswer : MonoBehaviour
     {
         // Drag state is cleared before the draggability check, so even a refused release ends the
         // drag.
+        bool wasPickedUp = blockClick;
         dragging = false;
         blockClick = false;
 
         CommandManager.instance.isAnyCommandDragging = false;
 
         bool isDraggable = CheckIsDraggable();
-        if (!isDraggable)
+        if (!isDraggable && !wasPickedUp)
         {
             return;
         }
