@@ -39,12 +39,14 @@ public class CRCollabJoinButtonBehaviour : MonoBehaviour, IPointerDownHandler, I
             if (clickTime >= HOLD_TO_JOIN_THRESHOLD)
             {
                 cmdManager.JoinClassroomCollaborationGame();
+                isPointerDown = false;
             }
         }
     }
 
     private void ResetButton()
     {
+        isPointerDown = false;
         clickTime = 0;
         buttonImg.color = Color.white;
         UpdateClickFillAmount();
