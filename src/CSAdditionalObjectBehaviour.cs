@@ -32,6 +32,8 @@ public class CSAdditionalObjectBehaviour : MonoBehaviour, IPointerClickHandler
 	private void OnEnable() {
 		// initialize dict
 		foreach (var r in objRenderer) {
+			if (rendererToMatsDict.ContainsKey(r))
+				continue;
 			var mats = new List<Material>();
 			foreach (var m in r.materials) {
 				// new Material(m) makes a separate copy, so later dimming of the renderer's own
