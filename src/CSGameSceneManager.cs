@@ -308,10 +308,11 @@ public class CSGameSceneManager : CodingGameSceneManagerBase
         }
 
         // Builds the confirmation popup from text keys; QUIT goes to OnConfirmLeaveGameBtnClick,
-        // and CANCEL only plays a sound.
+        // and CANCEL resumes the game and plays a sound.
         List<AlertPopupButtonDetails> buttonDetailsList = new List<AlertPopupButtonDetails>();
         AlertPopupButtonDetails closeButtonDetails = new AlertPopupButtonDetails("CANCEL", StandardUIEnum.StandardButtonStyle.GeneralBlueWhite_LC, true, true, delegate
         {
+            UnPause();
             Singleton<AudioManager>.Instance.PlayGeneralConfirmSFX();
         });
         buttonDetailsList.Add(closeButtonDetails);
