@@ -55,7 +55,7 @@ public class CSMapCreatorInfoInputPanelManager : MonoBehaviour
 			return false;
 
 		// validate alphabet and number only https://stackoverflow.com/a/3617058
-		if (!Regex.IsMatch(uiManager.nameInputField.text, "[a-zA-Z0-9 ]", RegexOptions.IgnoreCase))
+		if (!Regex.IsMatch(uiManager.nameInputField.text, "^[a-zA-Z0-9 ]+$", RegexOptions.IgnoreCase))
 			return false;
 
 		return true;
