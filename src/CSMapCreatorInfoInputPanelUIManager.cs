@@ -45,6 +45,7 @@ public class CSMapCreatorInfoInputPanelUIManager : MonoBehaviour
 				{emailFieldPlaceholder, "CS_MAP_CREATOR_EMAIL_PLACEHOLDER"},
 				{createBtnText, "CS_MAP_CREATOR_CREATE_BUTTON"},
 		};
+		Singleton<LanguageManager>.Instance.SetWord(dictToReplace);
 	}
 
 
