@@ -84,6 +84,7 @@ public class CSMapEditingSceneUIManager : MonoBehaviour
 	[Header("UI Animation")]
 	public float UIFadeInStep = 0.1f;
 	Coroutine FadeInCoroutine = null;
+	Coroutine introPanelCloseCoroutine = null;
 
 
 
@@ -229,10 +230,12 @@ public class CSMapEditingSceneUIManager : MonoBehaviour
 	{
 		// open
 		if (isActive) {
+			if (introPanelCloseCoroutine != null)
+				StopCoroutine(introPanelCloseCoroutine);
 			additionalObjTypeIntroPanelObj.SetActive(true);
 		} else { // close with animation
 			// Opening is immediate; closing plays the fade-out first and deactivates afterwards.
-			StartCoroutine(SetAdditionalObjIntroPanelInactiveCoroutine());
+			introPanelCloseCoroutine = StartCoroutine(SetAdditionalObjIntroPanelInactiveCoroutine());
 		}
 	}
 
