@@ -67,6 +67,8 @@ public class CSResultPanelViewPresenter : MonoBehaviour
     /// </summary>
     private Dictionary<Text, string> TextAndFullStringDict = new Dictionary<Text, string>();
 
+    private bool lastIsBestSolution;
+
     #endregion Variables
 
     #region Panel Logic
@@ -141,6 +143,9 @@ public class CSResultPanelViewPresenter : MonoBehaviour
         string solutionTypeStr = Singleton<LanguageManager>.Instance.GetWord(isBestSolution ? "ARBOARDGAME_ENDGAMEPANEL_PERFECT" : "ARBOARDGAME_ENDGAMEPANEL_CAN_DO_BETTER");
         TextAndFullStringDict.Add(solutionTypeText, solutionTypeStr);
         TextAndFullStringDict.Add(solutionTypeDescriptionText, solutionTypeDescStr);
+        lastIsBestSolution = isBestSolution;
+        solutionTypeText.text = string.Empty;
+        solutionTypeDescriptionText.text = string.Empty;
 
         StartCoroutine(ShowTypingText(solutionTypeText, solutionTypeStr));
         // Polls every typewriter tick until the label holds the whole string, so the description
@@ -188,7 +193,7 @@ public class CSResultPanelViewPresenter : MonoBehaviour
         {
             t.Key.text = t.Value;
         }
-        ShowAnimObjectByIsBestSolution(false);
+        ShowAnimObjectByIsBestSolution(lastIsBestSolution);
         TextAndFullStringDict.Clear();
     }
 
