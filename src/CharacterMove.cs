@@ -106,7 +106,7 @@ public class CharacterMove : MonoBehaviour {
 			transform.rotation = Quaternion.Lerp (startRotate, rotateRefrence.rotation, percentageComplete);
 
 			//Real Rotation Variable
-			if (timeSinceStarted >= 1f) {
+			if (percentageComplete >= 1f) {
 				transform.rotation = rotateRefrence.rotation;
 				isRotating = false;
 			}
