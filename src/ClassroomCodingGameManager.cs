@@ -305,6 +305,7 @@ public class ClassroomCodingGameManager : CodingGameManagerBase
         base.StartRunningCommands(commandInfoArray);
         // Cleared here so reaches from an earlier run do not count toward this run's result.
         gameEndCounter = 0;
+        thisTurnReachedEndPointPlayerIds.Clear();
         CommandOperationModel.WholeOperation[] wholeOperationsArr = ((List<CommandOperationModel.WholeOperation>)commandInfoArray[0]).ToArray();
         int maxPendingCommands = 0;
         foreach (CommandOperationModel.WholeOperation woItem in wholeOperationsArr)
