@@ -22,7 +22,7 @@ public class ClassroomCollaborationResultPanelBehaviour : MonoBehaviour
    {
        // Formats minutes with a single quote and zero-padded seconds with a double quote. Example:
        // 125.6 seconds gives 2 minutes and 5.6 rounded to 06, so 2' 06".
-       usedTimeText.text =  Mathf.FloorToInt(timeUsedSeconds / 60) + "\' " + Mathf.RoundToInt(timeUsedSeconds % 60).ToString("00") + "\"";
+       usedTimeText.text =  (Mathf.RoundToInt(timeUsedSeconds) / 60) + "\' " + (Mathf.RoundToInt(timeUsedSeconds) % 60).ToString("00") + "\"";
        for(int i = 0; i<playerHeadObjArr.Length; i++)
        {
            // Uses the play mode's integer value as the player count, so heads with an index below
