@@ -149,12 +149,14 @@ public class ClassroomGameSceneManager : CodingGameSceneManagerBase {
     }
 
     /// <summary>
-    /// Builds a two-button confirmation: cancel only plays the confirm sound, and quit goes to
+    /// Builds a two-button confirmation: cancel resumes the coding game and plays the confirm
+    /// sound, and quit goes to
     /// OnPauseMenuLevelBtnClick. The coding game is paused after the popup is shown.
     /// </summary>
     public void OnPauseBtnClick() {
         List<AlertPopupButtonDetails> buttonInfos = new List<AlertPopupButtonDetails>();
         AlertPopupButtonDetails cancelButtonInfo = new AlertPopupButtonDetails("CANCEL", StandardUIEnum.StandardButtonStyle.GeneralGrey_LC_S, true, true, () => {
+            this.codingGameManager.UnPause();
             AudioManager.Instance.PlayGeneralConfirmSFX();
          });
         buttonInfos.Add(cancelButtonInfo);
