@@ -53,6 +53,9 @@ public class ClassroomLoginPanelController : MonoBehaviour
         Singleton<APICallHandler>.Instance.VersionCheck((ServerResponse resp) => {
             Singleton<LCGameSocket>.Instance.StartSocketAndLogin();
         }, (ErrorResponse err) => {
+            loadingIndicatorObj.SetActive(false);
+            loadingIndicatorAnimator.enabled = false;
+            commonUIManager.SetLoginQRCodePanelActive(false);
         });
     }
 
