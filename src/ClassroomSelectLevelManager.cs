@@ -5,6 +5,7 @@
  * ask the UI manager to restyle the tabs, and other code can fetch a scroll by type. The back and
  * Creative Space buttons show the loading screen and load another scene.
  */
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -56,9 +57,15 @@ public class ClassroomSelectLevelManager : MonoBehaviour
         tmpPopularQuestionScrollManager.Init(this, SelectCreativeLevelScrollManager.ContentType.PopularMission);
         levelScrollManagerList.Add(tmpPopularQuestionScrollManager);
 
-        // Latest is the default tab, so its scroll is shown and its button restyled right after
-        // both scrolls are built.
+        // Latest is the default tab, so its scroll is shown right after both scrolls are built,
+        // and its button is restyled once every Start in the scene has run.
         ShowDesireQuestionScroll(SelectCreativeLevelScrollManager.ContentType.LatestMission);
+        StartCoroutine(ShowLatestTabAfterStart());
+    }
+
+    private IEnumerator ShowLatestTabAfterStart()
+    {
+        yield return null;
         uIManager.ShowLatestQuesitonScroll();
     }
 
