@@ -81,7 +81,9 @@ public class CollaborationCodingGameManager : CodingGameManagerBase
 		// rebuilt panel never starts out marked ready. Indicators are then redrawn and the game is
 		// flagged ready.
 		Action callbackReadyAction = () => {
-			foreach (int userId in Singleton<LCGameSocket>.instance.GetUserReadyList().playerList) {
+			LCGameSocket.UserReadyList userReadyList = Singleton<LCGameSocket>.instance.GetUserReadyList();
+			if (userReadyList != null && userReadyList.playerList != null)
+			foreach (int userId in userReadyList.playerList) {
 				if (userId == Singleton<AccountManager>.instance.AmsId) {
 					CollaborationCancel ();
 					print("User Ready status cancelled due to reconnection");
