@@ -853,8 +853,9 @@ public class CommandManager : MonoBehaviour
     /// </summary>
     public void ClearAllCommands()
     {
-        foreach (Transform child in currentMainPanel.transform)
+        for (int i = currentMainPanel.transform.childCount - 1; i >= 0; i--)
         {
+            Transform child = currentMainPanel.transform.GetChild(i);
             child.SetParent(null);
             Destroy(child.gameObject);
         }
@@ -1024,6 +1025,7 @@ public class CommandManager : MonoBehaviour
     {
         float nextMovementTime = 0;
         for (int ctr = 0; ctr < answerJson.Count; ctr++) {
+            nextMovementTime = 0;
             CommandActions commandAction = answerJson[ctr].GetCommandActions ();
 
             if (commandAction == CommandActions.Stop) {
@@ -2760,6 +2762,7 @@ public class CommandManager : MonoBehaviour
     /// One block in a serialized answer: actionId is the CommandActions value, count and condition
     /// are set only for Loop and If, and child holds nested blocks or a function's contents.
     /// </summary>
+    [System.Serializable]
     public class AnswerJSON
     {
         public int id;

@@ -206,6 +206,8 @@ namespace Game.Tests
             JsonElement result = PlayerRun.Sent(server, "results").EnumerateArray().Single();
             Assert.Equal(289, result.GetProperty("questionId").GetInt32());
             Assert.Equal("complete", result.GetProperty("status").GetString());
+            JsonElement[] answer = result.GetProperty("trialsList")[0].GetProperty("answer").EnumerateArray().ToArray();
+            Assert.Equal(new[] { 7, 7 }, answer.Select(block => block.GetProperty("actionId").GetInt32()));
         }
     }
 }
