@@ -204,7 +204,7 @@ public class CreativeSpaceMapCreationManager : MonoBehaviour
     }
 
     private bool isValidatingMap;
-    private bool isFinishedMapValidation;
+    private volatile bool isFinishedMapValidation;
     private SolutionSet validationSolnSet;
 
     /// <summary>
