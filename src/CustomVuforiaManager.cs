@@ -12,6 +12,11 @@ public class CustomVuforiaManager : MonoBehaviour {
 		VuforiaARController.Instance.RegisterVuforiaStartedCallback(OnVuforiaStarted);
 		VuforiaARController.Instance.RegisterOnPauseCallback(OnPaused);
 	}
+
+	void OnDestroy () {
+		VuforiaARController.Instance.UnregisterVuforiaStartedCallback(OnVuforiaStarted);
+		VuforiaARController.Instance.UnregisterOnPauseCallback(OnPaused);
+	}
 	
 	private void OnVuforiaStarted()
 	{

@@ -115,6 +115,8 @@ namespace Vuforia
         public void SetWorldCenter(TrackableBehaviour trackable) => WorldCenter = trackable;
         public void RegisterVuforiaStartedCallback(Action callback) => callback?.Invoke();
         public void RegisterOnPauseCallback(Action<bool> callback) { }
+        public void UnregisterVuforiaStartedCallback(Action callback) { }
+        public void UnregisterOnPauseCallback(Action<bool> callback) { }
     }
 
     public class CameraDevice
