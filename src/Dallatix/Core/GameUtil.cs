@@ -105,12 +105,12 @@ namespace Dallatix.Core
         }
 
         /// <summary>
-        /// The name comes from the current time in milliseconds placed into the temp template, so a
-        /// timestamp of 123000 gives Temp/file_123000.zip.
+        /// The name comes from the current time in milliseconds plus a unique suffix placed into the
+        /// temp template, so a timestamp of 123000 gives a name such as Temp/file_123000_&lt;suffix&gt;.zip.
         /// </summary>
         private static string GetBeforeUnzipTempFilePath()
         {
-            string timestampString = ConvertDateTimeToTimestampMillisecondLong(DateTime.Now).ToString();
+            string timestampString = ConvertDateTimeToTimestampMillisecondLong(DateTime.Now).ToString() + "_" + Guid.NewGuid().ToString("N");
 
             return CPStringReplace(FrameworkConstant.LocalTempFilePath_Template, timestampString);
         }
@@ -708,6 +708,7 @@ namespace Dallatix.Core
                 {
                     isSuccess = false;
                 }
+                www.Dispose();
                 // onFinished runs once per call. If writing or extraction throws, the coroutine
                 // ends before reaching this point.
                 onFinished?.Invoke(isSuccess);
@@ -776,6 +777,7 @@ namespace Dallatix.Core
                 {
                     hasError = true;
                 }
+                www.Dispose();
 
 
             }
