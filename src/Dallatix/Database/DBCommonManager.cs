@@ -275,6 +275,11 @@ namespace Dallatix.Database {
                 if(isSuccess) {
                     if(isDBAlreadyExist) {
                         CheckUpdateDB(dbType, isUpdateSuccess => {
+                            if(!isUpdateSuccess) {
+                                Debug.LogError(dbType.ToString() + " cannot be updated. Please check.");
+                                currentDBStatus = DBStatus.Failed;
+                                return;
+                            }
                             if(onFinished != null) {
                                 onFinished();
                             }
