@@ -262,8 +262,8 @@ namespace Dallatix.Networking
                 {
                     case DownloadEnum.DownloadResultType.Success:
                         
-                        UpdateChecksum(item);
                         isUpdateFailed = !PostUpdateAction(item);
+                        if (isUpdateFailed == false) UpdateChecksum(item);
                         break;
                     case DownloadEnum.DownloadResultType.Failure:
                     case DownloadEnum.DownloadResultType.DuplicateRequestId:
