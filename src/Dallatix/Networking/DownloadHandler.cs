@@ -170,6 +170,7 @@ namespace Dallatix.Networking
                 onProgressFinished(DownloadEnum.DownloadResultType.Failure);
             }
 
+            www.Dispose();
             yield break;
         }
 
