@@ -54,6 +54,7 @@ public class DownloadManager : Singleton<DownloadManager>
             else{
                 onFinished(DownloadReturnType.Failure);
             }
+            www.Dispose();
         }
         else if (File.Exists(sourcePath)){
             File.Copy(sourcePath, targetPath, true);
@@ -69,9 +70,12 @@ public class DownloadManager : Singleton<DownloadManager>
         string url = GameConfig.BaseURL + path;
         print("url:::" + url);
 
-        WWW www = new WWW(url);
-        yield return www;
-        StartCoroutine(SaveFileToPath(www.texture, path));
+        using (WWW www = new WWW(url)) {
+            yield return www;
+            if (string.IsNullOrEmpty(www.error)) {
+                StartCoroutine(SaveFileToPath(www.texture, path));
+            }
+        }
     }
 
     /// <summary>
