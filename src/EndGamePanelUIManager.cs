@@ -165,8 +165,8 @@ public class EndGamePanelUIManager : MonoBehaviour
 
     public void SetUsedFootstepText()
     {
-        // Passes an empty colour, so the tag is written with no colour value.
-        SetUsedFootstepText(string.Empty);
+        // Writes the count without a colour tag.
+        usedFootstepTxt.text = string.Format(usedFootstepString, SpaceWalkCoreGameManager.instance.GetTotalFootstepNum());
     }
     /// <summary>
     /// Wraps the count in a Unity rich-text colour tag before formatting. Example: template "Steps:
@@ -185,7 +185,7 @@ public class EndGamePanelUIManager : MonoBehaviour
 
     public void SetUsedCommandText()
     {
-        SetUsedCommandText(string.Empty);
+        usedCommandTxt.text = string.Format(usedCommandString, SpaceWalkCoreGameManager.instance.GetTotalCommandNum());
     }
     public void SetUsedCommandText(string color)
     {
