@@ -258,7 +258,7 @@ public class GameConfigSetManager : Dallatix.GameConfiguration.GameConfigSetMana
                                                                       "https://coding-lb.edu-platform.example",
                                                                       "https://codinggalaxy.example",
                                                                       "https://coding-collaboration-ws-lb.edu-platform.example/socket.io/",
-                                                                      "http://pixel.aws-dev.edu-platform.example",
+                                                                      "https://pixel.edu-platform.example",
                                                                       GameConfigEnum.AnalyticsType.None,
                                                                       GameConfigEnum.AndroidAppPlatform.GooglePlay,
                                                                       GameConfigEnum.GameMode.LearningCenter,
