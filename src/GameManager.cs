@@ -530,7 +530,7 @@ public class GameManager : Singleton<GameManager>
             {
                 // A gap under one minute floors to 0, and a count of 0 is shown as 1; the timeVal
                 // test in the template branch below does the same.
-                resultStr = timeVal != 0 ? timeVal.ToString() + " " + wordUnitStr : "1";
+                resultStr = (timeVal != 0 ? timeVal.ToString() : "1") + " " + wordUnitStr;
             }
             else
             {
