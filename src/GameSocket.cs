@@ -440,6 +440,7 @@ public class GameSocket : Singleton<GameSocket>
     {
         Manager.Socket.Disconnect();
         Manager = null;
+        isRegistered = false;
     }
 
     public void SimulationEnd()
