@@ -85,6 +85,13 @@ public class IARManager : MonoBehaviour
 
             CreateTabs(this.inAppReportJson);
 
+            if (inAppReportJson.levelTabs.Count == 0)
+            {
+                uiManager.Init();
+                uiManager.generalLoadingScreen.SetActive(false);
+                return;
+            }
+
             // Needs at least one level tab, because indexing an empty list throws here.
             int firstLevelKeyInJson = inAppReportJson.levelTabs[0].levelId;
             int firstSortedLevelKeyFromLC = Singleton<AccountManager>.Instance.GetLevelManager_LC().GetLevelIdByOrder(1);
@@ -354,7 +361,7 @@ public class IARManager : MonoBehaviour
         // An order of 0 or less means the level was not found.
         Singleton<AccountManager>.Instance.ChosenLevelKey = (levelOrder > 0)
             ? levelOrder
-            : Singleton<AccountManager>.Instance.GetLevelManager_LC().GetLevelIdByOrder(1); //Open level 1 if level not found
+            : 1; //Open level 1 if level not found
 
         SceneManager.LoadScene("LearningCenterLevel");
     }
