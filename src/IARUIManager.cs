@@ -435,8 +435,8 @@ public class IARUIManager : MonoBehaviour
         int min = sec / 60;
         int hour = min / 60;
         int num = min % 60;
-        // Any positive time shows at least one minute; zero or negative time shows "00".
-        num = (timeSpentMilliSec <= 0) ? 0 : ((num <= 1) ? 1 : num);
+        // Positive time under one minute shows one minute; zero or negative time shows "00".
+        num = (timeSpentMilliSec <= 0) ? 0 : ((min < 1) ? 1 : num);
     
         strArry[0] = hour.ToString();
         strArry[1] = num.ToString("00");
