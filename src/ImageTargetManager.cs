@@ -364,29 +364,29 @@ public class ImageTargetManager : MonoBehaviour
                 if (currentBoardMode == ARBoardVariable.BoardMode.SpaceWalk)
                 {
                     // In SpaceWalk and ThunderGo only one starting card and one goal card may be
-                    // stored. A refused card returns from the whole method, so later reports in
-                    // this frame are not processed until the next LateUpdate.
+                    // stored. A refused card is skipped, and the remaining reports in this frame
+                    // are still processed.
                     if (tracker.trackerType == ARBoardVariable.TrackerType.SpaceWalk_Starting && ((SpaceWalkCoreGameManager)currentCoreGameManagerBase).GetIfStoredTrackerByType(ARBoardVariable.TrackerType.SpaceWalk_Starting))
                     {
                         print("already exist starting point");
-                        return;
+                        continue;
                     }
                     else if (tracker.trackerType == ARBoardVariable.TrackerType.SpaceWalk_Goal && ((SpaceWalkCoreGameManager)currentCoreGameManagerBase).GetIfStoredTrackerByType(ARBoardVariable.TrackerType.SpaceWalk_Goal))
                     {
                         print("already exist goal point");
-                        return;
+                        continue;
                     }
                 }else if(currentBoardMode == ARBoardVariable.BoardMode.ThunderGo)
                 {
                     if (tracker.trackerType == ARBoardVariable.TrackerType.SpaceWalk_Starting && ((ThunderGoCoreGameManager)currentCoreGameManagerBase).GetIfStoredTrackerByType(ARBoardVariable.TrackerType.SpaceWalk_Starting))
                     {
                         print("already exist starting point");
-                        return;
+                        continue;
                     }
                     else if (tracker.trackerType == ARBoardVariable.TrackerType.SpaceWalk_Goal && ((ThunderGoCoreGameManager)currentCoreGameManagerBase).GetIfStoredTrackerByType(ARBoardVariable.TrackerType.SpaceWalk_Goal))
                     {
                         print("already exist goal point");
-                        return;
+                        continue;
                     }
                 }
                 GameMapGeneralInfo.PlayerPositionAndDirection positionAndDirection = new GameMapGeneralInfo.PlayerPositionAndDirection(positionOnBoard, direction);
