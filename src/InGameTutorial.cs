@@ -1846,7 +1846,10 @@ public class InGameTutorial : MonoBehaviour
         }
         else if (tutorialState == 3)
         {
-            TempLoopForTutorial.SetActive(false);
+            if (TempLoopForTutorial != null)
+            {
+                TempLoopForTutorial.SetActive(false);
+            }
             levelTwentyOneObject.SetActive(true);
             levelTwentyOneAnimator.Play("Tutorial_CommandReaderMain_Hand2b_1", -1, 0f);
         }
