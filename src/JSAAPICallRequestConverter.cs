@@ -497,12 +497,13 @@ public class JSAAPICallRequestConverter : APICallRequestConverterBase
 
         System.Action<ErrorResponse> getLevelDetailsJSONFailure = new System.Action<ErrorResponse>(
             (ErrorResponse errorResponse) => {
-                // After logging, it calls itself with the same arguments, requesting the same file
-                // again with no attempt limit or delay in this method.
+                // After logging, it requests the same file once more; if that also fails, the
+                // failure is only logged.
                 Debug.LogError("GetClassFromWebGLStreamingJSONFile failure :: " + errorResponse.message);
 
-                // Try again
-                GetLevelDetailsJSONByProgramType(programType, onFinished);
+                // Try again once
+                networkManager.GetRequest(GameDataConstant.ManagerType.Unknown, fileUrl, null, getLevelDetailsJSONSuccess,
+                    (ErrorResponse retryErrorResponse) => { Debug.LogError("GetClassFromWebGLStreamingJSONFile failure :: " + retryErrorResponse.message); });
                 return;
             }
         );
