@@ -15,7 +15,7 @@ public class LCARModeView : MonoBehaviour
     #region Show Click Function
     public void ShowArModeButton(bool isShow)
     {
-        arButton.gameObject.SetActive(false);
+        arButton.gameObject.SetActive(isShow);
     }
 
     public void ChangeArModeInteractable(bool isInteractable)
