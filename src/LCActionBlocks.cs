@@ -243,6 +243,7 @@ public class LCActionBlocks : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     public bool CheckIsDraggable()
     {
         bool result = true;
+        rejectedReason = MicroBehaviourEnum.RejectedReason.None;
 
         // Only a count of exactly 0 is the used-up case; unlimited (-1) and positive counts pass
         // this test.
@@ -260,7 +261,7 @@ public class LCActionBlocks : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         }
 
         // Without a tutorial the method ends here. rejectedReason then holds UsedUp if that was
-        // set above, and otherwise the value it held before the call.
+        // set above, and otherwise None.
         if (GameDataCtx.isShowTutorial == false) return result;
 
         // Learning Center rules. Explorer and Hour of Code share identical rules for stages 289
