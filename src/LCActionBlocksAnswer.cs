@@ -631,7 +631,8 @@ public class LCActionBlocksAnswer : CommandStructureBase, IPointerDownHandler, I
         }
         else
         {
-            Singleton<AudioManager>.instance.PlayReleaseCommand();
+            if (isPlayReleaseSFX)
+                Singleton<AudioManager>.instance.PlayReleaseCommand();
             ReleaseCommandObjAction();
         }
     }
@@ -1404,7 +1405,7 @@ public class LCActionBlocksAnswer : CommandStructureBase, IPointerDownHandler, I
                             {
                                 if (LCInGameTutorial.instance.GetTutorialState() == 3)
                                 {
-                                    LCInGameTutorial.instance.Tut_2_05_02();
+                                    LCInGameTutorial.instance.Tut_3_04_01();
                                     Singleton<MicroBehaviourManager>.instance.AddTutorialLog(
                                         MicroBehaviourEnum.Tutorial.InGame_30401_Tip03_TL_Throw
                                         );
@@ -1520,7 +1521,7 @@ public class LCActionBlocksAnswer : CommandStructureBase, IPointerDownHandler, I
                         {
                             if (LCInGameTutorial.instance.GetTutorialState() == 3)
                             {
-                                LCInGameTutorial.instance.Tut_2_05_02();
+                                LCInGameTutorial.instance.Tut_3_04_01();
                                 Singleton<MicroBehaviourManager>.instance.AddTutorialLog(
                                     MicroBehaviourEnum.Tutorial.InGame_30401_Tip03_TL_Throw
                                     );
