@@ -75,6 +75,7 @@ public class LCCommandUIManager : CommandUIManagerBase
     private float mainPanelMaskHeight;
     private float mainPanelUpperMask;
     private float mainPanelLowerMask;
+    private Coroutine mainPanelScrollCoroutine;
 
     [Header("Customize value")]
     public float layerZeroCmdWidhtInsidePanel = 463f;
@@ -670,13 +671,17 @@ public class LCCommandUIManager : CommandUIManagerBase
 
     /// <summary>
     /// Only main-panel steps auto-scroll; function-panel steps are highlighted without moving their
-    /// scroll. Each call starts a new scroll coroutine without stopping the previous one.
+    /// scroll. Each call stops the previous scroll coroutine before starting a new one.
     /// </summary>
     public override void SetPanelRunningCommandDisplay(CommandOperationModel.OperationStepDetails operationStepDetails)
     {
         if(operationStepDetails.panel == CommandManagerDetails.PanelType.MainPanel)
         {
-            StartCoroutine(ShowMainPanelRunningCommandDisplayAnim(operationStepDetails.actionBlocksAnswer));
+            if (mainPanelScrollCoroutine != null)
+            {
+                StopCoroutine(mainPanelScrollCoroutine);
+            }
+            mainPanelScrollCoroutine = StartCoroutine(ShowMainPanelRunningCommandDisplayAnim(operationStepDetails.actionBlocksAnswer));
         }
 
         HighlightBlock(operationStepDetails);
