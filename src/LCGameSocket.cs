@@ -391,6 +391,7 @@ public class LCGameSocket : Singleton<LCGameSocket>
         // manager with all listeners registered again.
         Manager.Socket.Disconnect();
         Manager = null;
+        isRegistered = false;
     }
     #endregion
 
@@ -647,7 +648,7 @@ public class LCGameSocket : Singleton<LCGameSocket>
                 print(userObj.id + "   " + userObj.name + "    " + userObj.isHost);
 
                 //check if it is this player, if he is then save to account manager
-                if (userObj.name.Contains(AccountManager.instance.DisplayName))
+                if (userObj.name == AccountManager.instance.DisplayName)
                 {
                     AccountManager.instance.PlayerNumber = userObj.playerNum;
                 }
@@ -720,13 +721,14 @@ public class LCGameSocket : Singleton<LCGameSocket>
 
                 string userData = jsonData.ToString();
                 int getIndexLeaveUser = -1;
-                // The payload text is tested for each saved name, and the last saved name it
+                // The payload text is tested for each saved name, and the longest saved name it
                 // contains wins; for names "Ann" and "Anna" and payload text containing "Anna",
-                // both match and index 1 is removed.
+                // both match and the "Anna" entry is removed.
                 for (int j = 0; j < savedUserJsonList.Count; j++)
                 {
                     print("test name :::" + userData + "             saveruser :::" + savedUserJsonList[j].name);
-                    if (userData.Contains(savedUserJsonList[j].name))
+                    if (userData.Contains(savedUserJsonList[j].name) &&
+                        (getIndexLeaveUser < 0 || savedUserJsonList[j].name.Length > savedUserJsonList[getIndexLeaveUser].name.Length))
                     {
                         getIndexLeaveUser = j;
                     }
@@ -786,6 +788,10 @@ public class LCGameSocket : Singleton<LCGameSocket>
                 if (savedUserJsonList[i].id == getUserId)
                 {
                     savedUserJsonList[i].isHost = true;
+                }
+                else
+                {
+                    savedUserJsonList[i].isHost = false;
                 }
             }
         }
