@@ -394,8 +394,9 @@ public class LCInGameTutorial : MonoBehaviour
 		}
 		else if (GameConfig.GameMode == GameConfigEnum.GameMode.MERS)
 		{
-			// MERS hides the reset button on level-1 stages whose tutorials guide the player
-			// through the reset step or keep it out of reach.
+			// MERS shows the reset button, then hides it on level-1 stages whose tutorials guide
+			// the player through the reset step or keep it out of reach.
+			resetButton.SetActive(true);
 			if (Singleton<AccountManager>.instance.ChosenLevelKey == 1)
 			{
 				if (Singleton<AccountManager>.instance.ChosenStageId == 50 || Singleton<AccountManager>.instance.ChosenStageId == 86 || Singleton<AccountManager>.instance.ChosenStageId == 87 || Singleton<AccountManager>.instance.ChosenStageId == 97
@@ -675,9 +676,13 @@ public class LCInGameTutorial : MonoBehaviour
 
 		resetButtonHand.SetActive(false);
 
-		// Every reset first shows the reset button; only the full-version Learning Center stages
-		// below hide it again here.
-		resetButton.SetActive(true);
+		// Outside MERS every reset first shows the reset button; MERS keeps the visibility that
+		// InitTutorial chose, and only the full-version Learning Center stages below hide it again
+		// here.
+		if (GameConfig.GameMode != GameConfigEnum.GameMode.MERS)
+		{
+			resetButton.SetActive(true);
+		}
 		// Stages 50, 86, 155 and 156 start without a reset button in full-version Learning Center.
 		if (GameConfig.GameMode == GameConfigEnum.GameMode.LearningCenter && Singleton<AccountManager>.Instance.LCSelectedProgramType == LCEnum.ProgramType.FullVersion)
 		{
@@ -3612,9 +3617,9 @@ public class LCInGameTutorial : MonoBehaviour
 					}
 					else if (Singleton<AccountManager>.instance.ChosenStageId == 6)
 					{
-						// Until tutorialState passes 3, only Collect blocks may be dragged in
+						// Until tutorialState reaches 3, only Collect blocks may be dragged in
 						// stage 6.
-						if (GetTutorialState() <= 3 && commandAction != CommandDetails.CommandActions.Collect) return true;
+						if (GetTutorialState() < 3 && commandAction != CommandDetails.CommandActions.Collect) return true;
 					}
 					else if (Singleton<AccountManager>.instance.ChosenStageId == 10)
 					{
