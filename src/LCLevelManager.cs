@@ -533,12 +533,15 @@ public class LCLevelManager
 
         if (questionStatus.isNextActiveLevel)
         {
-            questionStatus.UpdateIsNextActiveLevel(false);
-
-            // Relies on the stage being present in the loaded details; the next question comes
-            // from the stage's own details.
+            // The next question comes from the stage's own details; when the stage is not in the
+            // loaded details, the flag stays on this question.
             LCStageDetails stageDetails = GetStageDetails(levelId, stageId);
-            QuestionInLCStageDetails nextQuestionDetails = stageDetails.GetNextQuestionByCurrentId(questionId);
+            QuestionInLCStageDetails nextQuestionDetails = null;
+            if (stageDetails != null)
+            {
+                questionStatus.UpdateIsNextActiveLevel(false);
+                nextQuestionDetails = stageDetails.GetNextQuestionByCurrentId(questionId);
+            }
 
             // When no next question is returned, the flag is cleared without being passed on.
             if (nextQuestionDetails != null)
