@@ -49,7 +49,7 @@ public class LCMapDataInfo
     /// </summary>
     private List<GameMapGeneralInfo.PlayerPositionAndDirection> playerStartPosList;
     /// <summary>
-    /// Only the second constructor sets this; GetJSONFromMapDataInfo reads players and end points
+    /// Both constructors set this; GetJSONFromMapDataInfo reads players and end points
     /// from it.
     /// </summary>
     private List<MapInfoPlayer> mapInfoPlayers;
@@ -147,6 +147,7 @@ public class LCMapDataInfo
 
         //player related stuff
         playerStartPosList = new List<GameMapGeneralInfo.PlayerPositionAndDirection>();
+        mapInfoPlayers = new List<MapInfoPlayer>();
         for (int i = 0; i < playersJsonArray.Count; i++) {
             var playerJson = playersJsonArray[i];
             GameMapGeneralInfo.PlayerPositionAndDirection startPosDir = new GameMapGeneralInfo.PlayerPositionAndDirection();
@@ -155,8 +156,10 @@ public class LCMapDataInfo
             playerStartPosList.Add(startPosDir);
             // The end point is stored as a tile, not in a list of its own; GetJSONFromMapDataInfo
             // removes these cells from stageMap again when writing.
-            tileDict.Add(new Position(playerJson[KEY_ENDPOS_X].AsInt, playerJson[KEY_ENDPOS_Y].AsInt, playerJson[KEY_ENDPOS_Z].AsInt),
+            Position endPos = new Position(playerJson[KEY_ENDPOS_X].AsInt, playerJson[KEY_ENDPOS_Y].AsInt, playerJson[KEY_ENDPOS_Z].AsInt);
+            tileDict.Add(endPos,
                     GameMapGeneralInfo.TileTypeV2.SingleModeEndPoint);
+            mapInfoPlayers.Add(new MapInfoPlayer(startPosDir, endPos, playerJson[KEY_TEAM] != null ? playerJson[KEY_TEAM].AsInt : 1));
         }
         
 
@@ -572,6 +575,10 @@ public class LCMapDataInfo
     public List<CommandDetails.CommandActions> GetSuggestedSolutionCmdList()
     {
         var cmdActionList = new List<CommandDetails.CommandActions>();
+        if (suggestedAnswerJsonArry == null)
+        {
+            return cmdActionList;
+        }
         // Each element's actionId integer is cast to CommandActions with no range check, keeping
         // the order of the answer.
         foreach(SimpleJSON.JSONNode node in suggestedAnswerJsonArry) {
