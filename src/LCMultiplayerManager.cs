@@ -377,7 +377,7 @@ public class LCMultiplayerManager : MonoBehaviour
 
     private void ReplayGame()
     {
-        // A replay always reloads the game scene in ACG mode, whatever mode was being played.
-        GameManager.LoadGameScene(GameDataCtx.InGameGameMode.ACG);
+        // A replay reloads the game scene that is being played.
+        SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
 }

@@ -53,6 +53,12 @@ namespace Game.Tests
             Assert.Contains("LCMultiplayerManager/resultPlayerNames1: Ben Student", result);
             Assert.DoesNotContain("tryAgainButton [shown]", result);
 
+            // A replay reloads the game that was played.
+            ben.WaitFor("LCStageResult/resultPanelParent [shown]");
+            string replay = ben.Do("click LCMultiplayerManager.OnClickReplayGame").Do("sec 3").Screen();
+            Assert.StartsWith("== scene: ARGameMode_Collaboration", replay);
+            Assert.DoesNotContain("resultPanelParent [shown]", replay);
+
             // Ending the game leaves the room for the level map, which stays.
             Assert.StartsWith("== scene: LearningCenterLevel", amy.Do("click LCMultiplayerManager.EndGameButton").Do("sec 3").Screen());
             Assert.StartsWith("== scene: LearningCenterLevel", amy.Do("sec 3").Screen());
