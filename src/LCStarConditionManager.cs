@@ -147,7 +147,7 @@ public class LCStarConditionManager : MonoBehaviour
     /// Starts at one star, adds the second when the star-2 rule passes or is absent, and tries the
     /// star-3 rule only after two stars are reached. Example: with star_2 "no_of_cmds&lt;=10" and
     /// star_3 "no_of_cmds&lt;=6", 8 commands give 2 stars and 5 give 3. When no star_3 rule is set,
-    /// the result is set to 3 without any check.
+    /// two stars become three.
     /// </summary>
     public int CheckResultStarCondition(int numberOfCommands, int numberOfCrystals, Dictionary<CommandDetails.LoopTypeEnum, LoopConditionJson> loopConditionDict,
     Dictionary<CommandDetails.IfTypeEnum, IfConditionJson> ifConditionDict, int function1Count, int function2Count)
@@ -173,7 +173,7 @@ public class LCStarConditionManager : MonoBehaviour
 
         if (starCondition3String == null || starCondition3String == string.Empty)
         {
-            resultStarCount = 3;
+            if (resultStarCount == 2) resultStarCount = 3;
         }
         else
         {
@@ -219,7 +219,7 @@ public class LCStarConditionManager : MonoBehaviour
 
         if (starCondition3String == null || starCondition3String == string.Empty)
         {
-            resultStarCount = 3;
+            if (resultStarCount == 2) resultStarCount = 3;
         }
         else
         {
