@@ -290,7 +290,7 @@ public class LearningCenterLevelUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds {count, unit} for localized strings. Above one day the count is in whole days: 5.7
+    /// Builds {count, unit} for localized strings. From one day up the count is in whole days: 5.7
     /// gives "5" and the DAY word, with "s" added in English because 5 &gt; 1. Between zero and one
     /// it counts hours: 0.3 days is 7.2 hours, floored to "7". Any other value returns null.
     /// </summary>
@@ -299,7 +299,7 @@ public class LearningCenterLevelUIManager : MonoBehaviour
         string timeString;
         string timeTypeString;
 
-        if (remainingDay > 1)
+        if (remainingDay >= 1)
         {
             timeString = Mathf.FloorToInt(remainingDay).ToString();
 
