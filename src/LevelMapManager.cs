@@ -188,6 +188,10 @@ public class LevelMapManager : MonoBehaviour
                         AccountManager.Instance.ShowTokenExpiredAlertPopup();
 
                     }
+                    else
+                    {
+                        generalErrorMessage.SetActive(true);
+                    }
                     return;
                 }
             }
