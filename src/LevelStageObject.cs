@@ -50,7 +50,7 @@ public class LevelStageObject : MonoBehaviour
         // Every call appends to these static strings, so they grow by one comma-terminated entry
         // per stage set up.
         GameDataCtx.stageIds += _stageId.ToString() + ",";
-        GameDataCtx.stageNums += this.stageNumberText.text + ",";
+        GameDataCtx.stageNums += stageNumber + ",";
 
         if (stageStatus == 1)
         {
