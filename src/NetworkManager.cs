@@ -105,8 +105,7 @@ public class NetworkManager : Dallatix.LogableMonoBahaviour {
             url = url + "?v=" + Application.version;
         }
 
-        // The log line lists each parameter as key = value, joined by commas, followed by the
-        // body.
+        // The log line lists each parameter key, joined by commas, followed by the body length.
         String logString = "[Request] Url = " + url;
         //if needed
         if (wwwParams != null) {
@@ -114,7 +113,7 @@ public class NetworkManager : Dallatix.LogableMonoBahaviour {
             List<string> stringList = new List<string>();
             //pass in the params
             foreach (KeyValuePair<string, string> element in wwwParams) {
-                stringList.Add(element.Key + " = " + element.Value);
+                stringList.Add(element.Key);
             }
             {
                 string paramDic = string.Join(" , ", stringList.ToArray());
@@ -127,7 +126,7 @@ public class NetworkManager : Dallatix.LogableMonoBahaviour {
             // Networking.NetworkRequest a non-null collection.
             wwwParams = new Dictionary<string, string>();
         }
-        logString = logString + " ; body = " + body;
+        logString = logString + " ; body length = " + (body == null ? "<null>" : body.Length.ToString());
         Debug.Log(logString);
 
         try
