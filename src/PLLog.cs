@@ -98,10 +98,10 @@ public class PLLog : Singleton<PLLog>
         // The event is stored as a hand-built JSON object in which TouchEvent is the enum's
         // integer in quotes; for example, TouchEventTypeDragBegin is written as the string 2.
         string data = "{" +
-            "\"Event\" : \"" + Event + "\", " +
+            "\"Event\" : \"" + EscapeJson(Event) + "\", " +
             "\"TouchEvent\" : \"" + (int)touchEvent + "\", " +
-            "\"Category\" : \"" + category + "\", " +
-            "\"Label\" : \"" + label + "\"" +
+            "\"Category\" : \"" + EscapeJson(category) + "\", " +
+            "\"Label\" : \"" + EscapeJson(label) + "\"" +
         "}";
 
         // Every text value goes through EscapeSql because it is placed inside single quotes in
@@ -134,6 +134,11 @@ public class PLLog : Singleton<PLLog>
     static string EscapeSql(string value)
     {
         return value == null ? null : value.Replace("'", "''");
+    }
+
+    static string EscapeJson(string value)
+    {
+        return value == null ? null : value.Replace("\\", "\\\\").Replace("\"", "\\\"");
     }
 
     void CheckContentCountAndUpload()
@@ -201,6 +206,7 @@ public class PLLog : Singleton<PLLog>
 
         Debug.Log(string.Empty + all_json);
 
+        isUploading = true;
         networkManager.PostRequest(
             GameDataConstant.ManagerType.Log,
              plLogSetting.ServerURL,
@@ -214,12 +220,17 @@ public class PLLog : Singleton<PLLog>
                 // Rows are removed only after a success reply, so a failed upload leaves them in
                 // place for a later batch.
                 DeleteContent();
+                isUploading = false;
                 return;
             },
-            ags == null ? ags = ErrorResponse =>
+            errorResponse =>
             {
-                Debug.Log("error on upload content");
-            } : ags);
+                isUploading = false;
+                (ags == null ? ags = ErrorResponse =>
+                {
+                    Debug.Log("error on upload content");
+                } : ags)(errorResponse);
+            });
 
     }
 
