@@ -157,6 +157,7 @@ public class ResultPanel : MonoBehaviour {
         this.starParent.SetActive(false);
         this.crystalsAndSteps.SetActive(false);
         this.difficulty.SetActive(false);
+        this.pointerLight.SetActive(false);
     }
 
     /// <summary>
