@@ -59,6 +59,8 @@ public class RollingTextController : MonoBehaviour
     public void ResetRollingEffect()
     {
         isEnableAutoRoll = false;
+        beginWaitSecs = 0;
+        afterWaitSecs = 0;
         rollingText.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         if (gameObject.activeInHierarchy)
         {
