@@ -97,7 +97,7 @@ public class ScrollPageInfo : MonoBehaviour {
 
     void ResetZoom() {
         slideImage.rectTransform.localScale = Vector3.one;
-        slideImage.rectTransform.anchoredPosition = Vector2.one;
+        slideImage.rectTransform.anchoredPosition = Vector2.zero;
         slideImage.rectTransform.pivot = new Vector2(0.5f, 0.5f);
     }
 
