@@ -55,8 +55,14 @@ public class ServerResponse {
             success = _jsonObj["success"].AsBool;
             result = _jsonObj["result"].AsArray;
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Debug.LogError("Failed to parse server response: " + e);
+            error = null;
+            messages = null;
+            result = null;
+            result_info = null;
+            success = false;
         }
     }
 }
