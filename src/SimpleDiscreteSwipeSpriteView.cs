@@ -48,6 +48,8 @@ public class SimpleDiscreteSwipeSpriteView : DiscreteSwipeViewBase
     /// </summary>
     private bool hasAddedLangChangeEvent = false;
 
+    private int currentSwipeIndex = -1;
+
     public override int GetNoOfSwipeObject()
     {
         return orderedSwipeSpriteList.Count;
@@ -92,6 +94,7 @@ public class SimpleDiscreteSwipeSpriteView : DiscreteSwipeViewBase
 
     private void SetComponents(int swipeIndex)
     {
+        currentSwipeIndex = swipeIndex;
         SetImage(swipeIndex);
         SetDescriptionText(swipeIndex);
         SetSwipeIndicator(swipeIndex);
@@ -134,6 +137,11 @@ public class SimpleDiscreteSwipeSpriteView : DiscreteSwipeViewBase
         {
             orderedDescriptionTextList.Add(
                 Singleton<LanguageManager>.Instance.GetWord(descriptionTextKey, null, false));
+        }
+
+        if (currentSwipeIndex >= 0 && currentSwipeIndex < orderedDescriptionTextList.Count)
+        {
+            SetDescriptionText(currentSwipeIndex);
         }
     }
 
