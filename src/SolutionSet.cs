@@ -734,6 +734,11 @@ public class SolutionSet
             // facing Right with the target higher, it turns left to Up.
             if (obstaclePosList != null && (obstaclePosList.Contains(nextRuntimeStatus.position)))
             {
+                solutionSet.solutionCmdList.RemoveAt(solutionSet.solutionCmdList.Count - 1);
+                if (playerRunTimeStatus.position != startPointPos)
+                {
+                    solutionSet.solutionTrackerList.RemoveAt(solutionSet.solutionTrackerList.Count - 1);
+                }
                 if (deltay != 0)
                 {
                     if (playerRunTimeStatus.direction == GameMapGeneralInfo.Direction.Right)
@@ -1674,7 +1679,7 @@ public class SolutionSet
 
         while (openList.Count > 0)
         {
-            openList.OrderBy(cell => cell.f);
+            openList = openList.OrderBy(cell => cell.f).ToList();
 
             // The front cell is expanded next and moved to closeList, so it is never expanded
             // again.
