@@ -700,12 +700,12 @@ public class SpaceWalkCoreGameManager : ARBoardCoreGameManagerBase {
             // TryAddPath stops after adding the goal, so a goal can only be the last item of a
             // path.
             if (allPathListArray[i][allPathListArray[i].Count - 1].trackerType == ARBoardVariable.TrackerType.SpaceWalk_Goal) { // if goal is the last on that path, it means goal exist
-                hasGoal = true;
-                // This compares a list count against the stored footstep count, which is already
-                // count minus 2. For example, path 0 with [start, f, f, goal] gives 2 at index 0,
-                // then path 1 with [start, f, f, f, goal] has a count of 5, which is more than 2,
-                // and wins with 3.
-                if (allPathListArray[i].Count > longestFootstepNo) { // the first path with goal which calculate the longest command num will be run
+                // This compares footstep counts, count minus 2, and the first goal path is always
+                // taken. For example, path 0 with [start, f, f, f, goal] gives 3 at index 0, then
+                // path 1 with [start, f, f, goal] gives 2, which is not more than 3, so path 0
+                // stays.
+                if (!hasGoal || allPathListArray[i].Count - 2 > longestFootstepNo) { // the first path with goal which calculate the longest command num will be run
+                    hasGoal = true;
                     longestFootstepNo = allPathListArray[i].Count - 2; // minus starting and goal tracker
                     inputPathIndex = i;
                     goingPath = inputPathIndex;
