@@ -132,6 +132,10 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
     /// The running clear-pair animation, kept so resets and rollbacks can stop it.
     /// </summary>
     Coroutine ShowClearQAPairCoroutineHandle;
+    /// <summary>
+    /// The clear-pair animation started for the right player, kept for the same reason.
+    /// </summary>
+    Coroutine rightShowClearQAPairCoroutineHandle;
 
 
     /// <summary>
@@ -303,6 +307,11 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
             StopCoroutine(ShowClearQAPairCoroutineHandle);
             ShowClearQAPairCoroutineHandle = null;
         }
+        if (rightShowClearQAPairCoroutineHandle != null)
+        {
+            StopCoroutine(rightShowClearQAPairCoroutineHandle);
+            rightShowClearQAPairCoroutineHandle = null;
+        }
     }
 
     /// <summary>
@@ -390,6 +399,11 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
         {
             StopCoroutine(ShowClearQAPairCoroutineHandle);
             ShowClearQAPairCoroutineHandle = null;
+        }
+        if (rightShowClearQAPairCoroutineHandle != null)
+        {
+            StopCoroutine(rightShowClearQAPairCoroutineHandle);
+            rightShowClearQAPairCoroutineHandle = null;
         }
     }
 
@@ -697,6 +711,11 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
     /// </summary>
     public void OnEndGameSolutionNextBtnClick()
     {
+        if (showSolutionIndex >= suggestedTurnNum)
+        {
+            return;
+        }
+
         SpeedMatchCoreGameUIManager.instance.solutionNextBtn.interactable = false;
         SpeedMatchCoreGameUIManager.instance.solutionPreviousBtn.interactable = false;
         SpeedMatchCoreGameUIManager.instance.solutionToggleBtn.GetComponent<Button>().interactable = false;
@@ -842,7 +861,7 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
 
             // With suggestedTurnNum 3, steps 0, 1 and 2 run; after step 2 the index reaches 3,
             // replay mode ends and the finished marker shows.
-            ExecuteGameByCommand(suggestedSolutionListArry[0][showSolutionIndex], suggestedSolutionListArry[1][showSolutionIndex], onRightCharacterFinish);
+            ExecuteGameByCommand(showSolutionIndex < suggestedSolutionListArry[0].Count ? suggestedSolutionListArry[0][showSolutionIndex] : CommandDetails.CommandActions.Stop, showSolutionIndex < suggestedSolutionListArry[1].Count ? suggestedSolutionListArry[1][showSolutionIndex] : CommandDetails.CommandActions.Stop, onRightCharacterFinish);
 
             showSolutionIndex++;
             if (showSolutionIndex >= suggestedTurnNum)
@@ -900,6 +919,11 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
         {
             StopCoroutine(ShowClearQAPairCoroutineHandle);
             ShowClearQAPairCoroutineHandle = null;
+        }
+        if (rightShowClearQAPairCoroutineHandle != null)
+        {
+            StopCoroutine(rightShowClearQAPairCoroutineHandle);
+            rightShowClearQAPairCoroutineHandle = null;
         }
 
         leftCharacterController.StopCharacterAllAnim();
@@ -959,12 +983,18 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
 
         turnNum--;
         showSolutionIndex--;
+        isShowingSolution = true;
         SetUICurrentTurnNum(turnNum);
 
         if (ShowClearQAPairCoroutineHandle != null)
         {
             StopCoroutine(ShowClearQAPairCoroutineHandle);
             ShowClearQAPairCoroutineHandle = null;
+        }
+        if (rightShowClearQAPairCoroutineHandle != null)
+        {
+            StopCoroutine(rightShowClearQAPairCoroutineHandle);
+            rightShowClearQAPairCoroutineHandle = null;
         }
 
         leftCharacterController.StopCharacterAllAnim();
@@ -1001,9 +1031,10 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
             {
                 if(track.position.position == oldLeftSideLeftPos)
                 {
-                    if (pickedAnswersId.Contains(track.vuMarkId))
+                    if (pickedAnswersId.Contains(track.vuMarkId) && !IsPositionReachedBeforeStep(leftCharSolutionSteps, oldLeftSideLeftPos, showSolutionIndex))
                     {
                         pickedAnswersId.Remove(track.vuMarkId);
+                        SpeedMatchCoreGameUIManager.instance.collectedAnswerPanel.transform.GetChild(track.vuMarkId).gameObject.SetActive(false);
                     }
 
                     if (ARBoardVariable.GAME2_QUESTIONID_TO_ANSID_DICT.ContainsKey(track.vuMarkId))
@@ -1017,25 +1048,6 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
                 }
             }
         }
-        else
-        {
-            //reactive if there is a question in current left char pos
-            foreach (SpeedMatchVuMark track in storedTrackerComponentList)
-            {
-                // The player did not move, so it may still stand on a question whose answer is not
-                // picked; that question is added to the remaining list and shown as active.
-                if(track.position.position == leftCharPlayer.playerRuntimePosAndDir.position)
-                {
-                    if (ARBoardVariable.GAME2_QUESTIONID_TO_ANSID_DICT.ContainsKey(track.vuMarkId) && !pickedAnswersId.Contains(ARBoardVariable.GAME2_QUESTIONID_TO_ANSID_DICT[track.vuMarkId]))
-                    {
-                        remainingQuestionId.Add(track.vuMarkId);
-                        ResetPlacedIndicator(track.position.position);
-                        ActivatePlacedQuestion(track.position.position);
-                    }
-                }
-            }
-        }
-
         // Same handling for the right player, comparing tracker positions with the global form of
         // its sided position.
         if (rightCharPlayer.playerRuntimePosAndDir.position != oldRightPos)
@@ -1047,9 +1059,10 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
             {
                 if (track.position.position == oldRightSideRightPos)
                 {
-                    if (pickedAnswersId.Contains(track.vuMarkId))
+                    if (pickedAnswersId.Contains(track.vuMarkId) && !IsPositionReachedBeforeStep(rightCharSolutionSteps, oldRightPos, showSolutionIndex))
                     {
                         pickedAnswersId.Remove(track.vuMarkId);
+                        SpeedMatchCoreGameUIManager.instance.collectedAnswerPanel.transform.GetChild(track.vuMarkId).gameObject.SetActive(false);
                     }
 
                     if (ARBoardVariable.GAME2_QUESTIONID_TO_ANSID_DICT.ContainsKey(track.vuMarkId))
@@ -1067,6 +1080,27 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
             foreach (SpeedMatchVuMark track in storedTrackerComponentList)
             {
                 if (track.position.position == new Position(rightCharPlayer.playerRuntimePosAndDir.position.x + oneSideWidth, rightCharPlayer.playerRuntimePosAndDir.position.y))
+                {
+                    if (ARBoardVariable.GAME2_QUESTIONID_TO_ANSID_DICT.ContainsKey(track.vuMarkId) && !pickedAnswersId.Contains(ARBoardVariable.GAME2_QUESTIONID_TO_ANSID_DICT[track.vuMarkId]))
+                    {
+                        remainingQuestionId.Add(track.vuMarkId);
+                        ResetPlacedIndicator(track.position.position);
+                        ActivatePlacedQuestion(track.position.position);
+                    }
+                }
+            }
+        }
+
+        // The left player's stationary check runs after the right player's un-pick, so an answer
+        // collected by the right player in the undone step no longer counts.
+        if (leftCharPlayer.playerRuntimePosAndDir.position == oldLeftPos)
+        {
+            //reactive if there is a question in current left char pos
+            foreach (SpeedMatchVuMark track in storedTrackerComponentList)
+            {
+                // The player did not move, so it may still stand on a question whose answer is not
+                // picked; that question is added to the remaining list and shown as active.
+                if(track.position.position == leftCharPlayer.playerRuntimePosAndDir.position)
                 {
                     if (ARBoardVariable.GAME2_QUESTIONID_TO_ANSID_DICT.ContainsKey(track.vuMarkId) && !pickedAnswersId.Contains(ARBoardVariable.GAME2_QUESTIONID_TO_ANSID_DICT[track.vuMarkId]))
                     {
@@ -1257,6 +1291,21 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
     }
 
     #region private Methods
+
+    /// <summary>
+    /// True when the player stood on the sided position after any replayed step before stepIndex.
+    /// </summary>
+    private bool IsPositionReachedBeforeStep(Dictionary<int, GameMapGeneralInfo.PlayerPositionAndDirection> steps, Position sidedPos, int stepIndex)
+    {
+        for (int i = 1; i <= stepIndex; i++)
+        {
+            if (steps.ContainsKey(i) && steps[i].position == sidedPos)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
 
     /// <summary>
     /// Applies one command to a logical player. Rotations change only the direction; Forward moves
@@ -1546,7 +1595,7 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
 
                         if (!showedPair.Contains(item.id))
                         {
-                            ShowClearQAPairCoroutineHandle = StartCoroutine(SpeedMatchCoreGameUIManager.instance.ShowClearQAPairCoroutine(item.id));
+                            rightShowClearQAPairCoroutineHandle = StartCoroutine(SpeedMatchCoreGameUIManager.instance.ShowClearQAPairCoroutine(item.id));
                             showedPair.Add(item.id);
                         }
                     }
