@@ -102,7 +102,7 @@ public class StageDescriptionPanel : MonoBehaviour {
         stageObjectiveText.font = currentFont;
         stageImageText.font = currentFont;
 
-        if (_stageImagePath != null || _stageImagePath != string.Empty)
+        if (_stageImagePath != null && _stageImagePath != string.Empty)
         {
             Debug.Log("_stageImagePath :: " + _stageImagePath);
             // The language code is joined directly to _stageImagePath; e.g. th and /a.png give
@@ -149,11 +149,12 @@ public class StageDescriptionPanel : MonoBehaviour {
         if (_stageText == null || _stageText == string.Empty)
         {
             // An empty caption hides the caption's parent object. The other branch sets the text
-            // but does not re-activate that parent.
+            // and re-activates that parent.
             stageImageText.transform.parent.gameObject.SetActive(false);
         }
         else
         {
+            stageImageText.transform.parent.gameObject.SetActive(true);
             stageImageText.text = _stageText;
         }
 
