@@ -645,7 +645,7 @@ public class StageMapManager : MonoBehaviour
     /// Chooses where the map JSON comes from. In LearningCenter mode, a named local file is read,
     /// or the server is used without saving. Otherwise the stored checksum row decides. No row
     /// fetches, saves and inserts the checksum. A matching checksum reads the cached file. A
-    /// different checksum fetches with saveToFile false and isChecksumRecordExist true.
+    /// different checksum fetches, saves and updates the checksum.
     /// </summary>
     public void GetStageMapDataByLevel()
     {
@@ -689,7 +689,7 @@ public class StageMapManager : MonoBehaviour
             }
             else
             {
-                GetStageJSONFromServer(false, true);
+                GetStageJSONFromServer(true, true);
             }
         }
     }
