@@ -143,8 +143,8 @@ public class StarConditionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Begins at 1 and becomes 2 when the star-2 rule holds or is missing. It becomes 3 either when
-    /// star_3 is missing, or when two stars were reached and the star-3 rule holds. Example: star_2
+    /// Begins at 1 and becomes 2 when the star-2 rule holds or is missing. It becomes 3 when two
+    /// stars were reached and the star-3 rule holds or is missing. Example: star_2
     /// "no_of_cst&gt;=3" and star_3 "no_of_cmds&lt;=8" with 4 crystals and 10 commands give 2
     /// stars.
     /// </summary>
@@ -171,7 +171,10 @@ public class StarConditionManager : MonoBehaviour
 
         if (starCondition3String == null || starCondition3String == string.Empty)
         {
-            resultStarCount = 3;
+            if (resultStarCount == 2)
+            {
+                resultStarCount = 3;
+            }
         }
         else
         {
