@@ -70,7 +70,7 @@ public class TextbookCanvasController : MonoBehaviour {
             // and its button highlighted.
             ShowDesireScrollRect(levelAndChapterId);
 
-            if (GameDataCtx.isILNeedToCallApi || GameDataCtx.ILLevelAndChapter == null) {
+            if (GameDataCtx.InteractiveLessonReadingBook == null || !GameDataCtx.InteractiveLessonReadingBook.isBackFromGame) {
                 loadingScreen.gameObject.SetActive(false);
             }
         };
