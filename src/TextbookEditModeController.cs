@@ -183,9 +183,9 @@ public class TextbookEditModeController : MonoBehaviour
         InitTextAndString();
 
 
-        // A new book drops all thumbnails and page objects; Destroy takes effect at frame end,
-        // which is why the preparation coroutine waits a frame.
-        if (isOpenNewBook)
+        // Every open that rebuilds thumbnails and pages drops all old ones first; Destroy takes
+        // effect at frame end, which is why the preparation coroutine waits a frame.
+        if (isBackFromGame || isOpenNewBook || GameDataCtx.isILNeedToCallApi)
         {
             //clear exist page cache
 
@@ -870,7 +870,7 @@ public class TextbookEditModeController : MonoBehaviour
 
     /// <summary>
     /// Keeps a copy of the downloaded list in GameDataCtx so a return from a game can rebuild the
-    /// buttons without a request; no failure callback is passed.
+    /// buttons without a request; a failed request reports completion with no buttons built.
     /// </summary>
     private void DownloadAndInitMissionList(string uuid, Action onFinished)
     {
@@ -880,7 +880,12 @@ public class TextbookEditModeController : MonoBehaviour
             InitStoredMissionList(GameDataCtx.CRMaterialQuestionDetaiList, onFinished);
         });
 
-        AccountManager.Instance.GetClassroomQuestionList(uuid, onDownloadListSuccess, null);
+        Action<AccountManager.ErrorType> onDownloadListFail = new Action<AccountManager.ErrorType>((errortype) =>
+        {
+            if (onFinished != null) onFinished();
+        });
+
+        AccountManager.Instance.GetClassroomQuestionList(uuid, onDownloadListSuccess, onDownloadListFail);
     }
 
     /// <summary>
@@ -1043,7 +1048,7 @@ public class TextbookEditModeController : MonoBehaviour
                     difficulty = ClassroomCollabQuestionSelectionPanelManager.Difficulty.intermediate;
                     break;
                 case "hard":
-                    difficulty = ClassroomCollabQuestionSelectionPanelManager.Difficulty.intermediate;
+                    difficulty = ClassroomCollabQuestionSelectionPanelManager.Difficulty.hard;
                     break;
                 default:
                     difficulty = ClassroomCollabQuestionSelectionPanelManager.Difficulty.random;
