@@ -243,6 +243,7 @@ public class TextbookTouchController : MonoBehaviour, IBeginDragHandler, IEndDra
         if (!textbookEditModeController.thumbnailPanel.activeSelf)
         {
             isClickPerformed = true;
+            clickDetermineTimer = 0;
         }
         textbookEditModeController.OnPointerDown(data);
     }
