@@ -140,6 +140,7 @@ public class ThunderGoCoreGameUIManager : MonoBehaviour
 
             {inGameRunBtnText, "RUN"},
             {inGameStopBtnText, "STOP"},
+            {inGameRetryBtnText, "ARBOARDGAME_OPTIONPANEL_RETRY"},
             {commandPanelCommandText, "ARBOARDGAME_COMMANDPANEL_TITLE"},
             {commandPanelStartText, "GO"}
         };
