@@ -116,6 +116,9 @@ public class UniWebViewController : MonoBehaviour
 		// rect before the page loads and is shown.
 		yield return new WaitForSeconds(0.5f);
 
+		if (uniWebViewObj == false)
+			yield break;
+
 		uniWebViewObj.enabled = true;
 		uniWebViewObj.UpdateFrame();
 		uniWebViewObj.SetShowSpinnerWhileLoading(true);
