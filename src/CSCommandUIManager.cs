@@ -54,6 +54,7 @@ public class CSCommandUIManager : CommandUIManagerBase
     float mainPanelMaskHeight;
     float mainPanelUpperMask;
     float mainPanelLowerMask;
+    Coroutine mainPanelScrollCoroutine;
 
     [Header("debug Var")]
     public float cmdWidhtInsidePanel = 360;
@@ -383,7 +384,11 @@ public class CSCommandUIManager : CommandUIManagerBase
         if (operationStepDetails.panel == CommandManagerDetails.PanelType.MainPanel)
         {
             // Only main-panel steps scroll, but every step moves the highlight.
-            StartCoroutine(ShowMainPanelRunningCommandDisplayAnim(operationStepDetails.actionBlocksAnswer));
+            if (mainPanelScrollCoroutine != null)
+            {
+                StopCoroutine(mainPanelScrollCoroutine);
+            }
+            mainPanelScrollCoroutine = StartCoroutine(ShowMainPanelRunningCommandDisplayAnim(operationStepDetails.actionBlocksAnswer));
         }
         HighlightBlock(operationStepDetails);
     }
