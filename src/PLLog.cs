@@ -13,7 +13,6 @@ using SimpleJSON;
 
 public class PLLog : Singleton<PLLog>
 {
-    private static System.Action<ErrorResponse> ags;
     PLLoggerSetting plLogSetting;
     SqliteDatabase sqlDB;
     NetworkManager networkManager;
@@ -226,10 +225,7 @@ public class PLLog : Singleton<PLLog>
             errorResponse =>
             {
                 isUploading = false;
-                (ags == null ? ags = ErrorResponse =>
-                {
-                    Debug.Log("error on upload content");
-                } : ags)(errorResponse);
+                Debug.Log("error on upload content");
             });
 
     }
