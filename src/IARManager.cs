@@ -92,7 +92,7 @@ public class IARManager : MonoBehaviour
                 return;
             }
 
-            // Needs at least one level tab, because indexing an empty list throws here.
+            // The empty list returned above, so the first level tab exists here.
             int firstLevelKeyInJson = inAppReportJson.levelTabs[0].levelId;
             int firstSortedLevelKeyFromLC = Singleton<AccountManager>.Instance.GetLevelManager_LC().GetLevelIdByOrder(1);
             // Holds a level id, not a position in the list.
