@@ -1023,9 +1023,8 @@ public class CommandManager : MonoBehaviour
     /// </summary>
     public IEnumerator RunCommandsFromJson(List<AnswerJSON> answerJson, int playerNo)
     {
-        float nextMovementTime = 0;
         for (int ctr = 0; ctr < answerJson.Count; ctr++) {
-            nextMovementTime = 0;
+            float nextMovementTime = 0;
             CommandActions commandAction = answerJson[ctr].GetCommandActions ();
 
             if (commandAction == CommandActions.Stop) {
