@@ -302,16 +302,7 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
         leftCharSolutionSteps.Clear();
         rightCharSolutionSteps.Clear();
 
-        if(ShowClearQAPairCoroutineHandle != null)
-        {
-            StopCoroutine(ShowClearQAPairCoroutineHandle);
-            ShowClearQAPairCoroutineHandle = null;
-        }
-        if (rightShowClearQAPairCoroutineHandle != null)
-        {
-            StopCoroutine(rightShowClearQAPairCoroutineHandle);
-            rightShowClearQAPairCoroutineHandle = null;
-        }
+        StopShowClearQAPairCoroutines();
     }
 
     /// <summary>
@@ -395,16 +386,7 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
         leftCharSolutionSteps.Clear();
         rightCharSolutionSteps.Clear();
 
-        if (ShowClearQAPairCoroutineHandle != null)
-        {
-            StopCoroutine(ShowClearQAPairCoroutineHandle);
-            ShowClearQAPairCoroutineHandle = null;
-        }
-        if (rightShowClearQAPairCoroutineHandle != null)
-        {
-            StopCoroutine(rightShowClearQAPairCoroutineHandle);
-            rightShowClearQAPairCoroutineHandle = null;
-        }
+        StopShowClearQAPairCoroutines();
     }
 
     /// <summary>
@@ -915,16 +897,7 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
         leftCharSolutionSteps.Clear();
         rightCharSolutionSteps.Clear();
 
-        if (ShowClearQAPairCoroutineHandle != null)
-        {
-            StopCoroutine(ShowClearQAPairCoroutineHandle);
-            ShowClearQAPairCoroutineHandle = null;
-        }
-        if (rightShowClearQAPairCoroutineHandle != null)
-        {
-            StopCoroutine(rightShowClearQAPairCoroutineHandle);
-            rightShowClearQAPairCoroutineHandle = null;
-        }
+        StopShowClearQAPairCoroutines();
 
         leftCharacterController.StopCharacterAllAnim();
         rightCharacterController.StopCharacterAllAnim();
@@ -986,16 +959,7 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
         isShowingSolution = true;
         SetUICurrentTurnNum(turnNum);
 
-        if (ShowClearQAPairCoroutineHandle != null)
-        {
-            StopCoroutine(ShowClearQAPairCoroutineHandle);
-            ShowClearQAPairCoroutineHandle = null;
-        }
-        if (rightShowClearQAPairCoroutineHandle != null)
-        {
-            StopCoroutine(rightShowClearQAPairCoroutineHandle);
-            rightShowClearQAPairCoroutineHandle = null;
-        }
+        StopShowClearQAPairCoroutines();
 
         leftCharacterController.StopCharacterAllAnim();
         rightCharacterController.StopCharacterAllAnim();
@@ -1291,6 +1255,20 @@ public class SpeedMatchCoreGameManager : ARBoardCoreGameManagerBase
     }
 
     #region private Methods
+
+    private void StopShowClearQAPairCoroutines()
+    {
+        if (ShowClearQAPairCoroutineHandle != null)
+        {
+            StopCoroutine(ShowClearQAPairCoroutineHandle);
+            ShowClearQAPairCoroutineHandle = null;
+        }
+        if (rightShowClearQAPairCoroutineHandle != null)
+        {
+            StopCoroutine(rightShowClearQAPairCoroutineHandle);
+            rightShowClearQAPairCoroutineHandle = null;
+        }
+    }
 
     /// <summary>
     /// True when the player stood on the sided position after any replayed step before stepIndex.
