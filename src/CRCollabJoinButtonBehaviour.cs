@@ -39,7 +39,6 @@ public class CRCollabJoinButtonBehaviour : MonoBehaviour, IPointerDownHandler, I
             if (clickTime >= HOLD_TO_JOIN_THRESHOLD)
             {
                 cmdManager.JoinClassroomCollaborationGame();
-                isPointerDown = false;
             }
         }
     }
