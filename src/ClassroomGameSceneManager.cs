@@ -150,8 +150,8 @@ public class ClassroomGameSceneManager : CodingGameSceneManagerBase {
 
     /// <summary>
     /// Builds a two-button confirmation: cancel resumes the coding game and plays the confirm
-    /// sound, and quit goes to
-    /// OnPauseMenuLevelBtnClick. The coding game is paused after the popup is shown.
+    /// sound, and quit goes to OnPauseMenuLevelBtnClick. The coding game is paused after the popup
+    /// is shown.
     /// </summary>
     public void OnPauseBtnClick() {
         List<AlertPopupButtonDetails> buttonInfos = new List<AlertPopupButtonDetails>();
