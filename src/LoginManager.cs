@@ -411,7 +411,7 @@ public class LoginManager : MonoBehaviour
         if (isSuccess)
         {
             JSONNode resultJSONObject = jsonObject["result"];
-            string gender = (string)resultJSONObject["gender"];
+            string gender = (string)resultJSONObject["gender"] ?? string.Empty;
             string accessToken = (string)resultJSONObject["userToken"];
             string nickName = (string)resultJSONObject["displayName"];
             int accountId = resultJSONObject["userId"].AsInt;
@@ -440,8 +440,8 @@ public class LoginManager : MonoBehaviour
             }
             else
             {
-                // Any other gender value, including an empty one, opens the gender and nickname
-                // form. The method returns early, so the level map is not loaded yet.
+                // Any other gender value, including an empty or missing one, opens the gender and
+                // nickname form. The method returns early, so the level map is not loaded yet.
                 loginUI.SetActive(false);
                 chooseGenderUI.SetActive(true);
                 GameUtil.Instance.HideLoadingCanvas();
