@@ -389,6 +389,10 @@ public class LoginManager : MonoBehaviour
                     }
                     PLLogManager.instance.logEvent("Button", PLLog.TouchEventType.TouchEventTypeTouchUp, SceneManager.GetActiveScene().name, loginServer);
                 }
+                else
+                {
+                    ShowErrorMessage();
+                }
             };
             Action<ErrorResponse> onGoUserLoginFail = delegate (ErrorResponse errorResponse) {
                 print("Server error");
@@ -531,6 +535,10 @@ public class LoginManager : MonoBehaviour
                         print("success false ::" + (string)jsonObject["errors"]);
                         ShowErrorMessage();
                     }
+                }
+                else
+                {
+                    ShowErrorMessage();
                 }
             };
             Action<ErrorResponse> OnSetGenderAndNicknameFail = delegate (ErrorResponse errorResponse) {
