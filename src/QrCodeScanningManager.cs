@@ -5,7 +5,7 @@
  * allows one queued decode at a time, isScanned stops new decodes once text is found, and
  * isCalledApi limits the request to one per scan. Success hides the scanner; failure shows a
  * back/try-again alert, and each button either resets the flags for another scan or closes the
- * scanner.
+ * scanner. Closing the scanner stops the camera, and opening it again restarts it.
  */
 using System;
 using System.Collections.Generic;
@@ -71,6 +71,12 @@ public class QrCodeScanningManager : MonoBehaviour
         qrScanningAreaRatio = Vector2.Scale(qrScannerFrameImage.rectTransform.sizeDelta, scaleFactor) * 1.1f;
     }
     
+    void OnDestroy()
+    {
+        if (camTexture != null)
+            camTexture.Stop();
+    }
+
     void Update() 
     {
 		// Before the camera delivers frames, a Unity webcam texture reports a small placeholder
@@ -141,6 +147,7 @@ public class QrCodeScanningManager : MonoBehaviour
     private void DisableQrScanner()
     {
         InitAndResetScanner();
+        camTexture.Stop();
         qrScanner.SetActive(false);
     }
 
@@ -279,6 +286,8 @@ public class QrCodeScanningManager : MonoBehaviour
     public void OnQrScannerBtnClick()
     {
         InitAndResetScanner();
+        if (camTexture != null)
+            camTexture.Play();
         qrScanner.SetActive(true);
     }
     
