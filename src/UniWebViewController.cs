@@ -68,8 +68,6 @@ public class UniWebViewController : MonoBehaviour
 			uniWebViewObj.SetLoadWithOverviewMode(true);
 			uniWebViewObj.SetShowSpinnerWhileLoading(true);
 			uniWebViewObj.SetSpinnerText(Singleton<LanguageManager>.Instance.GetWord("LOADING_SCENE_LOADING", null, false));
-			// The configured base URL is passed with its scheme removed, leaving a domain.
-			uniWebViewObj.AddSslExceptionDomain(GameUtil.RemoveURLScheme(GameConfig.CodingGalaxyWebBaseURL));
 			uniWebViewObj.OnShouldClose += ClosePanel;
 		}
 		uniWebViewObj.CleanCache();

@@ -66,7 +66,6 @@ public class UniWebView : MonoBehaviour
 
     public void AddUrlScheme(string scheme) { if (!schemes.Contains(scheme)) schemes.Add(scheme); }
     public void RemoveUrlScheme(string scheme) => schemes.Remove(scheme);
-    public void AddSslExceptionDomain(string domain) { }
     public void SetBackButtonEnabled(bool enabled) { }
     public void SetZoomEnabled(bool enabled) { }
     public void SetLoadWithOverviewMode(bool flag) { }
