@@ -34,9 +34,9 @@ public class VuMarkQst : DefaultTrackableEventHandler {
 
     public void UpdateVuMarkNumText(string vumarkId) {
 		if (ARBoardGameManager.instance.GetCurrentGameMode() == ARBoardVariable.BoardMode.SpeedMatch) {
+            vuMarkNumText.text = vumarkId;
             // debugBool lets the position report run even when no scan is in progress.
             if (ImageTargetManager.IsScanning || debugBool) {
-                vuMarkNumText.text = vumarkId;
                 Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
                 // The ID must be a numeric string, since int.Parse throws otherwise; the facing
                 // sent here is the value from the most recent Update.
